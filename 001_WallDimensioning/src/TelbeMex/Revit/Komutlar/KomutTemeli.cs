@@ -1,0 +1,37 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using TelbeMex.Core;
+using TelbeMex.Core.Yerellestirme;
+
+namespace TelbeMex.Revit.Komutlar;
+
+/// <summary>
+/// Tüm SIVA komutlarının ortak gövdesi.
+/// Her komut yalnız <see cref="KomutAdi"/> ve <see cref="Yurut(ExternalCommandData,
+/// UIDocument, Core.Config.SivaAyarlari)"/> sağlar.
+/// </summary>
+public abstract partial class KomutTemeli : IExternalCommand
+{
+    protected abstract string KomutAdi { get; }
+
+    protected abstract Result Yurut(ExternalCommandData veri, UIDocument uidoc, Core.Config.SivaAyarlari cfg);
+
+    private static string KisaHata(System.Exception ex)
+    {
+        // A null exception or a null message falls back to the localized "unknown error" text.
+        string mesaj = ex?.Message ?? Dil.S("Hata_Bilinmeyen");
+        // Messages are cut to 300 characters plus an ellipsis, so a 500-character message shows
+        // its first 300 characters followed by "…".
+        return mesaj.Length <= 300 ? mesaj : mesaj.Substring(0, 300) + "…";
+    }
+
+    /// <summary>Seçili elementler.</summary>
+    protected static System.Collections.Generic.List<Element> Secim(UIDocument uidoc)
+    {
+        var doc = uidoc.Document;
+        // Ids whose element no longer resolves are dropped, so the list can be shorter than the
+        // selection and can also be empty.
+        return uidoc.Selection.GetElementIds().Select(id => doc.GetElement(id)).Where(e => e != null).ToList();
+    }
+}

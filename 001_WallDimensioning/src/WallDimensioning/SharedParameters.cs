@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using DB = Autodesk.Revit.DB;
+using DBArch = Autodesk.Revit.DB.Architecture;
+
+namespace WallDimensioning;
+
+/// <summary>
+/// TelbeMex paylaşılan parametre yönetimi.
+/// </summary>
+public static class SharedParameters
+{
+    public const string FolderName = "TelbeMex";
+
+    public enum ParameterKind { Alan, Length, Metin }
+
+    /// <summary>
+    /// (Ad, Tür, Grup) — projede bağlı olması gereken parametreler
+    /// (bkz. <see cref="HasAllParameters"/>).
+    /// </summary>
+    public static readonly (string Ad, ParameterKind Type, string Group)[] ParameterSpecs = new[]
+    {
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_OZELALAN,    ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVALI,      ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVASIZ,     ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_CEV,         ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SOVALYE,     ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_BESIN,       ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_DISI,   ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_YUKSEKLIK, ParameterKind.Length, "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_DUVARDA_SOVA, ParameterKind.Metin,  "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_KAMU,        ParameterKind.Metin,  "SivaDuvarKesit"),
+    };
+
+    public static readonly BuiltInCategory[] Categories =
+    {
+        BuiltInCategory.OST_Rooms,
+        BuiltInCategory.OST_Walls,
+        BuiltInCategory.OST_Floors,
+    };
+
+    public static string GetParameterFilePath()
+    {
+        string dizin = System.IO.Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+            FolderName);
+        System.IO.Directory.CreateDirectory(dizin);
+        return System.IO.Path.Combine(dizin, "TelbeMex_Paylasilan_Parametreler.txt");
+    }
+
+    private static void EnsureParameterFile(string x)
+    {
+        // Dosya yoksa VEYA boşsa yaz.
+        if (System.IO.File.Exists(x) && new System.IO.FileInfo(x).Length > 0)
+        {
+            return;
+        }
+
+        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+        sb.Append("# This is a Revit shared parameter file.\n");
+        sb.Append("# Do not edit manually.\n");
+        sb.Append("*META\tVERSION\tMINVERSION\n");
+        sb.Append("META\t2\t1\n");
+        sb.Append("*GROUP\tID\tNAME\n");
+        sb.Append("*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\tHIDEWHENNOVALUE\n");
+
+        // UTF-8, BOM'suz.
+        System.IO.File.WriteAllText(x, sb.ToString(), new System.Text.UTF8Encoding(false));
+    }
+
+    private static ForgeTypeId ToSpecType(ParameterKind x)
+    {
+        switch (x)
+        {
+            case ParameterKind.Alan:    return SpecTypeId.Area;
+            case ParameterKind.Length:  return SpecTypeId.Length;
+            default:                    return SpecTypeId.String.Text;
+        }
+    }
+
+    /// <summary>
+    /// Parametreleri bulunan instance'lara yazar. Tanımlı olmayan/salt-okunur olanlar atlanır.
+    /// Dönüş: başarıyla yazılan değer sayısı.
+    /// </summary>
+    public static int SetParameterValues(DB.Element x, System.Collections.Generic.IDictionary<string, object> y)
+    {
+        int ad = 0;
+        foreach (var kv in y)
+        {
+            Parameter yd;
+            try { yd = x.LookupParameter(kv.Key); } catch { continue; }
+            if (yd == null || yd.IsReadOnly)
+            {
+                continue;
+            }
+
+            try
+            {
+                switch (kv.Value)
+                {
+                    case string sVal:
+                        if (yd.Set(sVal)) ad++;
+                        break;
+                    case double dVal:
+                        if (yd.Set(dVal)) ad++;
+                        break;
+                }
+            }
+            catch
+            {
+                // Tek parametre hatası diğerlerini engellemesin.
+            }
+        }
+        return ad;
+    }
+
+    /// <summary>
+    /// Projede bağlı parametre adlarını listeyle karşılaştırır — listedeki tüm adlar bağlıysa
+    /// <c>true</c>.
+    /// </summary>
+    public static bool HasAllParameters(DB.Document x)
+    {
+        // Bu projede bağlı parametre adları
+        var mevcut = new HashSet<string>();
+        var iter = x.ParameterBindings.ForwardIterator();
+        iter.Reset();
+        while (iter.MoveNext())
+        {
+            try { mevcut.Add(iter.Key.Name); } catch { }
+        }
+
+        foreach (var s in ParameterSpecs)
+        {
+            string ad = s.Ad;
+            if (!mevcut.Contains(ad))
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+}

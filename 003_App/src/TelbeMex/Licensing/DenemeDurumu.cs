@@ -1,0 +1,13 @@
+using App.Licensing;
+
+namespace TelbeMex.Licensing
+{
+	public enum DenemeDurumu
+	{
+		Kapali,
+		Baslamadi,
+		Suruyor,
+		Bitti,
+		Kurcalandi
+	}
+}

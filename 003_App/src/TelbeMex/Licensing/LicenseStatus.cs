@@ -1,0 +1,17 @@
+namespace TelbeMex.Licensing
+{
+	public enum LicenseStatus
+	{
+		Gecerli,
+		CevrimdisiPay,
+		Aktifsiz,
+		Gecersiz,
+		SuresiDoldu,
+		CihazLimitiAsildi,
+		CevrimdisiPaySuresiDoldu,
+		SaatKurcalandi,
+		BaskaCihaz,
+		Deneme,
+		DenemeBitti
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Reflection;
+
+namespace Estimating
+{
+    public static class EnumNameParser
+    {
+        public static int IndexOfLetter(string harf)
+        {
+            if (harf == null || harf.Length != 1)
+            {
+                return -1;
+            }
+            char c = harf[0];
+            if (c >= 'A' && c <= 'Z')
+            {
+                return 2 * (c - 65);
+            }
+            if (c >= 'a' && c <= 'z')
+            {
+                return 2 * (c - 97) + 1;
+            }
+            return -1;
+        }
+
+        public static bool TryParseEnumName(Type enumType, string ad, out object sonuc)
+        {
+            sonuc = null;
+            if (enumType == null || !enumType.IsEnum || string.IsNullOrEmpty(ad))
+            {
+                return false;
+            }
+            string[] names = Enum.GetNames(enumType);
+            foreach (string text in names)
+            {
+                if (string.Equals(text, ad, StringComparison.OrdinalIgnoreCase))
+                {
+                    sonuc = Enum.Parse(enumType, text);
+                    return true;
+                }
+            }
+            int num = IndexOfLetter(ad);
+            Array values = Enum.GetValues(enumType);
+            if (num < 0 || num >= values.Length)
+            {
+                return false;
+            }
+            FieldInfo[] fields = enumType.GetFields(BindingFlags.Static | BindingFlags.Public);
+            if (num >= fields.Length)
+            {
+                return false;
+            }
+            sonuc = fields[num].GetValue(null);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace TelbeMex.Core.Yerellestirme
+{
+    /// <summary>Eklenti-geneli rapor/CSV dil desteği (v4.5.1).</summary>
+    public enum DilKodu
+    {
+        Tr = 0,
+        En,
+        Es,
+    }
+
+    public enum CsvBolgesi
+    {
+        DilIleAyni = 0,
+        Tr,
+        En,
+        Es,
+    }
+}
