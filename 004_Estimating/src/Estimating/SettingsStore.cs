@@ -55,7 +55,7 @@ namespace Estimating {
         public static string SerializeSettings(SivaAyarlari settings) {
             SivaAyarlari defaults = new SivaAyarlari();
             List<string> lines = new List<string>();
-            foreach (SettingDescriptor descriptor in SettingCatalog.AllDefinitions()) {
+            foreach (SettingDescriptor descriptor in SettingCatalog.AllDefinitions) {
                 object value = SettingCatalog.ReadValue(settings, descriptor);
                 object defaultValue = SettingCatalog.ReadValue(defaults, descriptor);
                 if (ValuesEqual(descriptor, value, defaultValue)) {

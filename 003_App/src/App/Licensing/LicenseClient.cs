@@ -1,4 +1,5 @@
 using System;
+using Estimating;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
@@ -51,10 +52,10 @@ namespace App.Licensing
             if (err != null)
                 return LicenseResult.Create(LicenseStatus.Gecersiz, Dil.S("Lisans_SunucuyaUlasilamadi"));
 
-            bool activated = JsonHelper.GetBool(resp, "activated") ?? false;
+            bool activated = Json.GetBool(resp, "activated") ?? false;
             if (!activated)
             {
-                var error = JsonHelper.GetString(resp, "error", "") ?? "";
+                var error = Json.GetString(resp, "error", "") ?? "";
                 var st = TalepSonucuStatusTercume(error, resp);
                 return LicenseResult.Create(st, GetStatusMessage(st, error));
             }
@@ -65,16 +66,16 @@ namespace App.Licensing
             var simdi = DateTimeOffset.UtcNow;
             var lisans = new LicenseState();
             lisans.SetLicenseKey(lisansAnahtari);
-            lisans.SetInstanceId(JsonHelper.GetString(resp, "instance.id", "") ?? "");
+            lisans.SetInstanceId(Json.GetString(resp, "instance.id", "") ?? "");
             lisans.SetDeviceFingerprint(DeviceFingerprint.ComputeFingerprint());
             lisans.SetLastValidatedAt(simdi);
             lisans.SetLastSeenAt(simdi);
-            lisans.SetExpiresAt(TryParseDate(JsonHelper.GetString(resp, "license_key.expires_at", null)));
-            lisans.SetDeviceCount((int)(JsonHelper.GetNumber(resp, "license_key.activation_usage") ?? 0));
-            lisans.SetDeviceLimit((int)(JsonHelper.GetNumber(resp, "license_key.activation_limit") ?? DefaultActivationLimit));
+            lisans.SetExpiresAt(TryParseDate(Json.GetString(resp, "license_key.expires_at", null)));
+            lisans.SetDeviceCount((int)(Json.GetDouble(resp, "license_key.activation_usage") ?? 0));
+            lisans.SetDeviceLimit((int)(Json.GetDouble(resp, "license_key.activation_limit") ?? DefaultActivationLimit));
             lisans.SetIsValid(true);
             LicenseStorage.Save(lisans);
-            Logger.Info("Lisans aktive edildi. Cihaz {0}/{1}.", lisans.GetDeviceCount(), lisans.GetDeviceLimit());
+            Logger.AppendLine("Lisans aktive edildi. Cihaz {0}/{1}.", lisans.GetDeviceCount(), lisans.GetDeviceLimit());
             return new LicenseResult
             {
                 Status = LicenseStatus.Gecerli,
@@ -113,7 +114,7 @@ namespace App.Licensing
             if (err != null)
             {
                 // Çevrimdışı: saat kurcalamayı fark et.
-                Logger.Info("Lisans doğrulaması çevrimdışı: {0}", err);
+                Logger.AppendLine("Lisans doğrulaması çevrimdışı: {0}", err);
                 if (saatKurcalandiMi)
                     return LicenseResult.Create(LicenseStatus.SaatKurcalandi, Dil.S("Lisans_SaatKurcalandi"));
                 if (anlik.GetIsValid() && anlik.GetLastValidatedAt() != null)
@@ -142,20 +143,20 @@ namespace App.Licensing
                 return LicenseResult.Create(LicenseStatus.Gecersiz, Dil.S("Lisans_CevrimdisiKayitYok"));
             }
 
-            bool valid = JsonHelper.GetBool(resp, "valid") ?? false;
-            var durum = JsonHelper.GetString(resp, "license_key.status", "") ?? "";
-            var expiresAt = TryParseDate(JsonHelper.GetString(resp, "license_key.expires_at", null));
+            bool valid = Json.GetBool(resp, "valid") ?? false;
+            var durum = Json.GetString(resp, "license_key.status", "") ?? "";
+            var expiresAt = TryParseDate(Json.GetString(resp, "license_key.expires_at", null));
             LicenseTimeRules.UpdateLastSeen(anlik, simdi);
             anlik.SetExpiresAt(expiresAt);
-            anlik.SetDeviceCount((int)(JsonHelper.GetNumber(resp, "license_key.activation_usage") ?? (double)anlik.GetDeviceCount()));
-            anlik.SetDeviceLimit((int)(JsonHelper.GetNumber(resp, "license_key.activation_limit") ?? (double)anlik.GetDeviceLimit()));
+            anlik.SetDeviceCount((int)(Json.GetDouble(resp, "license_key.activation_usage") ?? (double)anlik.GetDeviceCount()));
+            anlik.SetDeviceLimit((int)(Json.GetDouble(resp, "license_key.activation_limit") ?? (double)anlik.GetDeviceLimit()));
 
             if (!valid)
             {
                 anlik.SetIsValid(false);
                 LicenseStorage.Save(anlik);
                 var st = TalepSonucuStatusTercume(durum, expiresAt, simdi);
-                return LicenseResult.Create(st, GetStatusMessage(st, JsonHelper.GetString(resp, "error", "") ?? ""));
+                return LicenseResult.Create(st, GetStatusMessage(st, Json.GetString(resp, "error", "") ?? ""));
             }
 
             // Süresi geçmişse status=active olsa da geçersiz.
@@ -198,7 +199,7 @@ namespace App.Licensing
                     ["instance_id"] = anlik.GetInstanceId() ?? ""
                 }).ConfigureAwait(false);
             }
-            catch (Exception ex) { Logger.Error("", ex); }
+            catch (Exception ex) { Logger.WriteError("", ex); }
             finally { LicenseStorage.Delete(); }
         }
 
@@ -229,22 +230,22 @@ namespace App.Licensing
                 {
                     var body = await msg.Content.ReadAsStringAsync().ConfigureAwait(false);
                     object data;
-                    try { data = JsonHelper.Parse(body); }
+                    try { data = Json.Parse(body); }
                     catch (Exception ex)
                     {
-                        Logger.Error("Lisans yanıtı çözülemedi (" + ((int)msg.StatusCode) + ")", ex);
+                        Logger.WriteError("Lisans yanıtı çözülemedi (" + ((int)msg.StatusCode) + ")", ex);
                         return (null, Dil.S("Lisans_YanitOkunamadi"));
                     }
                     return (data, null);
                 }
             }
-            catch (Exception ex) { Logger.Error("", ex); return (null, ex.Message); }
+            catch (Exception ex) { Logger.WriteError("", ex); return (null, ex.Message); }
         }
 
         private bool ProductMatches(object resp)
         {
             if (hedefUrunKimligi <= 0) return true;
-            var urunKimligi = JsonHelper.GetNumber(resp, "meta.product_id");
+            var urunKimligi = Json.GetDouble(resp, "meta.product_id");
             return urunKimligi != null && (int)urunKimligi.Value == hedefUrunKimligi;
         }
 
@@ -256,7 +257,7 @@ namespace App.Licensing
                 return LicenseStatus.CihazLimitiAsildi;
             if (low.Contains("expired"))
                 return LicenseStatus.SuresiDoldu;
-            var lisansDurumu = (JsonHelper.GetString(resp, "license_key.status", "") ?? "").ToLowerInvariant();
+            var lisansDurumu = (Json.GetString(resp, "license_key.status", "") ?? "").ToLowerInvariant();
             if (lisansDurumu == "expired") return LicenseStatus.SuresiDoldu;
             return LicenseStatus.Gecersiz;
         }

@@ -1,4 +1,5 @@
 using System;
+using Estimating;
 using System.Threading.Tasks;
 using TelbeMex.Core.Yerellestirme;
 using TelbeMex.Licensing;
@@ -68,7 +69,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				result = LicenseResult.Create(LicenseStatus.Gecersiz, Dil.S("Lisans_KontrolEdilemedi"));
 			}
 			if (!result.IsUsable)
@@ -81,7 +82,7 @@ namespace App.Licensing
 				LicenseManager.cachedResult = result;
 				LicenseManager.cachedAt = DateTimeOffset.UtcNow;
 			}
-			Logger.Info("Lisans durumu: {0} (kanal: {1})", new object[]
+			Logger.AppendLine("Lisans durumu: {0} (kanal: {1})", new object[]
 			{
 				result.Status,
 				"dogrudan"
@@ -103,7 +104,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				return result;
 			}
 			switch (trialState)
@@ -136,7 +137,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				return false;
 			}
 			if (flag)
@@ -155,7 +156,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				result = LicenseResult.Create(LicenseStatus.Gecersiz, Dil.S("Lisans_EtkinlestirmeBasarisiz"));
 			}
 			LicenseManager.ClearCache();
@@ -170,7 +171,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 			}
 			LicenseManager.ClearCache();
 		}

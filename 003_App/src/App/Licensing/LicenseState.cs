@@ -1,4 +1,5 @@
 using System;
+using Estimating;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -134,15 +135,15 @@ namespace App.Licensing
 		public static LicenseState FromDictionary(object source)
 		{
 			LicenseState state = new LicenseState();
-			state.SetLicenseKey(JsonHelper.GetString(source, "lisans", "") ?? "");
-			state.SetInstanceId(JsonHelper.GetString(source, "aktivasyon", "") ?? "");
-			state.SetDeviceFingerprint(JsonHelper.GetString(source, "parmak", "") ?? "");
-			state.SetLastValidatedAt(ParseDate(JsonHelper.GetString(source, "sonDogrulama", null)));
-			state.SetLastSeenAt(ParseDate(JsonHelper.GetString(source, "sonGorulen", null)));
-			state.SetExpiresAt(ParseDate(JsonHelper.GetString(source, "bitis", null)));
-			state.SetDeviceCount((int)(JsonHelper.GetLong(source, "cihazAdet") ?? 0));
-			state.SetDeviceLimit((int)(JsonHelper.GetLong(source, "cihazLimit") ?? 0));
-			state.SetIsValid(JsonHelper.GetBool(source, "gecerli") ?? false);
+			state.SetLicenseKey(Json.GetString(source, "lisans", "") ?? "");
+			state.SetInstanceId(Json.GetString(source, "aktivasyon", "") ?? "");
+			state.SetDeviceFingerprint(Json.GetString(source, "parmak", "") ?? "");
+			state.SetLastValidatedAt(ParseDate(Json.GetString(source, "sonDogrulama", null)));
+			state.SetLastSeenAt(ParseDate(Json.GetString(source, "sonGorulen", null)));
+			state.SetExpiresAt(ParseDate(Json.GetString(source, "bitis", null)));
+			state.SetDeviceCount((int)(Json.GetDouble(source, "cihazAdet") ?? 0));
+			state.SetDeviceLimit((int)(Json.GetDouble(source, "cihazLimit") ?? 0));
+			state.SetIsValid(Json.GetBool(source, "gecerli") ?? false);
 			return state;
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using Estimating;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -39,12 +40,12 @@ namespace App.Licensing
 				else
 				{
 					byte[] array = ProtectedData.Unprotect(File.ReadAllBytes(LicenseStorage.GetLicenseFilePath()), LicenseStorage.entropy, DataProtectionScope.CurrentUser);
-					result = LicenseState.FromDictionary(JsonHelper.Parse(Encoding.UTF8.GetString(array)));
+					result = LicenseState.FromDictionary(Json.Parse(Encoding.UTF8.GetString(array)));
 				}
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				result = null;
 			}
 			return result;
@@ -60,14 +61,14 @@ namespace App.Licensing
 			try
 			{
 				Directory.CreateDirectory(LicenseStorage.GetDataDirectory());
-				string json = JsonHelper.Serialize(state.ToDictionary());
+				string json = Json.Serialize(state.ToDictionary());
 				byte[] array = ProtectedData.Protect(Encoding.UTF8.GetBytes(json), LicenseStorage.entropy, DataProtectionScope.CurrentUser);
 				File.WriteAllBytes(LicenseStorage.GetLicenseFilePath(), array);
 				result = true;
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 				result = false;
 			}
 			return result;
@@ -84,7 +85,7 @@ namespace App.Licensing
 			}
 			catch (Exception ex)
 			{
-				Logger.Error("", ex);
+				Logger.WriteError("", ex);
 			}
 		}
 

@@ -42,7 +42,7 @@ namespace App.Licensing
 			{
 				return;
 			}
-			record.SetLastSeenAt(LicenseTimeRules.UpdateHighWaterMark(record.GetLastSeenAt(), now));
+			record.LastSeen = LicenseTimeRules.UpdateHighWaterMark(record.LastSeen, now);
 		}
 
 		public static readonly TimeSpan gracePeriod = TimeSpan.FromHours(6.0);

@@ -1,4 +1,5 @@
 using System;
+using Estimating;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Cryptography;
@@ -25,9 +26,9 @@ namespace App.Licensing
         {
             return new TrialRecord
             {
-                Start = Tarih(JsonHelper.A(veri, "baslangic")),
-                LastSeen = Tarih(JsonHelper.A(veri, "sonGorulen")),
-                Fingerprint = JsonHelper.A(veri, "parmak", "") ?? "",
+                Start = Tarih(Json.GetString(veri, "baslangic")),
+                LastSeen = Tarih(Json.GetString(veri, "sonGorulen")),
+                Fingerprint = Json.GetString(veri, "parmak", "") ?? "",
             };
         }
         /// <summary>
@@ -113,23 +114,23 @@ namespace App.Licensing
                 // The scope is CurrentUser, so a file copied from another account or machine fails
                 // here and is treated as absent.
                 var ham = ProtectedData.Unprotect(sifreli, Entropi, DataProtectionScope.CurrentUser);
-                var veri = JsonHelper.A(Encoding.UTF8.GetString(ham));
+                var veri = Json.Parse(Encoding.UTF8.GetString(ham));
                 return TrialRecord.FromDictionary(veri);
             }
             catch (Exception e)
             {
-                Logger.A("DenemeDeposu.Oku", e);
+                Logger.WriteError("DenemeDeposu.Oku", e);
                 return null;
             }
         }
         public static bool SaveRecord(TrialRecord d)
         {
             if (d is null) return false;
-            var metin = JsonHelper.A(d.ToDictionary())!;
+            var metin = Json.Serialize(d.ToDictionary())!;
             byte[] sifreli;
             // Encrypting once and writing the same bytes to both paths keeps the copies identical.
             try { sifreli = ProtectedData.Protect(Encoding.UTF8.GetBytes(metin), Entropi, DataProtectionScope.CurrentUser); }
-            catch (Exception e) { Logger.A("DenemeDeposu.Yaz/sifrele", e); return false; }
+            catch (Exception e) { Logger.WriteError("DenemeDeposu.Yaz/sifrele", e); return false; }
             var yazildi = false;
             // Each path is tried independently; success means at least one copy was written.
             foreach (var yol in GetRecordPaths())
@@ -140,7 +141,7 @@ namespace App.Licensing
                     System.IO.File.WriteAllBytes(yol, sifreli);
                     yazildi = true;
                 }
-                catch (Exception e) { Logger.A("DenemeDeposu.Yaz", e); }
+                catch (Exception e) { Logger.WriteError("DenemeDeposu.Yaz", e); }
             }
             return yazildi;
         }
@@ -149,7 +150,7 @@ namespace App.Licensing
             foreach (var yol in GetRecordPaths())
             {
                 try { if (System.IO.File.Exists(yol)) System.IO.File.Delete(yol); }
-                catch (Exception e) { Logger.A("DenemeDeposu.Sil", e); }
+                catch (Exception e) { Logger.WriteError("DenemeDeposu.Sil", e); }
             }
         }
     }
@@ -216,7 +217,7 @@ namespace App.Licensing
             var simdi = DateTimeOffset.UtcNow;
             var d = new TrialRecord { Start = simdi, LastSeen = simdi, Fingerprint = DeviceFingerprint.ComputeFingerprint() };
             var ok = TrialStore.SaveRecord(d);
-            if (ok) Logger.a("Deneme başlatıldı: {0} gün", GetTrialDays());
+            if (ok) Logger.AppendLine("Deneme başlatıldı: {0} gün", GetTrialDays());
             return ok;
         }
     }
