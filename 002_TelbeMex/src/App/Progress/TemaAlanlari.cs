@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
+using Estimating;
 using TelbeMex.Core.Config;
 using TelbeMex.Core.Yerellestirme;
 using TelbeMex.UI;
@@ -13,7 +14,7 @@ namespace App.Progress
     /// <summary>SivaAyarlari sınıfındaki ayarlar için tek, veri-güdümlü ayar kartı.</summary>
     internal abstract class SettingEditor
     {
-        private SettingProperty _ayar;
+        private SettingDescriptor _ayar;
         private UIElement _kok;
 
         public abstract void LoadValue(SivaAyarlari ayarlar);
@@ -24,10 +25,10 @@ namespace App.Progress
         public abstract string ValidateAndSave(SivaAyarlari ayarlar);
         protected abstract void BuildEditor(SivaAyarlari ayarlar);
 
-        public SettingProperty GetBinding()
+        public SettingDescriptor GetBinding()
                 => _ayar;
 
-        private void SetBinding(SettingProperty ayar)
+        private void SetBinding(SettingDescriptor ayar)
         {
             _ayar = ayar;
         }
@@ -44,23 +45,23 @@ namespace App.Progress
         public virtual void SetText(string metin) { }
 
         protected string GetLabel()
-                => Dil.S(GetBinding().Baslik);
+                => Dil.S(GetBinding().LabelKey);
 
-        public static SettingEditor Create(SettingProperty ayar, SivaAyarlari ayarlar)
+        public static SettingEditor Create(SettingDescriptor ayar, SivaAyarlari ayarlar)
         {
             SettingEditor kart;
-            switch (ayar.Tip)
+            switch (ayar.SettingType)
             {
-                case AyarTipi.Sayi:
-                case AyarTipi.Buyuk:
+                case AyarTipi.Ondalik:
+                case AyarTipi.TamSayi:
                     kart = new NumberSettingEditor(); break;
-                case AyarTipi.Bool:
+                case AyarTipi.Mantik:
                     kart = new BoolSettingEditor(); break;
-                case AyarTipi.Enum:
+                case AyarTipi.Secenek:
                     kart = new EnumSettingEditor(); break;
-                case AyarTipi.EslemeSozlugu:
+                case AyarTipi.Tablo:
                     kart = new DictionarySettingEditor(); break;
-                case AyarTipi.BayrakDizisi:
+                case AyarTipi.Sira:
                     kart = new FlagsSettingEditor(); break;
                 default:
                     kart = new TextSettingEditor(); break;
@@ -102,22 +103,22 @@ namespace App.Progress
             var satir = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 0) };
             _metin = new TextBox { Width = 110, Padding = new Thickness(6, 4, 6, 4) };
             satir.Children.Add(_metin);
-            var birim = Tema.Metin(GetBinding().Birim, Tema.Soluk, false);
+            var birim = Tema.Metin(GetBinding().Text, Tema.Soluk, false);
             birim.Margin = new Thickness(8, 6, 0, 0);
             satir.Children.Add(birim);
-            var aralik = Tema.Metin("(" + AyarlarPenceresi.Sayi(GetBinding().Min) + " – " + AyarlarPenceresi.Sayi(GetBinding().Max) + ")", Tema.Soluk, false);
+            var aralik = Tema.Metin("(" + AyarlarPenceresi.Sayi(GetBinding().Minimum) + " – " + AyarlarPenceresi.Sayi(GetBinding().Maximum) + ")", Tema.Soluk, false);
             aralik.Margin = new Thickness(10, 6, 0, 0);
             aralik.FontSize = 12;
             satir.Children.Add(aralik);
             s.Children.Add(satir);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             SetView(s);
             LoadValue(a);
         }
 
         public override void LoadValue(SivaAyarlari a)
         {
-            object deger = SettingAccess.Oku(a, GetBinding());
+            object deger = SettingCatalog.ReadValue(a, GetBinding());
             _metin.Text = AyarlarPenceresi.Sayi(Convert.ToDouble(deger, CultureInfo.InvariantCulture));
         }
 
@@ -127,10 +128,10 @@ namespace App.Progress
             // Input is checked in order: parse, then range, then write. Nothing is stored unless
             // the first two pass.
             if (!Sayi(_metin.Text, out sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
-            if (!SettingAccess.AralikIcindeMi(GetBinding(), sayi))
-                return Dil.F("Ayar_AralikDisi", GetLabel(), AyarlarPenceresi.Sayi(GetBinding().Min), AyarlarPenceresi.Sayi(GetBinding().Max), GetBinding().Birim ?? "");
+            if (!SettingCatalog.IsInRange(GetBinding(), sayi))
+                return Dil.F("Ayar_AralikDisi", GetLabel(), AyarlarPenceresi.Sayi(GetBinding().Minimum), AyarlarPenceresi.Sayi(GetBinding().Maximum), GetBinding().Text ?? "");
             // A rejected write reports the same not-a-number message as a parse failure.
-            if (!SettingAccess.Yaz(a, GetBinding(), sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
+            if (!SettingCatalog.WriteValue(a, GetBinding(), sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
             return null;
         }
 
@@ -155,14 +156,14 @@ namespace App.Progress
                 MinWidth = 320
             };
             s.Children.Add(_metin);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             SetView(s);
             LoadValue(a);
         }
 
         public override void LoadValue(SivaAyarlari a)
         {
-            _metin.Text = SettingAccess.Oku(a, GetBinding()) as string ?? "";
+            _metin.Text = SettingCatalog.ReadValue(a, GetBinding()) as string ?? "";
         }
 
         public override void SetText(string metin)
@@ -175,7 +176,7 @@ namespace App.Progress
             var metin = (_metin.Text ?? "").Trim();
             // Text is trimmed first, so input of only spaces counts as empty and is rejected.
             if (metin.Length == 0) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
-            if (!SettingAccess.Yaz(a, GetBinding(), metin)) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
+            if (!SettingCatalog.WriteValue(a, GetBinding(), metin)) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
             return null;
         }
 
@@ -197,20 +198,20 @@ namespace App.Progress
                 Margin = new Thickness(0, 4, 0, 0)
             };
             s.Children.Add(_kutu);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             SetView(s);
             LoadValue(a);
         }
 
         public override void LoadValue(SivaAyarlari a)
         {
-            _kutu.IsChecked = Convert.ToBoolean(SettingAccess.Oku(a, GetBinding()));
+            _kutu.IsChecked = Convert.ToBoolean(SettingCatalog.ReadValue(a, GetBinding()));
         }
 
         public override string ValidateAndSave(SivaAyarlari a)
         {
             // An indeterminate checkbox (IsChecked null) is saved as false.
-            SettingAccess.Yaz(a, GetBinding(), _kutu.IsChecked == true);
+            SettingCatalog.WriteValue(a, GetBinding(), _kutu.IsChecked == true);
             return null;
         }
     }
@@ -223,7 +224,7 @@ namespace App.Progress
 
         protected override void BuildEditor(SivaAyarlari a)
         {
-            Type tur = SettingAccess.AlanBul(GetBinding()).PropertyType;
+            Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType;
             // The enum values are kept in declaration order, so a combo index maps directly to
             // _degerler.
             _degerler = Enum.GetValues(tur);
@@ -237,16 +238,16 @@ namespace App.Progress
                 HorizontalAlignment = HorizontalAlignment.Left,
                 MinWidth = 380
             };
-            foreach (var d in _degerler) _liste.Items.Add(Dil.S(SettingAccess.EnumAciklamasi(GetBinding(), d)));
+            foreach (var d in _degerler) _liste.Items.Add(Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), d)));
             s.Children.Add(_liste);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             SetView(s);
             LoadValue(a);
         }
 
         public override void LoadValue(SivaAyarlari a)
         {
-            var deger = SettingAccess.Oku(a, GetBinding());
+            var deger = SettingCatalog.ReadValue(a, GetBinding());
             for (int i = 0; i < _degerler.Length; i++)
             {
                 if (Equals(_degerler.GetValue(i), deger)) { _liste.SelectedIndex = i; return; }
@@ -261,7 +262,7 @@ namespace App.Progress
             int i = _liste.SelectedIndex;
             // With no selection, nothing is written and the stored value stays as it was.
             if (i < 0 || i >= _degerler.Length) return null;
-            SettingAccess.AlanBul(GetBinding()).SetValue(a, _degerler.GetValue(i));
+            SettingCatalog.FindProperty(GetBinding()).SetValue(a, _degerler.GetValue(i));
             return null;
         }
     }
@@ -279,7 +280,7 @@ namespace App.Progress
 
         protected override void BuildEditor(SivaAyarlari a)
         {
-            Type tur = SettingAccess.AlanBul(GetBinding()).PropertyType.GetElementType();
+            Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType.GetElementType();
             _secenekler = Enum.GetValues(tur);
 
             var s = CreateRow();
@@ -304,7 +305,7 @@ namespace App.Progress
             oklar.Children.Add(asagi);
             satir.Children.Add(oklar);
             s.Children.Add(satir);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S("Ayar_BboxUyari")));
             SetView(s);
             LoadValue(a);
@@ -313,7 +314,7 @@ namespace App.Progress
         public override void LoadValue(SivaAyarlari a)
         {
             _liste.Items.Clear();
-            var secili = SettingAccess.Oku(a, GetBinding()) as Array;
+            var secili = SettingCatalog.ReadValue(a, GetBinding()) as Array;
             var gorulen = new List<object>();
             if (secili != null)
             {
@@ -338,7 +339,7 @@ namespace App.Progress
         }
 
         private string Etiket(object d)
-                => Dil.S(SettingAccess.EnumAciklamasi(GetBinding(), d));
+                => Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), d));
 
         private void Tasi(int yon)
         {
@@ -359,12 +360,12 @@ namespace App.Progress
 
         public override string ValidateAndSave(SivaAyarlari a)
         {
-            Type tur = SettingAccess.AlanBul(GetBinding()).PropertyType.GetElementType();
+            Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType.GetElementType();
             // Every entry in the list is saved, in the displayed order, as a new array of the
             // property's element type.
             var yeni = Array.CreateInstance(tur, _sira.Count);
             for (int i = 0; i < _sira.Count; i++) yeni.SetValue(_sira[i], i);
-            SettingAccess.AlanBul(GetBinding()).SetValue(a, yeni);
+            SettingCatalog.FindProperty(GetBinding()).SetValue(a, yeni);
             return null;
         }
 
@@ -384,7 +385,7 @@ namespace App.Progress
         {
             // Rows are built only for the keys present when the card is created. Later LoadValue
             // and save calls touch only those keys.
-            var v = SettingAccess.Oku(a, GetBinding()) as Dictionary<string, string>;
+            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
 
             var s = CreateRow();
             s.Children.Add(Tema.Metin(GetLabel(), null, true));
@@ -395,7 +396,7 @@ namespace App.Progress
             tablo.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             Hucrele(tablo, 0, 0, Tema.Metin(Dil.S("Ayar_PozTipSutunu"), Tema.Soluk, true));
             // The second column header depends on whether this is the PozNolari setting.
-            Hucrele(tablo, 0, 1, Tema.Metin(GetBinding().Ad == "PozNolari"
+            Hucrele(tablo, 0, 1, Tema.Metin(GetBinding().Key == "PozNolari"
                 ? Dil.S("Ayar_PozNoSutunu")
                 : Dil.S("Ayar_PozAdSutunu"), Tema.Soluk, true));
             int satir = 1;
@@ -416,7 +417,7 @@ namespace App.Progress
                 satir++;
             }
             s.Children.Add(tablo);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().Aciklama)));
+            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
             SetView(s);
         }
 
@@ -424,7 +425,7 @@ namespace App.Progress
         {
             // A new SivaAyarlari instance is used only as the source of default values.
             var varsayilan = new SivaAyarlari();
-            return GetBinding().Ad == "PozNolari" ? varsayilan.PozNumarasi(anahtar) : varsayilan.PozAdi(anahtar, "");
+            return GetBinding().Key == "PozNolari" ? varsayilan.ResolvePozNo(anahtar) : varsayilan.GetPozName(anahtar, "");
         }
 
         private static void Hucrele(Grid tablo, int satir, int sutun, UIElement oge)
@@ -438,7 +439,7 @@ namespace App.Progress
 
         public override void LoadValue(SivaAyarlari a)
         {
-            var v = SettingAccess.Oku(a, GetBinding()) as Dictionary<string, string>;
+            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
             foreach (KeyValuePair<string, TextBox> kv in _alanlar)
                 kv.Value.Text = v != null && v.TryGetValue(kv.Key, out var d) ? d ?? "" : "";
         }
@@ -447,7 +448,7 @@ namespace App.Progress
         {
             // Edits are written into the dictionary returned by Oku, with values trimmed. Empty
             // text is stored as an empty string, not rejected.
-            var v = SettingAccess.Oku(a, GetBinding()) as Dictionary<string, string>;
+            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
             // With no dictionary stored, nothing is saved and no error is reported.
             if (v == null) return null;
             foreach (KeyValuePair<string, TextBox> kv in _alanlar) v[kv.Key] = (kv.Value.Text ?? "").Trim();

@@ -3,8 +3,12 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using App.Licensing;
 using App.Progress;
+using Estimating;
 using TelbeMex.Core.Yerellestirme;
+using TelbeMex.Licensing;
+using TelbeMex.Licensing.Yerel;
 
 namespace TelbeMex.UI;
 
@@ -153,7 +157,7 @@ public static partial class LisansPenceresi
         }
         catch (Exception hata)
         {
-            ErrorLog.Hata("Bağlantı açılamadı: {0}", new object[] { hata.Message });
+            Logger.AppendLine("Bağlantı açılamadı: {0}", new object[] { hata.Message });
         }
     }
 
@@ -171,7 +175,7 @@ public static partial class LisansPenceresi
         {
             // A false result means the trial cannot be started and is shown as a warning. Yenile
             // runs in either case.
-            if (LicenseStore.DenemeBaslat())
+            if (LicenseManager.CheckTrialExpired())
                 Mesaj.Bilgi(Dil.F("Deneme_Basladi", new object[] { 0 }));
             else
                 Mesaj.Uyari(Dil.S("Deneme_ZatenKullanildi"));
@@ -183,7 +187,7 @@ public static partial class LisansPenceresi
             // Removal goes ahead only when the user answers Yes.
             if (!Mesaj.EvetHayir(Dil.S("Lisans_CihazCikarSoru")))
                 return;
-            LicenseStore.CihazCikar();
+            LicenseManager.Deactivate();
             Mesaj.Bilgi(Dil.S("Lisans_CihazCikarildi"));
             Yenile();
         }
@@ -191,6 +195,62 @@ public static partial class LisansPenceresi
         internal void OnCloseClicked(object sender, RoutedEventArgs e)
         {
             Window.Close();
+        }
+
+        internal void OnActivate(object sender, RoutedEventArgs e)
+        {
+            // An empty key is told here and nothing is sent to the licence server.
+            var anahtar = (KeyTextBox.Text ?? "").Trim();
+            if (anahtar.Length == 0)
+            {
+                Mesaj.Uyari(Dil.S("Lisans_AnahtariGirin"));
+                KeyTextBox.Focus();
+                return;
+            }
+            var sonuc = LicenseManager.Activate(anahtar);
+            if (sonuc.Status == LicenseStatus.Gecerli)
+                Mesaj.Bilgi(sonuc.Message);
+            else
+                Mesaj.Uyari(sonuc.Message);
+            Yenile();
+        }
+
+        /// <summary>Durum satırı (renkli) ve ayrıntılar; cihaz çıkarma yalnız kayıtlı lisans varken.</summary>
+        internal void Yenile()
+        {
+            var sonuc = LicenseManager.GetStatus();
+            StatusText.Text = Dil.F("Lisans_Durum", DurumAdi(sonuc.Status));
+            StatusText.FontWeight = FontWeights.SemiBold;
+            StatusText.Foreground = sonuc.Status == LicenseStatus.Gecerli ? Tema.Basari
+                : sonuc.IsUsable ? Tema.Uyari : Tema.Hata;
+            // The offline days left are part of the CevrimdisiPay message.
+            var satirlar = new System.Collections.Generic.List<string>();
+            if (!string.IsNullOrEmpty(sonuc.Message)) satirlar.Add(sonuc.Message);
+            if (!string.IsNullOrEmpty(sonuc.MaskedKey)) satirlar.Add(Dil.F("Lisans_AnahtarMaskeli", sonuc.MaskedKey));
+            if (sonuc.ExpiresAt != null)
+                satirlar.Add(Dil.F("Lisans_BitisTarihi", sonuc.ExpiresAt.Value.LocalDateTime.ToString("d", Dil.Bicim())));
+            if (sonuc.ActivationLimit > 0)
+                satirlar.Add(Dil.F("Lisans_CihazSayaci", sonuc.ActivationUsage, sonuc.ActivationLimit));
+            DetailText.Text = string.Join("\n", satirlar);
+            RemoveDeviceButton.Visibility = LicenseStorage.Load() != null ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private static string DurumAdi(LicenseStatus durum)
+        {
+            switch (durum)
+            {
+                case LicenseStatus.Gecerli: return Dil.S("Lisans_Gecerli");
+                case LicenseStatus.CevrimdisiPay: return Dil.S("Lisans_Durum_EtkinCevrimdisi");
+                case LicenseStatus.Aktifsiz: return Dil.S("Lisans_Durum_Aktifsiz");
+                case LicenseStatus.SuresiDoldu: return Dil.S("Lisans_Durum_SuresiDoldu");
+                case LicenseStatus.CihazLimitiAsildi: return Dil.S("Lisans_Durum_CihazLimiti");
+                case LicenseStatus.CevrimdisiPaySuresiDoldu: return Dil.S("Lisans_Durum_CevrimdisiDoldu");
+                case LicenseStatus.SaatKurcalandi: return Dil.S("Lisans_SaatKurcalandiKisa");
+                case LicenseStatus.BaskaCihaz: return Dil.S("Lisans_Durum_BaskaCihaz");
+                case LicenseStatus.Deneme: return Dil.S("Deneme_Durum_Suruyor");
+                case LicenseStatus.DenemeBitti: return Dil.S("Deneme_Durum_Bitti");
+                default: return Dil.S("Lisans_Durum_Gecersiz");
+            }
         }
 
         internal void OnLoaded(object sender, RoutedEventArgs e)
