@@ -319,6 +319,51 @@ public static class ElementHelpers
             .OfCategory(cat)
             .WhereElementIsNotElementType();
     }
+
+    /// <summary>
+    /// <para>Belgedeki belirli bir sınıftaki tüm elemanlar; tipler de dahil (ör. DimensionType).</para>
+    /// </summary>
+    /// <param name="output">Toplayıcıyı çalıştıran belge.</param>
+    public static System.Collections.Generic.IEnumerable<T> GetElementsOfType<T>(DB.Document output) where T : DB.Element
+    {
+        return new DB.FilteredElementCollector(output).OfClass(typeof(T)).Cast<T>();
+    }
+
+    /// <summary>
+    /// <para>Verilen elemanları siler; silinebilenlerin sayısını döner. Toplu silme başarısız olursa
+    /// tek tek dener.</para>
+    /// </summary>
+    /// <param name="output">Elemanların silindiği belge.</param>
+    /// <param name="ids">Silinecek elemanların kimlikleri.</param>
+    public static int DeleteElements(DB.Document output, System.Collections.Generic.ICollection<DB.ElementId> ids)
+    {
+        if (output == null || ids == null || ids.Count == 0)
+        {
+            return 0;
+        }
+        try
+        {
+            System.Collections.Generic.ICollection<DB.ElementId> silinen = output.Delete(ids);
+            return ids.Count(silinen.Contains);
+        }
+        catch
+        {
+        }
+        int sayi = 0;
+        foreach (DB.ElementId id in ids)
+        {
+            try
+            {
+                output.Delete(id);
+                sayi++;
+            }
+            catch
+            {
+                // Bu eleman silinemedi — sonrakine geç.
+            }
+        }
+        return sayi;
+    }
     #endregion
 
     #region kategoriid long(bigint)

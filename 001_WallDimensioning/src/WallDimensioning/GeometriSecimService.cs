@@ -10,13 +10,13 @@ namespace WallDimensioning
     public static class CeilingBuilder
     {
         /// <summary>
-        /// Any value not listed, including OdaUstSiniri, gets the room-top label.
+        /// Any value not listed, including Bbox, gets the room-top label.
         /// </summary>
         public static string GetSourceLabel(TavanKotKaynagi source)
         {
             switch (source)
             {
-                case TavanKotKaynagi.Tavan:
+                case TavanKotKaynagi.Ceiling:
                     return Dil.S("TavanKot_Ceiling");
                 case TavanKotKaynagi.Doseme:
                     return Dil.S("TavanKot_Doseme");
@@ -33,7 +33,7 @@ namespace WallDimensioning
         {
             BoundingBoxXYZ roomBox = room.get_BoundingBox(null);
             if (roomBox == null)
-                return (null, TavanKotKaynagi.OdaUstSiniri);
+                return (null, TavanKotKaynagi.Bbox);
 
             // Missing or empty order falls back to ceilings, then floors, then walls, then the
             // next level, then the room top.
@@ -41,11 +41,11 @@ namespace WallDimensioning
             {
                 order = new[]
                 {
-                    TavanKotKaynagi.Tavan,
+                    TavanKotKaynagi.Ceiling,
                     TavanKotKaynagi.Doseme,
                     TavanKotKaynagi.Duvar,
                     TavanKotKaynagi.Kat,
-                    TavanKotKaynagi.OdaUstSiniri
+                    TavanKotKaynagi.Bbox
                 };
             }
 
@@ -57,7 +57,7 @@ namespace WallDimensioning
                 double? height = null;
                 switch (source)
                 {
-                    case TavanKotKaynagi.Tavan:
+                    case TavanKotKaynagi.Ceiling:
                         height = FindLowestBottomAbove(doc, roomBox, minimumHeight, excludedTypePrefix, BuiltInCategory.OST_Ceilings, null, 0.3);
                         break;
                     case TavanKotKaynagi.Doseme:
@@ -69,7 +69,7 @@ namespace WallDimensioning
                     case TavanKotKaynagi.Kat:
                         height = FindNextLevelElevation(doc, room);
                         break;
-                    case TavanKotKaynagi.OdaUstSiniri:
+                    case TavanKotKaynagi.Bbox:
                         height = roomBox.Max.Z;
                         break;
                 }
@@ -82,7 +82,7 @@ namespace WallDimensioning
 
             // Reached only when every source in the order fails or sits too low; the room's own
             // top is the final fallback even if the caller's order left it out.
-            return (roomBox.Max.Z, TavanKotKaynagi.OdaUstSiniri);
+            return (roomBox.Max.Z, TavanKotKaynagi.Bbox);
         }
 
         private static double? FindLowestBottomAbove(Document doc, BoundingBoxXYZ roomBox, double minimumHeight, string excludedTypePrefix, BuiltInCategory? category, System.Type elementClass, double minimumOverlap = 0.3)
@@ -165,7 +165,7 @@ namespace WallDimensioning
 
             double roomElevation = GeometryUtils.GetLevelElevation(roomLevel);
             double? next = null;
-            foreach (Level level in ElementHelpers.GetElements<Level>(doc))
+            foreach (Level level in ElementHelpers.GetElementsOfType<Level>(doc))
             {
                 double elevation = GeometryUtils.GetLevelElevation(level);
                 // Levels within 50 cm above the room's level are skipped, so a near-duplicate

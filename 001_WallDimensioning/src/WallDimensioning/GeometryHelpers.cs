@@ -353,7 +353,7 @@ public static class GeometryHelpers
         foreach (var h in hits)
         {
             if (lokmanlar.Count > 0 &&
-                Math.Abs(h.Offset - lokmanlar[^1].Offset) < toleransS)
+                Math.Abs(h.Offset - lokmanlar[lokmanlar.Count - 1].Offset) < toleransS)
                 continue;
 
             lokmanlar.Add(h);

@@ -353,12 +353,12 @@ namespace WallDimensioning
         }
 
         // Ana solid ile her solidin kesisimini cizgi boyunca (uzunluk, Z) dikdortgenlerine cevirir
-        public static List<Rectangle2D> GetSpansAlongLine(
+        public static List<SpanBounds> GetSpansAlongLine(
             Solid anaSolid,
             IEnumerable<Solid> solidler,
             Line cizgi)
         {
-            var sonuc = new List<Rectangle2D>();
+            var sonuc = new List<SpanBounds>();
             if (anaSolid == null || cizgi == null) return sonuc;
 
             XYZ baslangic = cizgi.GetEndPoint(0);
@@ -390,7 +390,7 @@ namespace WallDimensioning
                 }
 
                 if (!minBoy.HasValue) continue;
-                var dikdortgen = new Rectangle2D(minBoy.Value, maxBoy.Value, minZ.Value, maxZ.Value);
+                var dikdortgen = new SpanBounds(minBoy.Value, maxBoy.Value, minZ.Value, maxZ.Value);
                 // Each overlap is reduced to its bounding rectangle in (distance along the line,
                 // Z).
                 if (dikdortgen.Area() >= MinimumArea) sonuc.Add(dikdortgen);
@@ -400,9 +400,9 @@ namespace WallDimensioning
 
         // Dikdortgenleri boy yonunde seritlere boler, her seritte Z araliklarini birlestirir,
         // ayni araliklara sahip komsu seritleri tek dikdortgende toplar
-        public static List<Rectangle2D> MergeRectangles(List<Rectangle2D> dikdortgenler)
+        public static List<SpanBounds> MergeRectangles(List<SpanBounds> dikdortgenler)
         {
-            var sonuc = new List<Rectangle2D>();
+            var sonuc = new List<SpanBounds>();
             if (dikdortgenler == null || dikdortgenler.Count == 0) return sonuc;
             if (dikdortgenler.Count == 1)
             {
@@ -413,8 +413,8 @@ namespace WallDimensioning
             var kenarlar = new List<double>();
             foreach (var r in dikdortgenler)
             {
-                kenarlar.Add(r.MinX);
-                kenarlar.Add(r.MaxX);
+                kenarlar.Add(r.Start);
+                kenarlar.Add(r.End);
             }
             kenarlar.Sort();
             double tolerans = UnitConverter.FromCentimeters(0.05);
@@ -433,8 +433,8 @@ namespace WallDimensioning
                 var araliklar = new List<(double, double)>();
                 foreach (var r in dikdortgenler)
                 {
-                    if (r.MinX <= orta && orta <= r.MaxX)
-                        araliklar.Add((r.MinY, r.MaxY));
+                    if (r.Start <= orta && orta <= r.End)
+                        araliklar.Add((r.BottomZ, r.TopZ));
                 }
                 if (araliklar.Count == 0) continue;
                 seritler.Add((x0, x1, AraliklariBirlestir(araliklar, tolerans)));
@@ -455,7 +455,7 @@ namespace WallDimensioning
 
                 foreach (var (alt, ust) in serit.Araliklar)
                 {
-                    var r = new Rectangle2D(serit.Bas, serit.Son, alt, ust);
+                    var r = new SpanBounds(serit.Bas, serit.Son, alt, ust);
                     if (r.Area() >= MinimumArea) sonuc.Add(r);
                 }
             }

@@ -12,7 +12,7 @@ public static class RevitElementLookup
     /// </summary>
     public static ElementId FindOrCreateMaterial(Document document, string markerName)
     {
-        foreach (Material item in ElementHelpers.CollectElements<Material>(document))
+        foreach (Material item in ElementHelpers.GetElementsOfType<Material>(document))
         {
             if (ElementHelpers.GetName((Element)item) == markerName)
             {
@@ -73,7 +73,7 @@ public static class RevitElementLookup
     public static DimensionType FindOrCreateDimensionType(Document document, string name)
     {
         DimensionType dimensionType = null;
-        foreach (DimensionType item in ElementHelpers.CollectElements<DimensionType>(document))
+        foreach (DimensionType item in ElementHelpers.GetElementsOfType<DimensionType>(document))
         {
             try
             {

@@ -200,6 +200,25 @@ public static partial class RoomSampling
         return best;
     }
 
+    /// <summary>
+    /// Bisects between an inside and an outside position (RootFinder.Bisect) and returns the last
+    /// position found inside.
+    /// </summary>
+    public static double RefineBoundary(RoomPointTest test, Func<double, XYZ> pointAt, double inside, double outside, int iterations = 5)
+    {
+        return Estimating.RootFinder.Bisect((double t) => test(pointAt(t)), inside, outside, iterations);
+    }
+
+    /// <summary>
+    /// Searches along the face from fallback for the room's edge, depth off the face and at the
+    /// given height (RootFinder.FindBoundary), no further than the face is long; NaN when the
+    /// search starts outside and never reaches the room.
+    /// </summary>
+    private static double FindBoundaryOffsetAt(Room room, BoundingBox face, double height, double fallback, double direction, double step, double depth)
+    {
+        return Estimating.RootFinder.FindBoundary((double t) => RoomSampling.IsPointInRoom(room, GeometryUtils.ComputeFacePoint(face, t, depth, height)), fallback, direction, face.Depth - face.Width, step);
+    }
+
     private static bool IsPointInRoom(Room room, XYZ point)
     {
         try

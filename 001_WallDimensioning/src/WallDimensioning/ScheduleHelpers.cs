@@ -65,7 +65,7 @@ public static class ScheduleHelpers
 
     public static ViewSchedule? FindScheduleByName(Document doc, string listeAdi)
     {
-        foreach (var vs in ElementHelpers.CollectOfClass<ViewSchedule>(doc))
+        foreach (var vs in ElementHelpers.GetElementsOfType<ViewSchedule>(doc))
         {
             try
             {
@@ -95,7 +95,7 @@ public static class ScheduleHelpers
     public static int DeleteViewsNamed(Document doc, string listeAdi)
     {
         var silinecekId = new List<ElementId>();
-        foreach (var v in ElementHelpers.CollectOfClass<View>(doc))
+        foreach (var v in ElementHelpers.GetElementsOfType<View>(doc))
         {
             try
             {
@@ -108,7 +108,7 @@ public static class ScheduleHelpers
             }
             catch { }
         }
-        return ElementHelpers.BelgeElemanlariniSil(doc, silinecekId);
+        return ElementHelpers.DeleteElements(doc, silinecekId);
     }
 
     public static (ViewSchedule vs, bool yeni) EnsureSchedule(Document doc, string listeAdi)

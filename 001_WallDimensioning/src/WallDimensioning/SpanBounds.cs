@@ -17,5 +17,7 @@ namespace WallDimensioning
             BottomZ = bottomZ;
             TopZ = topZ;
         }
+
+        public double Area() => (End - Start) * (TopZ - BottomZ);
     }
 }

@@ -40,5 +40,20 @@ namespace WallDimensioning
             _group.Assimilate();
             _committed = true;
         }
+
+        public void Dispose()
+        {
+            // Unless CommitTransactions ran, whatever is still open is rolled back: the
+            // transaction first, then the group.
+            if (!_committed)
+            {
+                if (_tr.GetStatus() == TransactionStatus.Started)
+                    _tr.RollBack();
+                if (_group.GetStatus() == TransactionStatus.Started)
+                    _group.RollBack();
+            }
+            _tr.Dispose();
+            _group.Dispose();
+        }
     }
 }

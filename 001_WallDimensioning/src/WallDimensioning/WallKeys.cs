@@ -61,6 +61,11 @@ public static class WallKeys
         return ElementHelpers.GetParameterString(elemIleriz, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
     }
 
+    public static bool HasWallKey(Element elemIleriz)
+    {
+        return !string.IsNullOrEmpty(ReadWallKey(elemIleriz));
+    }
+
     public static void WriteWallKey(Element elemIleriz, string value)
     {
         ElementHelpers.SetStringParameter(elemIleriz, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, value);
@@ -130,7 +135,7 @@ public static class WallKeys
         string target = parts[1];
         if (target.StartsWith("DIS-", StringComparison.Ordinal))
         {
-            return "(dış cephe)";
+            return Estimating.LocationLocalizer.ExternalFacadeLabel;
         }
 
         if (!long.TryParse(target, NumberStyles.Integer, CultureInfo.InvariantCulture, out long sourceIdRaw))
@@ -218,12 +223,12 @@ public static class WallKeys
     /// </summary>
     private static IEnumerable<Element> EnumeratePanoLines(Document document)
     {
-        foreach (Wall item in ElementHelpers.CollectElements<Wall>(document))
+        foreach (Wall item in ElementHelpers.GetElementsOfType<Wall>(document))
         {
             yield return (Element)(object)item;
         }
 
-        foreach (Floor item2 in ElementHelpers.CollectElements<Floor>(document))
+        foreach (Floor item2 in ElementHelpers.GetElementsOfType<Floor>(document))
         {
             yield return (Element)(object)item2;
         }

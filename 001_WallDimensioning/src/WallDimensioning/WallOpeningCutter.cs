@@ -56,9 +56,9 @@ namespace WallDimensioning
                 try
                 {
                     // Converts a span back to model coordinates: the distance along the line gives
-                    // XY from the start point, and the span's Y values are absolute Z.
-                    var alt = new XYZ(baslangic.X + yon.X * aralik.MinX, baslangic.Y + yon.Y * aralik.MinX, aralik.MinY);
-                    var ust = new XYZ(baslangic.X + yon.X * aralik.MaxX, baslangic.Y + yon.Y * aralik.MaxX, aralik.MaxY);
+                    // XY from the start point, and the span's BottomZ and TopZ are absolute Z.
+                    var alt = new XYZ(baslangic.X + yon.X * aralik.Start, baslangic.Y + yon.Y * aralik.Start, aralik.BottomZ);
+                    var ust = new XYZ(baslangic.X + yon.X * aralik.End, baslangic.Y + yon.Y * aralik.End, aralik.TopZ);
                     doc.Create.NewOpening(duvar, alt, ust);
                     sayi++;
                     toplamAlan += aralik.Area();
