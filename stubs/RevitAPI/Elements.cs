@@ -301,6 +301,9 @@ namespace Autodesk.Revit.DB
     {
         private DimensionType(Document doc, string name) : base(doc, name) { }
         public DimensionStyleType StyleType { get; internal set; }
+
+        /// <summary>test-only: a linear dimension style, which the code duplicates under its own names.</summary>
+        public static DimensionType Create(Document doc, string name) => new DimensionType(doc, name);
     }
 
     public class Dimension : Element
@@ -331,6 +334,16 @@ namespace Autodesk.Revit.DB
         internal View(Document doc, string name, ViewType type) : base(doc, null, name) { ViewType = type; }
         public bool IsTemplate { get; internal set; }
         public ViewType ViewType { get; }
+    }
+
+    /// <summary>A plan view of a level; like the stand-in's other views it shows every model element.</summary>
+    public class ViewPlan : View
+    {
+        private ViewPlan(Document doc, Level level) : base(doc, "Plan " + level.Id.Value, ViewType.Undefined) { GenLevel = level; }
+        public Level GenLevel { get; }
+
+        /// <summary>test-only</summary>
+        public static ViewPlan Create(Document doc, Level level) => new ViewPlan(doc, level);
     }
 
     /// <summary>The boundary options are accepted; a room always gives the boundary it was built with.</summary>

@@ -73,6 +73,7 @@ namespace Autodesk.Revit.UI
     {
         internal UIDocument(Document doc) { Document = doc; }
         public Document Document { get; }
+        public View ActiveView { get; internal set; }
         public Selection.Selection Selection { get; } = new Selection.Selection();
     }
 

@@ -455,16 +455,193 @@ namespace WallDimensioning
         }
     }
 
+    /// <summary>
+    /// One dimensioning run in a plan view: its level's elevation, the three dimension types, the building
+    /// chain's axis segments, the counters and report rows, and the warnings. The steps run in this order:
+    /// RemoveEarlier, BuildBuildingChain, DimensionRoom for each room, DimensionFacades.
+    /// </summary>
     public sealed class DimensionSession
     {
         private readonly Document _document;
         private readonly SivaAyarlari _settings;
         private readonly List<string> _warnings = new List<string>();
+        private readonly ViewPlan _view;
+        private readonly double _elevation;
+        private readonly DimensionType _interiorType;
+        private readonly DimensionType _exteriorType;
+        private readonly DimensionType _buildingType;
+        private readonly List<WallDimensionBuilder.AxisSegment> _axisSegments = new List<WallDimensionBuilder.AxisSegment>();
 
-        public DimensionSession(Document document, SivaAyarlari settings)
+        public DimensionSession(Document document, SivaAyarlari settings, ViewPlan view)
         {
             _document = document;
             _settings = settings;
+            _view = view;
+            // Every dimension line lies at the view's level. The types are found or made by name, so the
+            // caller must have a transaction open.
+            _elevation = GeometryUtils.GetLevelElevation(view.GenLevel);
+            _interiorType = RevitElementLookup.FindOrCreateDimensionType(document, settings.IcOlcuTipAdi);
+            _exteriorType = RevitElementLookup.FindOrCreateDimensionType(document, settings.DisOlcuTipAdi);
+            _buildingType = RevitElementLookup.FindOrCreateDimensionType(document, settings.BinaOlcuTipAdi);
+        }
+
+        public List<string> Warnings => _warnings;
+        public int RemovedInterior { get; private set; }
+        public int RemovedBuilding { get; private set; }
+        public int RemovedExterior { get; private set; }
+        public int BuildingCount { get; private set; }
+        public int NetCount { get; private set; }
+        public int EliminatedNetCount { get; private set; }
+        public int ChainCount { get; private set; }
+        public int FacadeCount { get; private set; }
+        public int FailedCount { get; private set; }
+        public List<string[]> BuildingRows { get; } = new List<string[]>();
+        public List<string[]> RoomRows { get; } = new List<string[]>();
+        public List<string[]> FacadeRows { get; } = new List<string[]>();
+
+        private static double Cm(double centimeters) => UnitConverter.FromCentimeters(centimeters);
+
+        private static string FormatCm(double feet) => UnitConverter.ToCentimeters(feet).ToString("0.#", Dil.Bicim());
+
+        private void Fail(string warning)
+        {
+            _warnings.Add(warning);
+            FailedCount++;
+        }
+
+        /// <summary>
+        /// Deletes the earlier automatic dimensions about to be made again: the interior ones that refer only
+        /// to these rooms' walls and columns, and every building-chain or facade dimension of its type.
+        /// </summary>
+        public void RemoveEarlier(IEnumerable<Room> rooms, bool interior, bool exterior)
+        {
+            if (interior)
+            {
+                RemovedInterior = RoomDimensionCounter.CountDimensionsForRooms(_document, _view, _interiorType, rooms);
+                if (_settings.IcOlcuBinaZincir)
+                    RemovedBuilding = RoomDimensionCounter.CountDimensionsOfType(_document, _view, _buildingType);
+            }
+            if (exterior)
+                RemovedExterior = RoomDimensionCounter.CountDimensionsOfType(_document, _view, _exteriorType);
+        }
+
+        /// <summary>The chains across the whole plan; their pieces are kept so that DimensionRoom can drop net dimensions they repeat.</summary>
+        public void BuildBuildingChain()
+        {
+            if (!_settings.IcOlcuBinaZincir)
+                return;
+
+            List<Element> elements = WallDimensionBuilder.CollectWallsForDimensioning(_document, _view, _settings.TipOnEki);
+            if (!elements.OfType<Wall>().Any())
+            {
+                _warnings.Add(Dil.S("Uyari_BinaZinciriDuvarYok"));
+                return;
+            }
+
+            // The fourth argument reaches FindFacesInBounds as an absolute height: the section cut above the
+            // level. The subset tolerance also decides when two face offsets are the same.
+            List<LinearSpan> lines = WallDimensionBuilder.BuildDimensionLines(_document, _view, elements,
+                _elevation + Cm(_settings.IcOlcuBinaKesitKotuCm), Cm(_settings.IcOlcuBinaAltkumeTolCm),
+                Cm(_settings.IcOlcuBinaKaydirmaCm), _settings.IcOlcuBinaKaydirmaAdet, Cm(_settings.IcOlcuBinaAyirmaCm),
+                UnitConverter.FromMeters(_settings.IcOlcuBinaMinDuvarM), _settings.IcOlcuBinaMinReferans,
+                _settings.IcOlcuBinaMinKapsam, Cm(_settings.IcOlcuBinaAltkumeTolCm));
+            var created = new List<LinearSpan>();
+            foreach (LinearSpan line in lines)
+            {
+                (Dimension dimension, string error) = WallDimensionBuilder.CreateDimension(_document, _view, line, _buildingType,
+                    _elevation, Cm(_settings.IcOlcuBinaCizgiOfsetCm));
+                if (dimension == null)
+                {
+                    Fail(Dil.F("Uyari_BinaZinciriUretilemedi", error));
+                    continue;
+                }
+                created.Add(line);
+                BuildingCount++;
+                List<OffsetReference> references = line.References;
+                BuildingRows.Add(new[]
+                {
+                    Math.Abs(line.Origin.X) > 0.5 ? "X" : "Y",
+                    (references.Count - 1).ToString(Dil.Bicim()),
+                    FormatCm(references[references.Count - 1].Offset - references[0].Offset),
+                });
+            }
+            _axisSegments.AddRange(WallDimensionBuilder.GetAxisSegments(created));
+        }
+
+        /// <summary>One net dimension per pair of facing walls, then the chains along the room's walls.</summary>
+        public void DimensionRoom(Room room)
+        {
+            string name = RoomSampling.GetRoomName(room);
+            (List<List<BoundarySegmentInfo>> loops, List<string> warnings) = RoomBoundaryReader.ReadRoomBoundaries(_document, room);
+            _warnings.AddRange(warnings);
+
+            var widths = new List<string>();
+            List<BoundarySegmentInfo> walls = RoomBoundaryReader.FilterSegments(loops, SegmentTuru.Duvar);
+            foreach (WallSegmentPair pair in WallPairDimensioner.FindPairedSegments(walls, Cm(_settings.IcOlcuMinOrtusmeCm), Cm(_settings.IcOlcuMinAciklikCm)))
+            {
+                if (_settings.IcOlcuNetMukerrerEle && WallDimensionBuilder.IsSegmentCovered(_axisSegments, pair, Cm(_settings.IcOlcuNetMukerrerTolCm)))
+                {
+                    EliminatedNetCount++;
+                    continue;
+                }
+                (Dimension dimension, string error) = WallPairDimensioner.CreatePairDimension(_document, _view, pair, _interiorType,
+                    _elevation, Cm(_settings.IcOlcuNetOfsetCm));
+                if (dimension == null)
+                {
+                    Fail(Dil.F("Uyari_NetOlcuUretilemedi", name, error));
+                    continue;
+                }
+                NetCount++;
+                widths.Add(FormatCm(pair.Separation));
+            }
+
+            int chains = 0;
+            if (_settings.IcOlcuZincir)
+            {
+                List<Element> obstacles = _settings.IcOlcuKolon ? RoomBoundaryReader.CollectObstacles(_document, room, loops) : null;
+                foreach (SegmentGroup chain in ChainDimensionBuilder.BuildWallChains(loops, Cm(_settings.IcOlcuZincirTekillestirmeCm),
+                    obstacles, Cm(_settings.IcOlcuKolonBantCm)))
+                {
+                    (Dimension dimension, string error) = ChainDimensionBuilder.CreateChainDimension(_document, _view, chain, _interiorType,
+                        _elevation, Cm(_settings.IcOlcuZincirOfsetCm));
+                    if (dimension == null)
+                    {
+                        Fail(name + ": " + error);
+                        continue;
+                    }
+                    chains++;
+                }
+            }
+            ChainCount += chains;
+            RoomRows.Add(new[] { name, widths.Count.ToString(Dil.Bicim()), string.Join(" / ", widths), chains.ToString(Dil.Bicim()) });
+        }
+
+        /// <summary>For each facade its chain and its overall dimension.</summary>
+        public void DimensionFacades()
+        {
+            List<WallDimensionRequest> requests = WallDimensionFactory.CreateWallDimensions(_document, _view, _settings.TipOnEki,
+                Cm(_settings.IcOlcuZincirTekillestirmeCm));
+            if (requests.Count == 0)
+                _warnings.Add(Dil.S("Uyari_DisOlcuDuvarYok"));
+
+            foreach (WallDimensionRequest request in requests)
+            {
+                foreach (var (references, offsetCm) in new[] { (request.Points, _settings.DisOlcuZincirOfsetCm), (request.Ends, _settings.DisOlcuToplamOfsetCm) })
+                {
+                    (Dimension dimension, string error) = WallDimensionFactory.CreateRequestDimension(_document, _view, request, _exteriorType,
+                        _elevation, Cm(offsetCm), references);
+                    if (dimension == null)
+                        Fail(Dil.F("Olcu_CepheHatasi", request.Label, error));
+                    else
+                        FacadeCount++;
+                }
+                FacadeRows.Add(new[]
+                {
+                    request.Label,
+                    (request.Points.Count - 1).ToString(Dil.Bicim()),
+                    FormatCm(request.Ends[1].Offset - request.Ends[0].Offset),
+                });
+            }
         }
     }
 
