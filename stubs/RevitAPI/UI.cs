@@ -26,6 +26,22 @@ namespace Autodesk.Revit.Attributes
     }
 }
 
+namespace Autodesk.Revit.ApplicationServices
+{
+    public enum LanguageType { Unknown, English_USA, Spanish, Turkish }
+
+    public class Application
+    {
+        public string VersionNumber { get; internal set; } = "2027";
+    }
+
+    public class ControlledApplication
+    {
+        public LanguageType Language { get; internal set; } = LanguageType.English_USA;
+        public string VersionNumber { get; internal set; } = "2027";
+    }
+}
+
 namespace Autodesk.Revit.UI.Events
 {
     public class ThemeChangedEventArgs : EventArgs { }
@@ -44,9 +60,18 @@ namespace Autodesk.Revit.UI
 {
     using Autodesk.Revit.UI.Events;
 
-    public enum Result { Succeeded }
+    public enum Result { Succeeded, Cancelled, Failed }
 
-    public class ExternalCommandData { }
+    public class ExternalCommandData
+    {
+        public UIApplication Application { get; } = new UIApplication();
+    }
+
+    public class UIApplication
+    {
+        public UIDocument ActiveUIDocument { get; internal set; }
+        public ApplicationServices.Application Application { get; } = new ApplicationServices.Application();
+    }
 
     public interface IExternalCommand
     {
@@ -55,11 +80,31 @@ namespace Autodesk.Revit.UI
 
     public interface IExternalApplication
     {
+        Result OnStartup(UIControlledApplication application);
         Result OnShutdown(UIControlledApplication application);
     }
 
     public class UIControlledApplication
     {
+        public ApplicationServices.ControlledApplication ControlledApplication { get; } = new ApplicationServices.ControlledApplication();
+        public IntPtr MainWindowHandle { get; internal set; }
+        internal List<string> Tabs { get; } = new List<string>();
+        internal List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
+
+        public void CreateRibbonTab(string tabName)
+        {
+            if (Tabs.Contains(tabName)) throw new ArgumentException("Tab exists: " + tabName);
+            Tabs.Add(tabName);
+        }
+
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            if (!Tabs.Contains(tabName)) throw new ArgumentException("No such tab: " + tabName);
+            var panel = new RibbonPanel(tabName, panelName);
+            Panels.Add(panel);
+            return panel;
+        }
+
         internal List<EventHandler<ThemeChangedEventArgs>> ThemeHandlers { get; } = new List<EventHandler<ThemeChangedEventArgs>>();
 
         public event EventHandler<ThemeChangedEventArgs> ThemeChanged
@@ -76,11 +121,78 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection { get; } = new Selection.Selection();
     }
 
-    public class RibbonButton
+    public enum UITheme { Light, Dark }
+
+    public static class UIThemeManager
+    {
+        public static UITheme CurrentTheme { get; internal set; } = UITheme.Light;
+    }
+
+    public enum ContextualHelpType { Url }
+
+    public class ContextualHelp
+    {
+        public ContextualHelp(ContextualHelpType type, string path) { HelpType = type; HelpPath = path; }
+        internal ContextualHelpType HelpType { get; }
+        internal string HelpPath { get; }
+    }
+
+    public abstract class RibbonItemData
+    {
+        internal string Name { get; set; }
+    }
+
+    public abstract class ButtonData : RibbonItemData
+    {
+        internal string Text { get; set; }
+        internal string AssemblyName { get; set; }
+        internal string ClassName { get; set; }
+    }
+
+    public class PushButtonData : ButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className)
+        {
+            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
+        }
+    }
+
+    /// <summary>A ribbon panel that keeps the items and the slide-out position it was given.</summary>
+    public class RibbonPanel
+    {
+        internal RibbonPanel(string tab, string name) { Tab = tab; Name = name; }
+        internal string Tab { get; }
+        internal string Name { get; }
+        internal List<RibbonItem> Items { get; } = new List<RibbonItem>();
+        internal int SlideOutIndex { get; private set; } = -1;
+
+        public RibbonItem AddItem(RibbonItemData data)
+        {
+            if (!(data is PushButtonData)) throw new ArgumentException("Only push buttons are supported.");
+            var item = new PushButton { Data = (PushButtonData)data };
+            Items.Add(item);
+            return item;
+        }
+
+        public void AddSlideOut() { SlideOutIndex = Items.Count; }
+    }
+
+    public class RibbonItem
+    {
+        public string ToolTip { get; set; }
+        public string LongDescription { get; set; }
+        internal ContextualHelp Help { get; private set; }
+        public void SetContextualHelp(ContextualHelp help) { Help = help; }
+    }
+
+    public class RibbonButton : RibbonItem
     {
         public System.Windows.Media.ImageSource Image { get; set; }
         public System.Windows.Media.ImageSource LargeImage { get; set; }
     }
 
-    public class PushButton : RibbonButton { }
+    public class PushButton : RibbonButton
+    {
+        internal PushButtonData Data { get; set; }
+    }
 }

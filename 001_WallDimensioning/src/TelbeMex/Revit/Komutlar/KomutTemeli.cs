@@ -1,8 +1,12 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Estimating;
 using TelbeMex.Core;
 using TelbeMex.Core.Yerellestirme;
+using TelbeMex.Licensing;
+using TelbeMex.Licensing.Yerel;
+using TelbeMex.UI;
 
 namespace TelbeMex.Revit.Komutlar;
 
@@ -16,6 +20,41 @@ public abstract partial class KomutTemeli : IExternalCommand
     protected abstract string KomutAdi { get; }
 
     protected abstract Result Yurut(ExternalCommandData veri, UIDocument uidoc, Core.Config.SivaAyarlari cfg);
+
+    /// <summary>
+    /// Açık belge ve lisans kapısı geçilirse ayarlar okunur, günlüğe başlık yazılır ve komut yürütülür.
+    /// </summary>
+    public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+    {
+        UIDocument uidoc = commandData.Application.ActiveUIDocument;
+        if (uidoc?.Document == null)
+        {
+            Mesaj.Hata(Dil.S("Hata_AcikProjeYok"));
+            return Result.Cancelled;
+        }
+        // A command runs only with a usable licence; offline grace and trial run with a warning.
+        var lisans = FeatureGate.KomutIzni();
+        if (!lisans.IsUsable)
+        {
+            Mesaj.Uyari(Dil.F("Lisans_KapiMesaji", lisans.Message));
+            return Result.Cancelled;
+        }
+        if (lisans.Status != LicenseStatus.Gecerli)
+            Mesaj.Uyari(Dil.F("Lisans_KapiUyarisi", lisans.Message));
+        try
+        {
+            var cfg = SettingsStore.Load();
+            Logger.WriteHeader(KomutAdi, typeof(KomutTemeli).Assembly.GetName().Version.ToString(), commandData.Application.Application.VersionNumber);
+            return Yurut(commandData, uidoc, cfg);
+        }
+        catch (System.Exception ex)
+        {
+            Logger.WriteError(KomutAdi, ex);
+            message = KisaHata(ex);
+            Mesaj.Hata(Dil.F("Hata_KomutTamamlanamadi", KomutAdi, KisaHata(ex)));
+            return Result.Failed;
+        }
+    }
 
     private static string KisaHata(System.Exception ex)
     {
