@@ -28,13 +28,19 @@ namespace Autodesk.Revit.DB
         private readonly double _width;
         internal CompoundStructure(double width) { _width = width; }
         public double GetWidth() => _width;
+
+        /// <summary>Only the width is kept; the function and the material are accepted.</summary>
+        public static CompoundStructure CreateSingleLayerCompoundStructure(MaterialFunctionAssignment layerFunction, double width, ElementId materialId) => new CompoundStructure(width);
     }
+
+    public enum MaterialFunctionAssignment { Finish1 }
 
     public class HostObjAttributes : ElementType
     {
         internal HostObjAttributes(Document doc, string name, double width) : base(doc, name) { Thickness = width; }
-        internal double Thickness { get; }
+        internal double Thickness { get; private set; }
         public CompoundStructure GetCompoundStructure() => new CompoundStructure(Thickness);
+        public void SetCompoundStructure(CompoundStructure structure) => Thickness = structure.GetWidth();
     }
 
     public enum WallKind { Basic, Curtain }
@@ -235,6 +241,12 @@ namespace Autodesk.Revit.DB
                 fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM, typeof(ElementId), levelId);
                 fi.AddParameter(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM, typeof(double), max.Z - z);
             }
+            if (category == BuiltInCategory.OST_StructuralFraming)
+            {
+                // A beam's location line runs along the box's longer plan side, through its middle, at its top.
+                XYZ mid = (min + max) * 0.5, half = max.X - min.X >= max.Y - min.Y ? new XYZ((max.X - min.X) / 2, 0, 0) : new XYZ(0, (max.Y - min.Y) / 2, 0);
+                fi.Location = new LocationCurve(fi, Line.CreateBound(new XYZ(mid.X, mid.Y, max.Z) - half, new XYZ(mid.X, mid.Y, max.Z) + half));
+            }
             return fi;
         }
 
@@ -248,6 +260,7 @@ namespace Autodesk.Revit.DB
                 line.Evaluate(along, false), () => (z, z + height), cut) { Host = host, InsertArea = width * height };
             fi.Symbol.AddParameter(BuiltInParameter.FAMILY_WIDTH_PARAM, typeof(double), width);
             fi.Symbol.AddParameter(BuiltInParameter.FAMILY_HEIGHT_PARAM, typeof(double), height);
+            fi.AddParameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM, typeof(double), sill);
             return fi;
         }
     }
@@ -404,6 +417,16 @@ namespace Autodesk.Revit.DB.Architecture
         /// side must not span two bounding elements (add a corner where one ends).
         /// </summary>
         public static Room Create(Document doc, ElementId levelId, double height, params XYZ[] corners) => new Room(doc, levelId, height, corners);
+
+        /// <summary>
+        /// test-only: side <paramref name="side"/> (from corner side to corner side + 1, counter-clockwise) becomes an arc
+        /// through <paramref name="through"/>, credited to the same element; the plan tests still use its chord.
+        /// </summary>
+        public void BendSide(int side, XYZ through)
+        {
+            BoundarySegment s = Boundary[0][side];
+            Boundary[0][side] = new BoundarySegment(s.ElementId, Arc.Create(s.GetCurve().GetEndPoint(0), s.GetCurve().GetEndPoint(1), through));
+        }
     }
 }
 

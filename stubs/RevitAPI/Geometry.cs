@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB
         internal XYZ A { get; }
         internal XYZ B { get; }
 
-        public double Length => A.DistanceTo(B);
+        public virtual double Length => A.DistanceTo(B);
         public XYZ GetEndPoint(int i) => i == 0 ? A : i == 1 ? B : throw new ArgumentOutOfRangeException(nameof(i));
         public XYZ Evaluate(double parameter, bool normalized) => A + (B - A) * (normalized ? parameter : parameter / Length);
         public double ComputeNormalizedParameter(double rawParameter) => rawParameter / Length;
@@ -109,6 +109,29 @@ namespace Autodesk.Revit.DB
             if (a.DistanceTo(b) < ShortCurve)
                 throw new ArgumentException("Curve length is too small.");
             return new Line(a, b);
+        }
+    }
+
+    /// <summary>
+    /// test-only (a curved room side): a circular arc from end0 to end1 through pointOnArc. It keeps its own length;
+    /// the other Curve members treat it as its chord.
+    /// </summary>
+    public class Arc : Curve
+    {
+        private readonly double _length;
+        private Arc(XYZ a, XYZ b, double length) : base(a, b) { _length = length; }
+
+        public override double Length => _length;
+
+        /// <summary>The angle at pointOnArc between the ends is half the angle the arc leaves out of the full circle.</summary>
+        public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
+        {
+            XYZ u = end0 - pointOnArc, v = end1 - pointOnArc;
+            double sine = u.CrossProduct(v).GetLength() / (u.GetLength() * v.GetLength());
+            if (sine < 1e-9) throw new ArgumentException("The points lie on a line.");
+            double radius = end0.DistanceTo(end1) / (2 * sine);
+            double inscribed = Math.Atan2(u.CrossProduct(v).GetLength(), u.DotProduct(v));
+            return new Arc(end0, end1, radius * (2 * Math.PI - 2 * inscribed));
         }
     }
 

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
+using Estimating;
+using TelbeMex.Core.Config;
 using TelbeMex.Core.Yerellestirme;
 
 namespace WallDimensioning;
@@ -68,6 +72,65 @@ public static class RevitElementLookup
     private static string FormatWidth(double value)
     {
         return value.ToString("0.##", (IFormatProvider)Dil.Bicim());
+    }
+
+    /// <summary>
+    /// Adı ve kalınlığıyla sıva duvar tipi: yoksa ilk temel duvar tipinden çoğaltılır (Uret), kalınlığı
+    /// tutuyorsa kullanılır (Kullan), ön ekli bir sıva tipiyse yeni kalınlığa geçirilir (Guncelle),
+    /// kullanıcının tipiyse dokunulmaz ve iş durur (Reddet).
+    /// </summary>
+    public static WallType FindOrCreateWallType(Document document, string name, double thicknessCm, string materialName, string prefix, IList<string> notes)
+    {
+        return FindOrCreateType<WallType>(document, name, thicknessCm, materialName, prefix, notes, GetWallWidthCmOrNaN, () =>
+            ElementHelpers.GetElementsOfType<WallType>(document).FirstOrDefault(t => t.Kind == WallKind.Basic)
+            ?? throw new InvalidOperationException(Dil.S("Hata_TemelDuvarTipiYok")));
+    }
+
+    /// <summary>
+    /// Adı ve kalınlığıyla sıva döşeme tipi (tavan ve kiriş altı sıvası), duvar tipiyle aynı kararlarla;
+    /// yeni tip ilk döşeme tipinden çoğaltılır.
+    /// </summary>
+    public static FloorType FindOrCreateFloorType(Document document, string name, double thicknessCm, string materialName, string prefix, IList<string> notes)
+    {
+        try
+        {
+            return FindOrCreateType<FloorType>(document, name, thicknessCm, materialName, prefix, notes, GetFloorWidthCmOrNaN, () =>
+                ElementHelpers.GetElementsOfType<FloorType>(document).FirstOrDefault()
+                ?? throw new InvalidOperationException(Dil.S("Hata_DosemeTipiYok")));
+        }
+        catch (Exception ex) when (!(ex is InvalidOperationException))
+        {
+            throw new InvalidOperationException(Dil.F("Hata_SivaDosemeTipiKurulamadi", name, ex.Message), ex);
+        }
+    }
+
+    private static T FindOrCreateType<T>(Document document, string name, double thicknessCm, string materialName, string prefix, IList<string> notes, Func<T, double> widthCm, Func<T> template) where T : HostObjAttributes
+    {
+        T type = ElementHelpers.GetElementsOfType<T>(document).FirstOrDefault(t => ElementHelpers.GetName(t) == name);
+        double current = type == null ? double.NaN : widthCm(type);
+        switch (PlasterHelpers.DecideAction(type != null, current, thicknessCm, name, prefix))
+        {
+            case TipKarari.Kullan:
+                return type;
+            case TipKarari.Reddet:
+                throw new InvalidOperationException(Dil.F("Tip_KullaniciTipiCakismasi", name, FormatWidth(current), FormatWidth(thicknessCm)));
+            case TipKarari.Guncelle:
+                // A name that carries the old thickness ("_2cm") names another type for the new one,
+                // so plaster made earlier with this type keeps its thickness; any other name is
+                // updated in place.
+                string renamed = PlasterHelpers.StripThicknessSuffix(name, current, thicknessCm);
+                notes?.Add(Dil.F("Tip_KalinlikGuncellendi", name, FormatWidth(current), FormatWidth(thicknessCm), renamed ?? name));
+                if (renamed != null)
+                {
+                    return FindOrCreateType(document, renamed, thicknessCm, materialName, prefix, notes, widthCm, template);
+                }
+                break;
+            default:
+                type = (T)template().Duplicate(name);
+                break;
+        }
+        type.SetCompoundStructure(CompoundStructure.CreateSingleLayerCompoundStructure(MaterialFunctionAssignment.Finish1, UnitConverter.FromCentimeters(thicknessCm), FindOrCreateMaterial(document, materialName)));
+        return type;
     }
 
     public static DimensionType FindOrCreateDimensionType(Document document, string name)

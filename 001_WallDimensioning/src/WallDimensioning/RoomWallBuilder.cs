@@ -42,10 +42,151 @@ namespace WallDimensioning
         private double cutVolume;
         private int splitCeilingCount;
 
+        private readonly List<string[]> roomRows = new List<string[]>();
+        private int wallCount, columnCount, beamCount, ceilingCount, capCount;
+
         public RoomWallBuilder(Document document, SivaAyarlari settings)
         {
             this.document = document;
             this.settings = settings;
+        }
+
+        /// <summary>Üretilen sıva elemanları.</summary>
+        public IReadOnlyList<Element> CreatedElements => createdElements;
+        public IReadOnlyList<string> Warnings => warnings;
+        public IReadOnlyList<string> Notes => notes;
+        /// <summary>Mahal başına bir satır: mahal, duvar, atlanan kenar, kolon, kiriş ve tavan sıvası sayısı.</summary>
+        public IReadOnlyList<string[]> RoomRows => roomRows;
+        public int WallCount => wallCount;
+        public int ColumnFaceCount => columnCount;
+        public int BeamCount => beamCount;
+        public int CeilingCount => ceilingCount;
+        public int EndCapCount => capCount;
+        public int CopiedOpenings => copiedOpenings;
+        public int SkippedOpenings => skippedOpenings;
+        public int HeightSetCount => heightSetCount;
+        public int SplitCeilingCount => splitCeilingCount;
+        public int CutCount => cutCount;
+        /// <summary>Kiriş geçişlerinde açılan boşlukların alanı (iç birim); cutVolume bu alanı tutar.</summary>
+        public double CutArea => cutVolume;
+
+        /// <summary>
+        /// Mahallerin sıvasını üretir: her mahal bir kez (duvarlar, kolon yüzleri, kirişler, tavan ve
+        /// rapor satırı), sonra tüm mahallerin duvarlarına göre uç kapakları, kiriş geçişi boşlukları,
+        /// döşeme birleşimleri ve notlar.
+        /// </summary>
+        public void Build(IList<Room> rooms, WallType wallType, FloorType ceilingType, WallType beamType, FloorType beamBottomType)
+        {
+            documentElements = WallOpeningCutter.CollectDocumentElements(document);
+            columnCandidates = ElementHelpers.GetElementsByCategory(document, BuiltInCategory.OST_Columns)
+                .Concat(ElementHelpers.GetElementsByCategory(document, BuiltInCategory.OST_StructuralColumns)).ToList();
+            double thickness = UnitConverter.FromCentimeters(settings.SivaKalinlikCm);
+            foreach (Room room in rooms)
+            {
+                long roomId = ElementHelpers.GetIdValue(room.Id);
+                if (!processedIds.Add(roomId))
+                {
+                    continue;
+                }
+                string roomName = RoomSampling.GetRoomName(room);
+                double? ceilingHeight = settings.TavanAltindaKes ? GetCeilingHeight(room, roomName).deger : null;
+                // A wall is centred on its location line, so the boundary walls are offset by half the
+                // plaster thickness to bring their outer face onto the boundary; WallCreator halves
+                // the column-face offset itself.
+                var (walls, skipped) = CreateRoomWalls(room, wallType, thickness / 2.0, ceilingHeight, roomName);
+                int columns = CreateColumnFaceWalls(room, wallType, thickness);
+                int beams = CreateBeamPlaster(room, beamType, beamBottomType);
+                // After the beam step, so that the beam plaster cuts the ceiling too.
+                int ceilings = settings.TavanUret ? CreateCeiling(room, ceilingType, UnitConverter.FromCentimeters(settings.TavanKalinlikCm), roomName) : 0;
+                wallCount += walls;
+                columnCount += columns;
+                beamCount += beams;
+                ceilingCount += ceilings;
+                if (reportedRooms.Add(roomId))
+                {
+                    roomRows.Add(new[] { roomName }.Concat(new[] { walls, skipped, columns, beams, ceilings }.Select(v => v.ToString(CultureInfo.InvariantCulture))).ToArray());
+                }
+            }
+            capCount = CreateEndCaps(rooms, wallType);
+            CutOpenings();
+            JoinWallsToFloors(createdElements.OfType<Wall>().ToList(), createdElements.OfType<Floor>().ToList());
+            if (curtainWallIds.Count > 0)
+            {
+                notes.Add(Dil.F("Atlandi_CamCephe", curtainWallIds.Count, FormatIdList(curtainWallIds.ToList())));
+            }
+            if (structuralMemberIds.Count > 0)
+            {
+                notes.Add(Dil.F("Atlandi_CelikKolon", structuralMemberIds.Count, FormatIdList(structuralMemberIds.ToList())));
+            }
+            if (curvedCeilingRooms.Count > 0)
+            {
+                notes.Add(Dil.F("Egri_TavanRaporSatiri", curvedCeilingRooms.Count, FormatIdList(curvedCeilingRooms.ToList())));
+            }
+        }
+
+        // Mahalin üstünden geçen kirişlerin yan ve alt sıvası. Her parça mahalin tavan kesicisidir.
+        private int CreateBeamPlaster(Room room, WallType beamType, FloorType beamBottomType)
+        {
+            BoundingBoxXYZ roomBox = room.get_BoundingBox(null);
+            if (roomBox == null)
+            {
+                return 0;
+            }
+            long roomId = ElementHelpers.GetIdValue(room.Id);
+            double thickness = UnitConverter.FromCentimeters(settings.KirisKalinlikCm);
+            int created = 0;
+            foreach (Element beam in documentElements)
+            {
+                if (!GeometryUtils.BoundingBoxesOverlap(beam.get_BoundingBox(null), roomBox, 0.0))
+                {
+                    continue;
+                }
+                long beamId = ElementHelpers.GetIdValue(beam.Id);
+                BoundingBoxData frame = GetFrame(beam);
+                if (frame == null)
+                {
+                    warnings.Add(Dil.F("Uyari_KirisOkunamadi", beamId));
+                    continue;
+                }
+                string key = WallKeys.FormatBeamKey(settings.Marker, roomId, beamId);
+                var parts = new List<Element>();
+                // Side walls are centred half a thickness off the beam faces, from the beam bottom
+                // to its top; the bottom runs under both of them.
+                foreach (KeyValuePair<string, List<Interval>> side in LayoutBuilder.SampleSideIntervals(room, frame, thickness))
+                {
+                    double across = side.Key == "arti" ? frame.MaxX + thickness / 2.0 : frame.MinZ - thickness / 2.0;
+                    foreach (Interval interval in side.Value.Where(i => !(i.Length < RoomSampling.MinStep)))
+                    {
+                        try
+                        {
+                            parts.Add(LayoutBuilder.CreateWall(document, frame, interval.Start, interval.End, across, beamType, key));
+                        }
+                        catch (Exception ex)
+                        {
+                            warnings.Add(Dil.F("Uyari_KirisYanUretilemedi", beamId, ex.Message));
+                        }
+                    }
+                }
+                foreach (SpanBounds span in LayoutBuilder.BuildHeightSamples(room, frame, thickness))
+                {
+                    try
+                    {
+                        // SpanBounds carries the across band of the bottom in BottomZ and TopZ.
+                        parts.Add(LayoutBuilder.CreateFloor(document, frame, span.Start, span.End, thickness, beamBottomType, key, span.BottomZ, span.TopZ));
+                    }
+                    catch (Exception ex)
+                    {
+                        warnings.Add(Dil.F("Uyari_KirisAltUretilemedi", beamId, ex.Message));
+                    }
+                }
+                foreach (Element part in parts.Where(p => p != null))
+                {
+                    createdElements.Add(part);
+                    AddRoomCutter(roomId, part);
+                    created++;
+                }
+            }
+            return created;
         }
 
         private static string FormatIdList(IList<long> ids)
@@ -334,7 +475,7 @@ namespace WallDimensioning
                         double sampleZ = Math.Min(Math.Max(midZ, face.Height + UnitConverter.FromCentimeters(5)), face.Rotation - UnitConverter.FromCentimeters(5));
                         foreach (Interval interval in RoomSampling.SampleRoomBand(room, face, offset, sampleZ, 0.5))
                         {
-                            if (!(interval.Length() < RoomSampling.MinStep))
+                            if (!(interval.Length < RoomSampling.MinStep))
                             {
                                 // An interval edge within 0.5 cm of the face limit is extended
                                 // past the face by the offset. Otherwise the boundary is searched
@@ -380,10 +521,10 @@ namespace WallDimensioning
             var (height, kaynak) = CeilingBuilder.FindCeilingHeight(document, room, settings.TipOnEki, settings.TavanKotSirasi);
             ceilingHeightCache[roomId] = (height, kaynak);
 
-            // Only height sources found by scanning or by geometry count as estimates and produce
-            // a warning.
+            // Only height sources that are not a modelled ceiling or slab (wall tops, the next
+            // level, the room top) count as estimates and produce a warning.
             if (height.HasValue &&
-                (kaynak == TavanKotKaynagi.NoktasalTaram || kaynak == TavanKotKaynagi.Geometri || kaynak == TavanKotKaynagi.NotTarama))
+                (kaynak == TavanKotKaynagi.Duvar || kaynak == TavanKotKaynagi.Kat || kaynak == TavanKotKaynagi.Bbox))
             {
                 warnings.Add(string.Format(CultureInfo.InvariantCulture, Dil.S("Uyari_TavanKotuTahmini"),
                     roomName ?? roomId.ToString(CultureInfo.InvariantCulture), CeilingBuilder.GetSourceLabel(kaynak), UnitConverter.ToMeters(height.Value)));
@@ -415,7 +556,7 @@ namespace WallDimensioning
         }
 
         private int CreateCeiling(Room room, FloorType floorType,
-            double offset, string roomName)
+            double thickness, string roomName)
         {
             // Rooms with any curved boundary segment get no ceiling. The warning is raised once
             // per room.
@@ -435,16 +576,17 @@ namespace WallDimensioning
                 return 0;
             }
 
-            // The ceiling thickness is the plaster thickness minus the overlap, and it is floored
-            // at zero. For example, 2 cm plaster with a 3 cm overlap gives 0.
-            double thickness = Math.Max(0.0, UnitConverter.FromCentimeters(settings.SivaKalinlikCm - settings.TavanBindirmeCm));
+            // The outline is drawn in from the room boundary by the wall plaster thickness minus
+            // the overlap, floored at zero, so the ceiling runs under the wall plaster by the
+            // overlap. For example, 2 cm plaster with a 3 cm overlap gives 0.
+            double offset = Math.Max(0.0, UnitConverter.FromCentimeters(settings.SivaKalinlikCm - settings.TavanBindirmeCm));
             string key = WallKeys.FormatCeilingKey(settings.Marker, ElementHelpers.GetIdValue(room.Id));
             List<Solid> cutters = CollectCeilingCutters(room);
 
             List<Floor> list;
             try
             {
-                list = CeilingBuilder.CreateCeilingFloors(document, room, floorType, key, height.Value, thickness, offset, cutters, warnings);
+                list = CeilingBuilder.CreateCeilingFloors(document, room, floorType, key, height.Value, offset, thickness, cutters, warnings);
             }
             catch (Exception ex)
             {

@@ -61,6 +61,64 @@ public static class WallOpeningReader
 		return (num, num4, num4 + num2);
 	}
 
+	/// <summary>
+	/// Kaynak duvarın bu mahal kenarına düşen kapı, pencere ve boşluklarını yeni sıva duvarında boşluk
+	/// olarak açar; (açılan, açılamayan) sayısını verir. Bir açıklık, merkezi sınır çizgisinin bu
+	/// mahale düşen parçasına izdüştüğünde bu kenardadır; yeni duvarda aynı genişlik ve kotlarla açılır.
+	/// </summary>
+	public static (int, int) TransferOpenings(Document document, Wall sourceWall, Wall newWall, Curve boundaryCurve, IList<string> warnings)
+	{
+		int copied = 0, skipped = 0;
+		if (!(boundaryCurve is Line sinir) || !((newWall?.Location as LocationCurve)?.Curve is Line yeni))
+		{
+			return (copied, skipped);
+		}
+		var acikliklar = new List<(XYZ Merkez, double W, double Alt, double Ust)>();
+		try
+		{
+			foreach (ElementId id in sourceWall.FindInserts(false, false, false, false))
+			{
+				Element eleman = document.GetElement(id);
+				long kategori = ElementHelpers.GetCategoryId(eleman);
+				if (eleman is FamilyInstance ist && (kategori == (long)BuiltInCategory.OST_Doors || kategori == (long)BuiltInCategory.OST_Windows)
+					&& ist.Location is LocationPoint konum && GetInsertBounds(document, ist) is (double w, double alt, double ust))
+				{
+					acikliklar.Add((konum.Point, w, alt, ust));
+				}
+			}
+		}
+		catch
+		{
+		}
+		foreach (InsertInfo bosluk in FindWallInserts(document, sourceWall))
+		{
+			acikliklar.Add((bosluk.Location, bosluk.Width, bosluk.CenterElevation - bosluk.Height / 2.0, bosluk.CenterElevation + bosluk.Height / 2.0));
+		}
+		foreach (var (merkez, w, alt, ust) in acikliklar)
+		{
+			// Distances along a line are taken in plan, so the insert's own Z does not matter.
+			double boy = GeometryUtils.DotProduct2(merkez - sinir.GetEndPoint(0), sinir.Direction);
+			if (boy < 0.0 || boy > sinir.Length)
+			{
+				continue;
+			}
+			XYZ baslangic = yeni.GetEndPoint(0);
+			XYZ yon = yeni.Direction;
+			double s = GeometryUtils.DotProduct2(merkez - baslangic, yon);
+			try
+			{
+				document.Create.NewOpening(newWall, new XYZ(baslangic.X + yon.X * (s - w / 2.0), baslangic.Y + yon.Y * (s - w / 2.0), alt), new XYZ(baslangic.X + yon.X * (s + w / 2.0), baslangic.Y + yon.Y * (s + w / 2.0), ust));
+				copied++;
+			}
+			catch (Exception ex)
+			{
+				skipped++;
+				warnings?.Add(TelbeMex.Core.Yerellestirme.Dil.F("Uyari_BoslukAcilamadi", ElementHelpers.GetIdValue(newWall.Id), ex.Message));
+			}
+		}
+		return (copied, skipped);
+	}
+
 	public static List<InsertInfo> FindWallInserts(Document doc, Wall duvar, IList<Solid> griSolidler = null)
 	{
 		List<InsertInfo> list = new List<InsertInfo>();
