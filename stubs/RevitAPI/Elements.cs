@@ -343,6 +343,8 @@ namespace Autodesk.Revit.DB
     {
         internal View(Document doc, string name, ViewType type) : base(doc, null, name) { ViewType = type; }
         public bool IsTemplate { get; internal set; }
+        /// <summary>The level a plan view shows; null for the stand-in's own views.</summary>
+        public Level GenLevel { get; internal set; }
         public ViewType ViewType { get; }
     }
 

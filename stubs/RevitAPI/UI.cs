@@ -119,6 +119,7 @@ namespace Autodesk.Revit.UI
         internal UIDocument(Document doc) { Document = doc; }
         public Document Document { get; }
         public Selection.Selection Selection { get; } = new Selection.Selection();
+        public View ActiveView { get; internal set; }
     }
 
     public enum UITheme { Light, Dark }
