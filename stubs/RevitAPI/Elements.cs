@@ -349,6 +349,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The level a plan view shows; null for the stand-in's own views.</summary>
         public Level GenLevel { get; internal set; }
         public ViewType ViewType { get; }
+
+        /// <summary>test-only: a legend view with the name.</summary>
+        public static View CreateLegend(Document doc, string name) => new View(doc, name, ViewType.Legend);
     }
 
     /// <summary>A plan view of a level; like the stand-in's other views it shows every model element.</summary>

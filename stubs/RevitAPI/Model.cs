@@ -43,6 +43,7 @@ namespace Autodesk.Revit.DB
     {
         internal Category(BuiltInCategory c) { Id = new ElementId((long)c); }
         public ElementId Id { get; }
+        public static Category GetCategory(Document doc, BuiltInCategory c) => new Category(c);
     }
 
     /// <summary>A value of one storage kind (the kind of its first value); a computed one is read-only.</summary>
@@ -154,7 +155,7 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() => TypeId;
         public Parameter get_Parameter(BuiltInParameter p) => Params.TryGetValue(p, out var v) ? v : null;
-        public Parameter LookupParameter(string name) => Named.TryGetValue(name, out var v) ? v : null;
+        public Parameter LookupParameter(string name) => Named.TryGetValue(name, out var v) ? v : Doc.ParameterBindings.Instance(this, name);
 
         public virtual BoundingBoxXYZ get_BoundingBox(View view) => BoundingBoxXYZ.Of(Solids().SelectMany(s => s.Vertices));
 
@@ -204,6 +205,7 @@ namespace Autodesk.Revit.DB
 
         public Creation.Document Create { get; }
         public BindingMap ParameterBindings { get; } = new BindingMap();
+        public ApplicationServices.Application Application { get; } = new ApplicationServices.Application();
 
         internal IEnumerable<Element> Elements => _elements.Values.ToList();
         internal List<(ElementId Cutter, ElementId Cut)> Joins { get; } = new List<(ElementId, ElementId)>();

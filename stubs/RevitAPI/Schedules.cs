@@ -1,6 +1,7 @@
-// Stand-in for the Revit API (schedules, sheets, parameter bindings), not Revit: schedule definitions keep the
-// fields, sort groups, filters and flags they are given; the schedulable fields are the parameter definitions
-// bound in the document. Written from TelbeMex's calls.
+// Stand-in for the Revit API (schedules, sheets, shared parameters and their bindings), not Revit: schedule definitions
+// keep the fields, sort groups, filters and flags they are given; the schedulable fields are the parameter definitions
+// bound in the document; an element of a bound category gets the bound instance parameter, empty, when it is first
+// looked up. Written from TelbeMex's calls.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,10 +13,114 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
     }
 
+    public class ExternalDefinition : Definition
+    {
+        internal ExternalDefinition(string name, ForgeTypeId spec) : base(name) { Spec = spec; }
+        internal ForgeTypeId Spec { get; }
+    }
+
+    public class ExternalDefinitionCreationOptions
+    {
+        public ExternalDefinitionCreationOptions(string name, ForgeTypeId spec) { Name = name; Spec = spec; }
+        internal string Name { get; }
+        internal ForgeTypeId Spec { get; }
+    }
+
+    public class Definitions : APIObject
+    {
+        private readonly List<ExternalDefinition> _items = new List<ExternalDefinition>();
+        public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
+
+        public Definition Create(ExternalDefinitionCreationOptions o)
+        {
+            if (get_Item(o.Name) != null) throw new System.ArgumentException("The name is already in use.");
+            _items.Add(new ExternalDefinition(o.Name, o.Spec));
+            return _items.Last();
+        }
+    }
+
+    public class DefinitionGroup : APIObject
+    {
+        internal DefinitionGroup(string name) { Name = name; }
+        public string Name { get; }
+        public Definitions Definitions { get; } = new Definitions();
+    }
+
+    public class DefinitionGroups : APIObject
+    {
+        private readonly List<DefinitionGroup> _items = new List<DefinitionGroup>();
+        public DefinitionGroup get_Item(string name) => _items.FirstOrDefault(g => g.Name == name);
+
+        public DefinitionGroup Create(string name)
+        {
+            if (get_Item(name) != null) throw new System.ArgumentException("The name is already in use.");
+            _items.Add(new DefinitionGroup(name));
+            return _items.Last();
+        }
+    }
+
+    public class DefinitionFile : APIObject
+    {
+        private static readonly Dictionary<string, DefinitionFile> Files = new Dictionary<string, DefinitionFile>();
+        public DefinitionGroups Groups { get; } = new DefinitionGroups();
+        internal static DefinitionFile Of(string path) => Files.TryGetValue(path, out var f) ? f : Files[path] = new DefinitionFile();
+    }
+
+    public class CategorySet : APIObject
+    {
+        internal List<ElementId> Ids { get; } = new List<ElementId>();
+
+        public bool Insert(Category c)
+        {
+            if (Ids.Contains(c.Id)) return false;
+            Ids.Add(c.Id);
+            return true;
+        }
+    }
+
+    public abstract class Binding : APIObject { }
+
+    public abstract class ElementBinding : Binding
+    {
+        internal ElementBinding(CategorySet categories) { Categories = categories; }
+        internal CategorySet Categories { get; }
+    }
+
+    public class InstanceBinding : ElementBinding
+    {
+        public InstanceBinding(CategorySet categories) : base(categories) { }
+    }
+
+    /// <summary>A definition's name is its key: Insert refuses a bound name, ReInsert replaces its binding.</summary>
     public class BindingMap : APIObject
     {
+        private readonly Dictionary<string, Binding> _bindings = new Dictionary<string, Binding>();
         internal List<Definition> Definitions { get; } = new List<Definition>();
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(Definitions.ToList());
+
+        public bool Insert(Definition d, Binding b)
+        {
+            if (_bindings.ContainsKey(d.Name)) return false;
+            Definitions.Add(d);
+            _bindings[d.Name] = b;
+            return true;
+        }
+
+        public bool ReInsert(Definition d, Binding b)
+        {
+            if (!_bindings.ContainsKey(d.Name)) return false;
+            Definitions[Definitions.FindIndex(x => x.Name == d.Name)] = d;
+            _bindings[d.Name] = b;
+            return true;
+        }
+
+        /// <summary>The element's (empty) instance parameter when the name is bound to its category, else null.</summary>
+        internal Parameter Instance(Element e, string name)
+        {
+            if (!(_bindings.TryGetValue(name, out var b) && b is InstanceBinding ib && e.Category != null && ib.Categories.Ids.Contains(e.Category.Id))) return null;
+            var d = (ExternalDefinition)Definitions.First(x => x.Name == name);
+            return e.Named[name] = new Parameter(d.Spec.TypeId == SpecTypeId.String.Text.TypeId ? typeof(string) : typeof(double));
+        }
     }
 
     public class DefinitionBindingMapIterator : APIObject
@@ -31,6 +136,10 @@ namespace Autodesk.Revit.DB
     public class ViewSheet : View
     {
         internal ViewSheet(Document doc, string name) : base(doc, name, ViewType.DrawingSheet) { }
+        public string SheetNumber { get; private set; }
+
+        /// <summary>test-only: a sheet with the number and name.</summary>
+        public static ViewSheet Create(Document doc, string number, string name) => new ViewSheet(doc, name) { SheetNumber = number };
     }
 
     public class ViewSchedule : View

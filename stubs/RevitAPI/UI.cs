@@ -33,6 +33,11 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         public string VersionNumber { get; internal set; } = "2027";
+        public string SharedParametersFilename { get; set; } = "";
+
+        /// <summary>null when the file is missing or empty; its groups live in memory (per path) for the process.</summary>
+        public DefinitionFile OpenSharedParameterFile() =>
+            System.IO.File.Exists(SharedParametersFilename) && new System.IO.FileInfo(SharedParametersFilename).Length > 0 ? DefinitionFile.Of(SharedParametersFilename) : null;
     }
 
     public class ControlledApplication

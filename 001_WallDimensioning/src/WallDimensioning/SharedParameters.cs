@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using DB = Autodesk.Revit.DB;
 using DBArch = Autodesk.Revit.DB.Architecture;
+using TelbeMex.Core.Yerellestirme;
 
 namespace WallDimensioning;
 
@@ -29,7 +30,7 @@ public static class SharedParameters
         (TelbeMex.Core.Config.SivaKonfig.PARAM_SOVALYE,     ParameterKind.Alan,    "SivaDuvarKesit"),
         (TelbeMex.Core.Config.SivaKonfig.PARAM_BESIN,       ParameterKind.Alan,    "SivaDuvarKesit"),
         (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_DISI,   ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_YUKSEKLIK, ParameterKind.Length, "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_YUKSEKLIK, ParameterKind.Metin,  "SivaDuvarKesit"),
         (TelbeMex.Core.Config.SivaKonfig.PARAM_DUVARDA_SOVA, ParameterKind.Metin,  "SivaDuvarKesit"),
         (TelbeMex.Core.Config.SivaKonfig.PARAM_KAMU,        ParameterKind.Metin,  "SivaDuvarKesit"),
     };
@@ -79,6 +80,54 @@ public static class SharedParameters
             case ParameterKind.Length:  return SpecTypeId.Length;
             default:                    return SpecTypeId.String.Text;
         }
+    }
+
+    /// <summary>
+    /// Paylaşılan parametre dosyasında (<see cref="GetParameterFilePath"/>) <see cref="ParameterSpecs"/> grubunu ve
+    /// parametrelerini oluşturur, her birini <see cref="Categories"/> kategorilerine instance parametresi olarak bağlar.
+    /// Kullanıcının paylaşılan parametre dosyası ayarı sonra geri konur. Dosya açılamazsa hata atar.
+    /// Dönüş: bağlanamayan parametrelerin uyarıları.
+    /// </summary>
+    public static List<string> BindParameters(DB.Document x)
+    {
+        string yol = GetParameterFilePath();
+        EnsureParameterFile(yol);
+        var uyarilar = new List<string>();
+        string oncekiDosya = x.Application.SharedParametersFilename;
+        try
+        {
+            x.Application.SharedParametersFilename = yol;
+            DefinitionFile dosya = x.Application.OpenSharedParameterFile()
+                ?? throw new InvalidOperationException(Dil.F("Sp_DosyaAcilamadi", yol));
+            var kategoriler = new CategorySet();
+            foreach (BuiltInCategory k in Categories)
+            {
+                kategoriler.Insert(Category.GetCategory(x, k));
+            }
+            foreach (var s in ParameterSpecs)
+            {
+                try
+                {
+                    DefinitionGroup grup = dosya.Groups.get_Item(s.Group) ?? dosya.Groups.Create(s.Group);
+                    Definition tanim = grup.Definitions.get_Item(s.Ad) ?? grup.Definitions.Create(new ExternalDefinitionCreationOptions(s.Ad, ToSpecType(s.Type)));
+                    var baglama = new InstanceBinding(kategoriler);
+                    // Önceden (veya listede daha önce) bağlanmış ad yeniden bağlanır.
+                    if (!x.ParameterBindings.Insert(tanim, baglama) && !x.ParameterBindings.ReInsert(tanim, baglama))
+                    {
+                        uyarilar.Add(Dil.F("Sp_ParametreBaglanamadi", s.Ad));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    uyarilar.Add(Dil.F("Sp_ParametreBaglanamadiHata", s.Ad, ex.Message));
+                }
+            }
+        }
+        finally
+        {
+            x.Application.SharedParametersFilename = oncekiDosya;
+        }
+        return uyarilar;
     }
 
     /// <summary>
