@@ -1,7 +1,8 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB element classes), not Revit: levels, walls, floors, ceilings,
 // family instances (boxes such as columns and beams, or doors and windows hosted in a wall), openings, rooms,
 // dimensions and views, each keeping the inputs it was made with. Geometry is read from the parameters when asked
-// for; a wall's solid is its full box (inserts are not cut from it; its HOST_AREA_COMPUTED does subtract them).
+// for; a wall's solid is its full box (inserts are not cut from it; its HOST_AREA_COMPUTED and HOST_VOLUME_COMPUTED
+// do subtract them).
 // Written from TelbeMex's calls; members marked "test-only" exist so tests can build a model.
 using System;
 using System.Collections.Generic;
@@ -91,6 +92,7 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.WALL_TOP_OFFSET, typeof(double), 0.0);
             Params[BuiltInParameter.HOST_AREA_COMPUTED] = new Parameter(() =>
                 Line.Length * (Top - Bottom) - Doc.Elements.Where(e => e.Host == this).Sum(e => e is Opening o ? o.Area : ((FamilyInstance)e).InsertArea));
+            Params[BuiltInParameter.HOST_VOLUME_COMPUTED] = new Parameter(() => Double(BuiltInParameter.HOST_AREA_COMPUTED) * Width);
         }
 
         internal bool[] NoJoin { get; } = new bool[2];
@@ -142,6 +144,7 @@ namespace Autodesk.Revit.DB
             Plan = plan;
             AddParameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, typeof(double), 0.0);
             Params[BuiltInParameter.HOST_AREA_COMPUTED] = new Parameter(() => Solid.Prism(Plan, 0, 1).Volume);
+            Params[BuiltInParameter.HOST_VOLUME_COMPUTED] = new Parameter(() => Double(BuiltInParameter.HOST_AREA_COMPUTED) * type.Thickness);
         }
 
         public static Floor Create(Document doc, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId)

@@ -221,7 +221,7 @@ public static class WallKeys
     /// Only walls and floors are scanned, so keys written to other element kinds are never found or
     /// cleared.
     /// </summary>
-    private static IEnumerable<Element> EnumeratePanoLines(Document document)
+    internal static IEnumerable<Element> EnumeratePanoLines(Document document)
     {
         foreach (Wall item in ElementHelpers.GetElementsOfType<Wall>(document))
         {
