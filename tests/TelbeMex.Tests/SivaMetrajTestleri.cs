@@ -73,6 +73,50 @@ namespace TelbeMex.Tests
         }
 
         [Fact]
+        public void Ic_siva_uretiminden_sonra_satirlar_ozetler_ve_Nrm2_kural_bolumu()
+        {
+            // 4 x 3 m'lik 101 Salon; 20 cm'lik dört duvar (3 m), üstte 20 cm'lik döşeme (alt yüzü 2,8 m), güney duvarında 0,9 x 2,1 m kapı.
+            var belge = new Document();
+            var kat = Level.Create(belge, 0);
+            kat.Name = "Zemin";
+            var tip = WallType.Create(belge, "Duvar 20", M(0.2));
+            XYZ[] eksen = { P(-0.1, -0.1), P(4.1, -0.1), P(4.1, 3.1), P(-0.1, 3.1) };
+            Wall[] duvarlar = eksen.Select((p, i) => Wall.Create(belge, Line.CreateBound(p, eksen[(i + 1) % 4]), tip.Id, kat.Id, M(3), 0, false, false)).ToArray();
+            FamilyInstance.Create(belge, BuiltInCategory.OST_Doors, duvarlar[0], M(1.55), 0, M(0.9), M(2.1));
+            var ust = Level.Create(belge, M(3));
+            Doseme(belge, ust, FloorType.Create(belge, "Doseme 20", M(0.2)), -0.2, -0.2, 4.2, 3.2, 0, null);
+            var oda = Room.Create(belge, kat.Id, M(2.8), P(0, 0), P(4, 0), P(4, 3), P(0, 3));
+            oda.get_Parameter(BuiltInParameter.ROOM_NUMBER).Set("101");
+            oda.get_Parameter(BuiltInParameter.ROOM_NAME).Set("Salon");
+            var cfg = new SivaAyarlari { OlcumKurali = OlcumKurali.Nrm2 };
+            cfg.PozNolari["SIVA_IC_2cm"] = "15.280.1001";
+            new SivaUretKomutu().SivaUret(belge, new[] { oda }, cfg);
+
+            var metraj = SivaMetrajKomutu.Metraj(belge, cfg);
+
+            // Sıva duvarları 2,8 m yüksek, köşelerde kesişir (4 - 2 x 1 cm); kapılı duvarın söveye payı 5,1 m x 20 cm.
+            var satirlar = CsvReportWriter.ExportCsv(metraj.Tahmin, cfg).Split(new[] { "\r\n" }, System.StringSplitOptions.None);
+            string duvar = "Zemin;101 Salon;15.280.1001;" + Dil.C("Kategori_DuvarSivasi") + ";";
+            Assert.Equal(new[]
+            {
+                duvar + "3,98;2,80;11,14;9,25;1,02;10,27;0,00;10,27;0,19;" + Dil.C("Poz_IcDuvar"),
+                duvar + "2,98;2,80;8,34;8,34;0,00;8,34;0,00;8,34;0,17;" + Dil.C("Poz_IcDuvar"),
+                duvar + "3,98;2,80;11,14;11,14;0,00;11,14;0,00;11,14;0,22;" + Dil.C("Poz_IcDuvar"),
+                duvar + "2,98;2,80;8,34;8,34;0,00;8,34;0,00;8,34;0,17;" + Dil.C("Poz_IcDuvar"),
+                "Zemin;101 Salon;SIVA_TAVAN_2cm;" + Dil.C("Kategori_TavanSivasi") + ";3,98;-;11,89;11,89;0,00;11,89;0,00;11,89;0,24;" + Dil.C("Poz_Tavan"),
+            }, satirlar.Skip(1).Take(5));
+            Assert.Contains("15.280.1001;4;13,92;38,98;37,09;1,02;38,11;0,00;38,11;0,74", satirlar);
+            Assert.Contains("101 Salon;5;48,97;1,02;49,99;0,00;49,99", satirlar);
+            var tahmin = metraj.Tahmin;
+            Assert.Equal(tahmin.Rooms.Sum(r => r.Unit), tahmin.Zones.Values.Sum(z => z.Depth), 9);
+            Assert.Equal(tahmin.Rooms.Sum(r => r.Unit), tahmin.Materials.Values.Sum(m => m.Price), 9);
+            // NRM2: 1,89 m²'lik kapı 1 m²'lik eşiğin üstünde, düşülür.
+            Assert.Contains(Dil.C("Csv_KuralEsasi"), satirlar);
+            Assert.Contains(Dil.C("Kural_Dusulmeyen") + ";0;0,00", satirlar);
+            Assert.Contains(Dil.C("Kural_Dusulen") + ";1", satirlar);
+        }
+
+        [Fact]
         public void Sivanin_her_turu_kat_mahal_poz_ve_kategoriyle_bir_satir_olur()
         {
             var (belge, kat, oda, ana) = Model();
