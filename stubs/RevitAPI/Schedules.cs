@@ -263,6 +263,8 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<ScheduleFieldId> GetFieldOrder() => _fields.Select(f => f.FieldId).ToList();
+        /// <summary>test-only: reads a field back.</summary>
+        public ScheduleField GetField(ScheduleFieldId id) => _fields.First(f => f.FieldId == id);
         public void RemoveField(ScheduleFieldId id) => _fields.RemoveAll(f => f.FieldId == id);
         public void AddSortGroupField(ScheduleSortGroupField field) => SortGroups.Add(field);
         public void ClearSortGroupFields() => SortGroups.Clear();
