@@ -213,6 +213,8 @@ namespace Autodesk.Revit.DB
         }
 
         public FamilySymbol Symbol => (FamilySymbol)Doc.GetElement(TypeId);
+        /// <summary>The wall a door or window sits in; null for a box.</summary>
+        public new Element Host { get => base.Host; internal set => base.Host = value; }
         public StructuralMaterialType StructuralMaterialType { get; internal set; }
         internal double InsertArea { get; private set; }
 

@@ -83,7 +83,8 @@ namespace WallDimensioning
 			catch { return true; }
 		}
 		/// <summary>
-		/// Projects every mesh vertex of the opening solids onto the plan axis through start.
+		/// Projects every mesh vertex of the opening solids onto the axis through start (a plan axis,
+		/// or BasisZ for heights).
 		/// Example: ax (1,0), start x=2, vertices at x=2.5 and 4.0 give (0.5, 2.0). Returns null
 		/// when no vertex was seen, so a zero range is never confused with missing geometry.
 		/// </summary>
@@ -108,7 +109,7 @@ namespace WallDimensioning
 						for (int c = 0; c < 3; c++)
 						{
 							XYZ p = tri.get_Vertex(c);
-							double value = ((p.X - start.X) * ax.X) + ((p.Y - start.Y) * ax.Y);
+							double value = ((p.X - start.X) * ax.X) + ((p.Y - start.Y) * ax.Y) + ((p.Z - start.Z) * ax.Z);
 							if (value < min) { min = value; }
 							if (value > max) { max = value; }
 							touched = true;

@@ -1,7 +1,10 @@
 using Autodesk.Revit.DB;
 using TelbeMex.Core.Config;
 using TelbeMex.Core.Sove;
+using TelbeMex.Core.Yerellestirme;
+using Estimating;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace WallDimensioning
@@ -35,6 +38,61 @@ namespace WallDimensioning
 			return GetCandidates().Where(x => x.Job != null && x.Job.ReportKey() == kind).Select(static x => x.Job.RuleId()).ToList();
 		}
 		public List<long> GetFilteredIds() { return GetCandidates().Where(static x => x.Job != null && x.Job.Selected && x.Job.IsRadiator).Select(static x => x.Job.RuleId()).ToList(); }
+
+		/// <summary>
+		/// Replaces the reveal strips: removes the earlier ones, builds the candidates and places each
+		/// selected job's strips, side strips as walls of wallType on the jambs, lintel and sill strips
+		/// as floors of floorType, each from its plaster face into the wall and keyed
+		/// "marker|room id|SOVE side" after the face's room. Messages and warnings tell the outcome.
+		/// </summary>
+		public void Process(WallType wallType, FloorType floorType)
+		{
+			List<ElementId> earlier = ElementHelpers.GetElementsOfType<Wall>(_doc).Cast<Element>().Concat(ElementHelpers.GetElementsOfType<Floor>(_doc))
+				.Where(static e => StatusCodes.IsSoveCode(WallKeys.ReadWallKey(e))).Select(static e => e.Id).ToList();
+			_messages.Add(Dil.F("Sove_EskiSilindi", ElementHelpers.DeleteElements(_doc, earlier)));
+			SetCandidates(SoveGeometry.BuildSoveCandidates(_doc, _settings));
+			double floorThickness = floorType.GetCompoundStructure().GetWidth();
+			foreach (SoveGeometry.SoveJob job in GetCandidates().Where(static x => x.Job != null && x.Job.Selected).Select(static x => x.Job))
+			{
+				foreach (Strip strip in job.Result.Strips)
+				{
+					// A strip on the left face runs along the normal into the wall; there, looking in, the
+					// viewer's left jamb is at the opening's far end along the wall.
+					bool left = job.Input.Openings.First(f => f.Label == strip.Name).Active;
+					bool side = strip.Side == SoveKenari.SolYan || strip.Side == SoveKenari.SagYan;
+					double along = !side ? job.Along0 : (strip.Side == SoveKenari.SolYan) == left ? job.Along1 - (wallType.Width / 2) : job.Along0 + (wallType.Width / 2);
+					XYZ face = job.Start + (job.Direction * along) + (job.Normal * (left ? -job.Input.Thickness / 2 : job.Input.Thickness / 2));
+					PlacementSpec spec = new PlacementSpec
+					{
+						Origin = new XYZ(face.X, face.Y, SectionMath.ResolveExtent(strip.Side, job.Bottom, job.Top, floorThickness)),
+						Direction = left ? job.Normal : job.Normal.Negate(),
+						Perpendicular = job.Direction,
+						Length = strip.Length,
+						Width = strip.Width
+					};
+					string[] parts = strip.Name.Split('|');
+					string key = WallKeys.FormatKeyWithInlineBuffer(parts[0], long.Parse(parts[1], CultureInfo.InvariantCulture), SoveMarker, strip.Side.ToString());
+					Element created = null;
+					try { created = side ? CreateWall(spec, wallType.Width / 2, wallType, key) : CreateFloor(spec, floorThickness, floorType, key); }
+					catch { }
+					if (created == null)
+					{
+						_warnings.Add(Dil.F("Sove_UretilemeyenSegment", job.RuleId()));
+						continue;
+					}
+					_sivaCreatedElements.Add(created);
+					_plasterCreatedCount++;
+				}
+			}
+			_messages.Add(Dil.F("Sove_Uretildi", _plasterCreatedCount, SumSoveValues()));
+			List<(string Key, List<long> Ids)> notes = new List<(string, List<long>)>
+			{
+				("Sove_KapanisCozulemedi", GetMatchingIds(SoveRet.KapanisDuzlemiCozulemedi).Concat(GetMatchingIds(SoveRet.KapanisKonumuGecersiz)).ToList()),
+				("Sove_KasaTamKapatiyor", GetMatchingIds(SoveRet.KasaTamKapatiyor)),
+				("Sove_YaklasikOlcu", GetFilteredIds())
+			};
+			_warnings.AddRange(notes.Where(static n => n.Ids.Count > 0).Select(static n => Dil.F(n.Key, string.Join(", ", n.Ids))));
+		}
 
 		private static double? ProjectedDistance(Wall wall, XYZ direction, XYZ point)
 		{

@@ -71,7 +71,7 @@ public partial class SivaUretKomutu : KomutTemeli
 
     /// <summary>
     /// Kapsam sorusu ile sonuç penceresi arasındaki iş, tek işlemde: sıva tipleri, bu mahallerin önceki
-    /// sıvasının silinmesi, üretim, birleştirme ve rapor. Hiçbir şey üretilmezse işlem onaylanmaz ve
+    /// sıvasının silinmesi, üretim, birleştirme, söveler ve rapor. Hiçbir şey üretilmezse işlem onaylanmaz ve
     /// rapor modelin değişmediğini söyler.
     /// </summary>
     internal ReportBuilder SivaUret(Document doc, IList<Room> odalar, SivaAyarlari cfg)
@@ -101,7 +101,9 @@ public partial class SivaUretKomutu : KomutTemeli
                 int kolonBirlesim = cfg.KolonDuvarJoin
                     ? uretici.CreatedElements.OfType<Wall>().Sum(d => ElementJoiner.JoinElementWithCategories(doc, d, null, new[] { BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns }))
                     : 0;
-                // The reveal (söve) step for SoveModelle belongs here, before the commit (reveal issue).
+                // Söve şeritleri (SoveModelle), onaydan önce: yanlar duvar, lento ve denizlik tavan sıvası tipinde.
+                SoveProcessor sove = cfg.SoveModelle ? new SoveProcessor(doc, cfg) : null;
+                sove?.Process(duvarTipi, tavanTipi);
                 islem.CommitTransactions();
 
                 rapor.AddLine(Dil.S("Uretim_KullanilanTip"), duvarTipi.Name, tavanTipi.Name, kirisTipi.Name, kirisAltTipi.Name);
@@ -130,6 +132,8 @@ public partial class SivaUretKomutu : KomutTemeli
                 {
                     rapor.AddLine(Dil.S("Uretim_KolonDuvarJoin"), kolonBirlesim);
                 }
+                (sove?.GetMessages() ?? new[] { Dil.S("Sove_Modellenmedi") }).ToList().ForEach(m => rapor.AddLine(m));
+                uyarilar.AddRange(sove?.GetWarnings() ?? new string[0]);
             }
             ReportTable tablo = rapor.AddTable(Dil.S("Uretim_OdaTablosuBaslik"), Dil.S("Uretim_Sutun_Oda"), Dil.S("Uretim_Sutun_Uretilen"),
                 Dil.S("Uretim_Sutun_AtlananSegment"), Dil.S("Uretim_Sutun_KolonSivasi"), Dil.S("Uretim_Sutun_KirisSivasi"), Dil.S("Uretim_Sutun_Tavan"));
