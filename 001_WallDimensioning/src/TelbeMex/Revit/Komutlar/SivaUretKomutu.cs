@@ -27,7 +27,7 @@ public partial class SivaUretKomutu : KomutTemeli
     /// Rooms with zero area are skipped; these are usually unplaced or unenclosed rooms with no
     /// boundary to measure.
     /// </summary>
-    private static System.Collections.Generic.IEnumerable<Room> TumOdalar(Document doc) =>
+    internal static System.Collections.Generic.IEnumerable<Room> TumOdalar(Document doc) =>
         ElementHelpers.GetElementsByCategory(doc, BuiltInCategory.OST_Rooms)
             .OfType<Room>()
             .Where(r => r.Area > 0);
