@@ -62,5 +62,19 @@ namespace TelbeMex.Tests
             Assert.Equal(CsvBolgesi.DilIleAyni, KullaniciTercihi.Csv);
             File.Delete(KullaniciTercihi.DosyaYolu);
         }
+
+        [Fact]
+        public void Ayar_penceresi_aralik_disi_degeri_kaydetmez()
+        {
+            var ayarlar = new SivaAyarlari { SivaKalinlikCm = 3 };
+            Assert.True(SettingsStore.Save(ayarlar));
+            var okunan = SettingsStore.Load();
+            Assert.False(SettingCatalog.WriteValue(okunan, SettingCatalog.FindByName("SivaKalinlikCm"), 50.0));
+            Assert.True(SettingsStore.Save(okunan));
+            SettingsStore.ResetCache();
+            Assert.Equal(3.0, SettingsStore.Load().SivaKalinlikCm);
+            File.Delete(SettingsStore.SettingsFilePath);
+            SettingsStore.ResetCache();
+        }
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using App.Licensing;
-using Estimating;
 using Stubs.LicenseServer;
-using TelbeMex.Core.Config;
 using TelbeMex.Core.Yerellestirme;
 using TelbeMex.Licensing;
 using TelbeMex.Licensing.Yerel;
@@ -111,20 +109,6 @@ namespace TelbeMex.Tests
             LicenseManager.ClearCache();
             Assert.False(FeatureGate.KomutIzni().IsUsable);
             Assert.Equal(1, sunucu.Requests);
-        }
-
-        [Fact]
-        public void Ayar_penceresi_aralik_disi_degeri_kaydetmez()
-        {
-            var ayarlar = new SivaAyarlari { SivaKalinlikCm = 3 };
-            Assert.True(SettingsStore.Save(ayarlar));
-            var okunan = SettingsStore.Load();
-            Assert.False(SettingCatalog.WriteValue(okunan, SettingCatalog.FindByName("SivaKalinlikCm"), 50.0));
-            Assert.True(SettingsStore.Save(okunan));
-            SettingsStore.ResetCache();
-            Assert.Equal(3.0, SettingsStore.Load().SivaKalinlikCm);
-            System.IO.File.Delete(SettingsStore.SettingsFilePath);
-            SettingsStore.ResetCache();
         }
     }
 }
