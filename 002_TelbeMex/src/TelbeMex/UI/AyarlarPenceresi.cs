@@ -96,20 +96,7 @@ public static class AyarlarPenceresi
             pencere.Close();
         };
 
-        var dugmeler = new StackPanel
-        {
-            Orientation = Orientation.Horizontal,
-            HorizontalAlignment = HorizontalAlignment.Right,
-            Margin = new Thickness(20, 10, 20, 16)
-        };
-        dugmeler.Children.Add(varsayilanDugme);
-        dugmeler.Children.Add(iptalDugme);
-        dugmeler.Children.Add(kaydetDugme);
-        var govde = new DockPanel();
-        DockPanel.SetDock(dugmeler, Dock.Bottom);
-        govde.Children.Add(dugmeler);
-        govde.Children.Add(new ScrollViewer { Content = icerik, VerticalScrollBarVisibility = ScrollBarVisibility.Auto });
-        pencere.Content = govde;
+        pencere.Content = Tema.DugmeliGovde(icerik, varsayilanDugme, iptalDugme, kaydetDugme);
         pencere.ShowDialog();
     }
 

@@ -58,24 +58,7 @@ public static partial class SonucPenceresi
         kopyala.Click += durum.CopyToClipboard;
         kapat.Click += durum.OnCloseClicked;
         kapat.IsCancel = true;
-        var dugmeler = new StackPanel
-        {
-            Orientation = Orientation.Horizontal,
-            HorizontalAlignment = HorizontalAlignment.Right,
-            Margin = new Thickness(20, 10, 20, 16)
-        };
-        dugmeler.Children.Add(kopyala);
-        dugmeler.Children.Add(kapat);
-        var govde = new DockPanel();
-        DockPanel.SetDock(dugmeler, Dock.Bottom);
-        govde.Children.Add(dugmeler);
-        govde.Children.Add(new ScrollViewer
-        {
-            Content = icerik,
-            VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
-            HorizontalScrollBarVisibility = ScrollBarVisibility.Auto
-        });
-        durum.Window.Content = govde;
+        durum.Window.Content = Tema.DugmeliGovde(icerik, kopyala, kapat);
         durum.Window.ShowDialog();
     }
 

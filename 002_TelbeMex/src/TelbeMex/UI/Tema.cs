@@ -110,4 +110,26 @@ internal static class Tema
         Padding = new Thickness(12),
         Child = icerik
     };
+
+    /// <summary>Kayan içerik, altında sağa yaslı düğme satırı.</summary>
+    public static DockPanel DugmeliGovde(System.Windows.UIElement icerik, params Button[] dugmeler)
+    {
+        var satir = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            HorizontalAlignment = HorizontalAlignment.Right,
+            Margin = new Thickness(20, 10, 20, 16)
+        };
+        foreach (var dugme in dugmeler) satir.Children.Add(dugme);
+        var govde = new DockPanel();
+        DockPanel.SetDock(satir, Dock.Bottom);
+        govde.Children.Add(satir);
+        govde.Children.Add(new ScrollViewer
+        {
+            Content = icerik,
+            VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+            HorizontalScrollBarVisibility = ScrollBarVisibility.Auto
+        });
+        return govde;
+    }
 }
