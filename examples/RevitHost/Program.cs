@@ -19,7 +19,7 @@ namespace RevitHost
             // The manifest's Assembly is relative to the manifest's folder.
             string manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelbeMex.addin");
             XElement addIn = XDocument.Load(manifest).Root.Element("AddIn");
-            string assembly = Path.Combine(Path.GetDirectoryName(manifest), addIn.Element("Assembly").Value.Replace('\\', Path.DirectorySeparatorChar));
+            string assembly = Path.Combine(Path.GetDirectoryName(manifest), addIn.Element("Assembly").Value);
             var application = (IExternalApplication)Assembly.LoadFrom(assembly).CreateInstance(addIn.Element("FullClassName").Value);
 
             var uiApplication = new UIControlledApplication();
