@@ -335,7 +335,8 @@ namespace Autodesk.Revit.DB
             TypeId = doc.Elements.OfType<DimensionType>().FirstOrDefault(t => t.StyleType == DimensionStyleType.Linear)?.Id ?? ElementId.InvalidElementId;
         }
 
-        internal Line Curve { get; }
+        /// <summary>test-only: the line the dimension was placed on.</summary>
+        public Line Curve { get; }
         public ReferenceArray References { get; }
 
         public DimensionType DimensionType

@@ -96,6 +96,8 @@ namespace TelbeMex.Tests
             // Bina zinciri planı uçtan uca keser; orta eksendeki kolonun iki yüzünü de gösterir.
             Assert.Equal(3, bina.Count);
             Assert.Contains(bina, d => Referanslar(d).SetEquals(new[] { m.Guney.Id.Value, m.Kolon.Id.Value, m.Kuzey.Id.Value }));
+            // Güney duvara bağlı zincir plan merkezinden uzağa, duvarın dış yüzünden çizgi ofseti kadar dışarı kayar.
+            Assert.Contains(bina, d => System.Math.Abs(d.Curve.GetEndPoint(0).Y + 0.5 + UnitConverter.FromCentimeters(cfg.IcOlcuBinaCizgiOfsetCm)) < 1e-6);
             var dis = Olculer(m, cfg.DisOlcuTipAdi);
             // Dört cephenin her biri için zincir ve toplam ölçü.
             Assert.Equal(8, dis.Count);

@@ -102,8 +102,8 @@ public static class LayoutBuilder
 
     public static Dictionary<string, List<Interval>> SampleSideIntervals(Room room, BoundingBoxData frame, double clearance, double step = 0.8)
     {
-        // Samples 0.33 above the wall bottom so the test point sits inside the room volume rather
-        // than on the floor plane.
+        // Samples 0.33 below the frame's bottom (a beam's underside, for RoomWallBuilder) so the
+        // test point sits inside the room volume under it rather than on its bottom face.
         double sampleZ = frame.MaxY - 0.33;
         Dictionary<string, double> offsets = new Dictionary<string, double>();
         // Each side is probed 1.5 clearances beyond the outermost face, so a clearance of 0.2

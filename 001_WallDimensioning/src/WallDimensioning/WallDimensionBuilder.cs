@@ -396,7 +396,7 @@ namespace WallDimensioning
                 // The line moves away from the element center: if it lies above or right of the
                 // center it moves further out by +1, and if below or left by -1. When there is no
                 // center it always moves by +1.
-                double sign = span.Extent.HasValue && span.Extent.Value < linePosition ? -1 : 1;
+                double sign = span.Extent.HasValue && span.Extent.Value > linePosition ? -1 : 1;
                 // The offset is added on top of the anchor half-width, so a wall line clears the
                 // wall face.
                 linePosition += sign * (span.Maximum + offset);

@@ -54,7 +54,7 @@ namespace Estimating
                             Rule = olcumKurali,
                             AreaThresholdM2 = 2.5,
                             DropsAtEdges = false,
-                            SourceNote = ""
+                            SourceNote = DinSourceNote
                         };
                         return result3;
                     }

@@ -106,12 +106,13 @@ public static partial class SonucPenceresi
         {
             try
             {
-                // Any exception from building the text or setting the clipboard is caught and
-                // ignored, and the window stays open.
+                // A failure to build the text or to set the clipboard is shown, and the window
+                // stays open.
                 Clipboard.SetText(Report.ToText());
             }
-            catch
+            catch (System.Exception ex)
             {
+                Mesaj.Hata(Dil.F("Hata_KomutTamamlanamadi", Dil.S("Ortak_PanoyaKopyala"), ex.Message));
             }
         }
 
