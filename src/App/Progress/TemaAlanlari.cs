@@ -81,13 +81,13 @@ namespace App.Progress
             deger = 0;
             if (string.IsNullOrWhiteSpace(metin)) return false;
             // Inner spaces are removed too, so "1 234" parses as 1234.
-            var t = metin.Trim().Replace(" ", "");
+            var temiz = metin.Trim().Replace(" ", "");
             // Hem 1.5 hem 1,5 biçimini kabul et; binlik ayracı varsa en sağdakini ondalık say.
-            int son = Math.Max(t.LastIndexOf('.'), t.LastIndexOf(','));
-            if (son >= 0) t = t.Substring(0, son).Replace(".", "").Replace(",", "") + "." + t.Substring(son + 1);
+            int son = Math.Max(temiz.LastIndexOf('.'), temiz.LastIndexOf(','));
+            if (son >= 0) temiz = temiz.Substring(0, son).Replace(".", "").Replace(",", "") + "." + temiz.Substring(son + 1);
             // After normalizing, the text is parsed with the invariant culture, so the result does
             // not depend on the user's regional settings.
-            return double.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out deger);
+            return double.TryParse(temiz, NumberStyles.Float, CultureInfo.InvariantCulture, out deger);
         }
     }
 
@@ -96,10 +96,10 @@ namespace App.Progress
     {
         private TextBox _metin;
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
-            var s = CreateRow();
-            s.Children.Add(Tema.Metin(GetLabel(), null, true));
+            var kok = CreateRow();
+            kok.Children.Add(Tema.Metin(GetLabel(), null, true));
             var satir = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 0) };
             _metin = new TextBox { Width = 110, Padding = new Thickness(6, 4, 6, 4) };
             satir.Children.Add(_metin);
@@ -110,19 +110,19 @@ namespace App.Progress
             aralik.Margin = new Thickness(10, 6, 0, 0);
             aralik.FontSize = 12;
             satir.Children.Add(aralik);
-            s.Children.Add(satir);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            SetView(s);
-            LoadValue(a);
+            kok.Children.Add(satir);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            SetView(kok);
+            LoadValue(ayarlar);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
-            object deger = SettingCatalog.ReadValue(a, GetBinding());
+            object deger = SettingCatalog.ReadValue(ayarlar, GetBinding());
             _metin.Text = AyarlarPenceresi.Sayi(Convert.ToDouble(deger, CultureInfo.InvariantCulture));
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             double sayi;
             // Input is checked in order: parse, then range, then write. Nothing is stored unless
@@ -131,7 +131,7 @@ namespace App.Progress
             if (!SettingCatalog.IsInRange(GetBinding(), sayi))
                 return Dil.F("Ayar_AralikDisi", GetLabel(), AyarlarPenceresi.Sayi(GetBinding().Minimum), AyarlarPenceresi.Sayi(GetBinding().Maximum), GetBinding().Text ?? "");
             // A rejected write reports the same not-a-number message as a parse failure.
-            if (!SettingCatalog.WriteValue(a, GetBinding(), sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
+            if (!SettingCatalog.WriteValue(ayarlar, GetBinding(), sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
             return null;
         }
 
@@ -143,10 +143,10 @@ namespace App.Progress
     {
         private TextBox _metin;
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
-            var s = CreateRow();
-            s.Children.Add(Tema.Metin(GetLabel(), null, true));
+            var kok = CreateRow();
+            kok.Children.Add(Tema.Metin(GetLabel(), null, true));
             _metin = new TextBox
             {
                 Margin = new Thickness(0, 4, 0, 0),
@@ -155,15 +155,15 @@ namespace App.Progress
                 HorizontalAlignment = HorizontalAlignment.Left,
                 MinWidth = 320
             };
-            s.Children.Add(_metin);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            SetView(s);
-            LoadValue(a);
+            kok.Children.Add(_metin);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            SetView(kok);
+            LoadValue(ayarlar);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
-            _metin.Text = SettingCatalog.ReadValue(a, GetBinding()) as string ?? "";
+            _metin.Text = SettingCatalog.ReadValue(ayarlar, GetBinding()) as string ?? "";
         }
 
         public override void SetText(string metin)
@@ -171,12 +171,12 @@ namespace App.Progress
             _metin.Text = metin ?? "";
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             var metin = (_metin.Text ?? "").Trim();
             // Text is trimmed first, so input of only spaces counts as empty and is rejected.
             if (metin.Length == 0) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
-            if (!SettingCatalog.WriteValue(a, GetBinding(), metin)) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
+            if (!SettingCatalog.WriteValue(ayarlar, GetBinding(), metin)) return Dil.F("Ayar_BosBirakilamaz", GetLabel());
             return null;
         }
 
@@ -188,30 +188,30 @@ namespace App.Progress
     {
         private CheckBox _kutu;
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
-            var s = CreateRow();
+            var kok = CreateRow();
             _kutu = new CheckBox
             {
                 Content = GetLabel(),
                 FontWeight = FontWeights.SemiBold,
                 Margin = new Thickness(0, 4, 0, 0)
             };
-            s.Children.Add(_kutu);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            SetView(s);
-            LoadValue(a);
+            kok.Children.Add(_kutu);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            SetView(kok);
+            LoadValue(ayarlar);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
-            _kutu.IsChecked = Convert.ToBoolean(SettingCatalog.ReadValue(a, GetBinding()));
+            _kutu.IsChecked = Convert.ToBoolean(SettingCatalog.ReadValue(ayarlar, GetBinding()));
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             // An indeterminate checkbox (IsChecked null) is saved as false.
-            SettingCatalog.WriteValue(a, GetBinding(), _kutu.IsChecked == true);
+            SettingCatalog.WriteValue(ayarlar, GetBinding(), _kutu.IsChecked == true);
             return null;
         }
     }
@@ -222,15 +222,15 @@ namespace App.Progress
         private ComboBox _liste;
         private Array _degerler;
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
             Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType;
             // The enum values are kept in declaration order, so a combo index maps directly to
             // _degerler.
             _degerler = Enum.GetValues(tur);
 
-            var s = CreateRow();
-            s.Children.Add(Tema.Metin(GetLabel(), null, true));
+            var kok = CreateRow();
+            kok.Children.Add(Tema.Metin(GetLabel(), null, true));
             _liste = new ComboBox
             {
                 Margin = new Thickness(0, 4, 0, 0),
@@ -238,16 +238,16 @@ namespace App.Progress
                 HorizontalAlignment = HorizontalAlignment.Left,
                 MinWidth = 380
             };
-            foreach (var d in _degerler) _liste.Items.Add(Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), d)));
-            s.Children.Add(_liste);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            SetView(s);
-            LoadValue(a);
+            foreach (var deger in _degerler) _liste.Items.Add(Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), deger)));
+            kok.Children.Add(_liste);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            SetView(kok);
+            LoadValue(ayarlar);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
-            var deger = SettingCatalog.ReadValue(a, GetBinding());
+            var deger = SettingCatalog.ReadValue(ayarlar, GetBinding());
             for (int i = 0; i < _degerler.Length; i++)
             {
                 if (Equals(_degerler.GetValue(i), deger)) { _liste.SelectedIndex = i; return; }
@@ -257,12 +257,12 @@ namespace App.Progress
             _liste.SelectedIndex = 0;
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             int i = _liste.SelectedIndex;
             // With no selection, nothing is written and the stored value stays as it was.
             if (i < 0 || i >= _degerler.Length) return null;
-            SettingCatalog.FindProperty(GetBinding()).SetValue(a, _degerler.GetValue(i));
+            SettingCatalog.FindProperty(GetBinding()).SetValue(ayarlar, _degerler.GetValue(i));
             return null;
         }
     }
@@ -278,13 +278,13 @@ namespace App.Progress
         /// </summary>
         private List<object> _sira = new List<object>();
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
             Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType.GetElementType();
             _secenekler = Enum.GetValues(tur);
 
-            var s = CreateRow();
-            s.Children.Add(Tema.Metin(GetLabel(), null, true));
+            var kok = CreateRow();
+            kok.Children.Add(Tema.Metin(GetLabel(), null, true));
             var satir = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 0) };
             _liste = new ListBox
             {
@@ -304,42 +304,42 @@ namespace App.Progress
             oklar.Children.Add(yukari);
             oklar.Children.Add(asagi);
             satir.Children.Add(oklar);
-            s.Children.Add(satir);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S("Ayar_BboxUyari")));
-            SetView(s);
-            LoadValue(a);
+            kok.Children.Add(satir);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S("Ayar_BboxUyari")));
+            SetView(kok);
+            LoadValue(ayarlar);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
             _liste.Items.Clear();
-            var secili = SettingCatalog.ReadValue(a, GetBinding()) as Array;
+            var secili = SettingCatalog.ReadValue(ayarlar, GetBinding()) as Array;
             var gorulen = new List<object>();
             if (secili != null)
             {
                 // The stored selection is shown first, in its saved order.
-                foreach (var d in secili)
+                foreach (var deger in secili)
                 {
-                    _liste.Items.Add(Etiket(d));
-                    gorulen.Add(d);
+                    _liste.Items.Add(Etiket(deger));
+                    gorulen.Add(deger);
                 }
             }
             // Every enum value not already shown is added after the stored ones. With stored [C,
             // A] and options A, B, C, the list becomes C, A, B.
-            foreach (var d in _secenekler)
+            foreach (var deger in _secenekler)
             {
-                if (gorulen.Contains(d)) continue;
-                _liste.Items.Add(Etiket(d));
-                gorulen.Add(d);
+                if (gorulen.Contains(deger)) continue;
+                _liste.Items.Add(Etiket(deger));
+                gorulen.Add(deger);
             }
             // _sira is replaced only after the list is rebuilt, so both stay the same length.
             _sira = gorulen;
             if (_liste.Items.Count > 0) _liste.SelectedIndex = 0;
         }
 
-        private string Etiket(object d)
-                => Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), d));
+        private string Etiket(object deger)
+                => Dil.S(SettingCatalog.BuildOptionKey(GetBinding(), deger));
 
         private void Tasi(int yon)
         {
@@ -358,14 +358,14 @@ namespace App.Progress
             _liste.SelectedIndex = j;
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             Type tur = SettingCatalog.FindProperty(GetBinding()).PropertyType.GetElementType();
             // Every entry in the list is saved, in the displayed order, as a new array of the
             // property's element type.
             var yeni = Array.CreateInstance(tur, _sira.Count);
             for (int i = 0; i < _sira.Count; i++) yeni.SetValue(_sira[i], i);
-            SettingCatalog.FindProperty(GetBinding()).SetValue(a, yeni);
+            SettingCatalog.FindProperty(GetBinding()).SetValue(ayarlar, yeni);
             return null;
         }
 
@@ -381,14 +381,14 @@ namespace App.Progress
     {
         private readonly List<KeyValuePair<string, TextBox>> _alanlar = new List<KeyValuePair<string, TextBox>>();
 
-        protected override void BuildEditor(SivaAyarlari a)
+        protected override void BuildEditor(SivaAyarlari ayarlar)
         {
             // Rows are built only for the keys present when the card is created. Later LoadValue
             // and save calls touch only those keys.
-            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
+            var sozluk = SettingCatalog.ReadValue(ayarlar, GetBinding()) as Dictionary<string, string>;
 
-            var s = CreateRow();
-            s.Children.Add(Tema.Metin(GetLabel(), null, true));
+            var kok = CreateRow();
+            kok.Children.Add(Tema.Metin(GetLabel(), null, true));
 
             var tablo = new Grid { Margin = new Thickness(0, 6, 0, 0) };
             tablo.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(210) });
@@ -401,7 +401,7 @@ namespace App.Progress
                 : Dil.S("Ayar_PozAdSutunu"), Tema.Soluk, true));
             int satir = 1;
             // A missing dictionary gives a table with only the header row.
-            foreach (KeyValuePair<string, string> kv in v ?? new Dictionary<string, string>())
+            foreach (KeyValuePair<string, string> kv in sozluk ?? new Dictionary<string, string>())
             {
                 tablo.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 Hucrele(tablo, satir, 0, Tema.Metin(kv.Key, null, false));
@@ -416,9 +416,9 @@ namespace App.Progress
                 _alanlar.Add(new KeyValuePair<string, TextBox>(kv.Key, metin));
                 satir++;
             }
-            s.Children.Add(tablo);
-            s.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
-            SetView(s);
+            kok.Children.Add(tablo);
+            kok.Children.Add(AyarlarPenceresi.Aciklama(Dil.S(GetBinding().DescriptionKey)));
+            SetView(kok);
         }
 
         private string VarsayilanDeger(string anahtar)
@@ -437,21 +437,21 @@ namespace App.Progress
             tablo.Children.Add(oge);
         }
 
-        public override void LoadValue(SivaAyarlari a)
+        public override void LoadValue(SivaAyarlari ayarlar)
         {
-            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
+            var sozluk = SettingCatalog.ReadValue(ayarlar, GetBinding()) as Dictionary<string, string>;
             foreach (KeyValuePair<string, TextBox> kv in _alanlar)
-                kv.Value.Text = v != null && v.TryGetValue(kv.Key, out var d) ? d ?? "" : "";
+                kv.Value.Text = sozluk != null && sozluk.TryGetValue(kv.Key, out var deger) ? deger ?? "" : "";
         }
 
-        public override string ValidateAndSave(SivaAyarlari a)
+        public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
             // Edits are written into the dictionary returned by Oku, with values trimmed. Empty
             // text is stored as an empty string, not rejected.
-            var v = SettingCatalog.ReadValue(a, GetBinding()) as Dictionary<string, string>;
+            var sozluk = SettingCatalog.ReadValue(ayarlar, GetBinding()) as Dictionary<string, string>;
             // With no dictionary stored, nothing is saved and no error is reported.
-            if (v == null) return null;
-            foreach (KeyValuePair<string, TextBox> kv in _alanlar) v[kv.Key] = (kv.Value.Text ?? "").Trim();
+            if (sozluk == null) return null;
+            foreach (KeyValuePair<string, TextBox> kv in _alanlar) sozluk[kv.Key] = (kv.Value.Text ?? "").Trim();
             return null;
         }
     }
