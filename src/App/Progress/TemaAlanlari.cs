@@ -299,8 +299,8 @@ namespace App.Progress
             var asagi = Tema.Dugme(Dil.S("Ayar_Asagi"), false);
             yukari.Margin = new Thickness(0, 0, 0, 6);
             asagi.Margin = new Thickness(0);
-            yukari.Click += new RoutedEventHandler(this.YukariTiklandi);
-            asagi.Click += new RoutedEventHandler(this.AsagiTiklandi);
+            yukari.Click += YukariTiklandi;
+            asagi.Click += AsagiTiklandi;
             oklar.Children.Add(yukari);
             oklar.Children.Add(asagi);
             satir.Children.Add(oklar);
