@@ -446,7 +446,7 @@ namespace App.Progress
 
         public override string ValidateAndSave(SivaAyarlari ayarlar)
         {
-            // Edits are written into the dictionary returned by Oku, with values trimmed. Empty
+            // Edits are written into the dictionary returned by ReadValue, with values trimmed. Empty
             // text is stored as an empty string, not rejected.
             var sozluk = SettingCatalog.ReadValue(ayarlar, GetBinding()) as Dictionary<string, string>;
             // With no dictionary stored, nothing is saved and no error is reported.
