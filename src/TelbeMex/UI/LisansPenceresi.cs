@@ -77,7 +77,7 @@ public static partial class LisansPenceresi
             BorderBrush = Tema.Cizgi
         };
         kok.Children.Add(durum.KeyTextBox);
-        var ipucu = Tema.Metin(Dil.F("Lisans_AnahtarYapistir", new object[] { 2 }), Tema.Soluk);
+        var ipucu = Tema.Metin(Dil.F("Lisans_AnahtarYapistir", new object[] { LicenseClient.DefaultActivationLimit }), Tema.Soluk);
         ipucu.FontSize = 12;
         ipucu.Margin = new Thickness(2, 6, 0, 0);
         kok.Children.Add(ipucu);
