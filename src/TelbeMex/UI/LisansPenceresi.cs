@@ -77,7 +77,7 @@ public static partial class LisansPenceresi
             BorderBrush = Tema.Cizgi
         };
         kok.Children.Add(durum.KeyTextBox);
-        var ipucu = Tema.Metin(Dil.F("Lisans_AnahtarYapistir", new object[] { LicenseClient.DefaultActivationLimit }), Tema.Soluk);
+        var ipucu = Tema.Metin(Dil.F("Lisans_AnahtarYapistir", LicenseClient.DefaultActivationLimit), Tema.Soluk);
         ipucu.FontSize = 12;
         ipucu.Margin = new Thickness(2, 6, 0, 0);
         kok.Children.Add(ipucu);
@@ -104,7 +104,7 @@ public static partial class LisansPenceresi
         siparisSatiri.Inlines.Add(siparis);
         kok.Children.Add(siparisSatiri);
 
-        var destekSatiri = Tema.Metin(Dil.F("Lisans_DestekSatiri", new object[] { "support@vendor.example" }), Tema.Soluk);
+        var destekSatiri = Tema.Metin(Dil.F("Lisans_DestekSatiri", "support@vendor.example"), Tema.Soluk);
         destekSatiri.FontSize = 12;
         destekSatiri.Margin = new Thickness(2, 4, 0, 0);
         kok.Children.Add(destekSatiri);
@@ -157,7 +157,7 @@ public static partial class LisansPenceresi
         }
         catch (Exception hata)
         {
-            Logger.AppendLine("Bağlantı açılamadı: {0}", new object[] { hata.Message });
+            Logger.AppendLine("Bağlantı açılamadı: {0}", hata.Message);
         }
     }
 
