@@ -110,7 +110,7 @@ public static partial class LisansPenceresi
         kok.Children.Add(destekSatiri);
 
         // Altta butonlar
-        var altRow = new StackPanel
+        var altSatir = new StackPanel
         {
             Orientation = System.Windows.Controls.Orientation.Horizontal,
             HorizontalAlignment = HorizontalAlignment.Right,
@@ -119,10 +119,10 @@ public static partial class LisansPenceresi
         durum.RemoveDeviceButton = Tema.Dugme(Dil.S("Lisans_CihaziCikar"));
         var kapatDugme = Tema.Dugme(Dil.S("Ortak_Kapat"));
         durum.ActivateButton = Tema.Dugme(Dil.S("Lisans_Etkinlestir"), birincil: true);
-        altRow.Children.Add(durum.RemoveDeviceButton);
-        altRow.Children.Add(kapatDugme);
-        altRow.Children.Add(durum.ActivateButton);
-        kok.Children.Add(altRow);
+        altSatir.Children.Add(durum.RemoveDeviceButton);
+        altSatir.Children.Add(kapatDugme);
+        altSatir.Children.Add(durum.ActivateButton);
+        kok.Children.Add(altSatir);
 
         // The trial handler is attached only when the trial card was built.
         if (durum.TrialStartButton != null)

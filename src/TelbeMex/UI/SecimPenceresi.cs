@@ -31,15 +31,15 @@ public static class SecimPenceresi
             BorderBrush = Tema.Cizgi,
             Background = Tema.Kart
         };
-        foreach (string s in secenekler)
-            liste.Items.Add(new ListBoxItem { Content = s, Padding = new Thickness(8, 6, 8, 6) });
+        foreach (string secenek in secenekler)
+            liste.Items.Add(new ListBoxItem { Content = secenek, Padding = new Thickness(8, 6, 8, 6) });
         // An out-of-range default selects the first item. For example, a default of 5 with 3
         // options selects index 0.
         liste.SelectedIndex = varsayilan >= 0 && varsayilan < secenekler.Count ? varsayilan : 0;
         panel.Children.Add(liste);
 
         int? sonuc = null;
-        var row = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+        var satir = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
         var iptal = Tema.Dugme(Dil.S("Ortak_Iptal"));
         var tamam = Tema.Dugme(Dil.S("Ortak_Tamam"), birincil: true);
         // Closing from the title bar also leaves sonuc null, so it counts as cancel.
@@ -55,9 +55,9 @@ public static class SecimPenceresi
             // A double-click with no selection leaves the window open.
             if (liste.SelectedIndex >= 0) { sonuc = liste.SelectedIndex; pencere.Close(); }
         };
-        row.Children.Add(iptal);
-        row.Children.Add(tamam);
-        panel.Children.Add(row);
+        satir.Children.Add(iptal);
+        satir.Children.Add(tamam);
+        panel.Children.Add(satir);
 
         pencere.Content = panel;
         tamam.IsDefault = true;

@@ -79,7 +79,7 @@ public static partial class SonucPenceresi
     /// </summary>
     private static UIElement Hucre(string metin, int satir, int sutun, bool basliktir = false)
     {
-        var tb = new TextBlock
+        var yazi = new TextBlock
         {
             Text = metin ?? "",
             Margin = new Thickness(9, 5, 9, 5),
@@ -88,7 +88,7 @@ public static partial class SonucPenceresi
         };
         var sinir = new Border
         {
-            Child = tb,
+            Child = yazi,
             BorderBrush = Tema.Cizgi,
             BorderThickness = new Thickness(0, 0, 0, basliktir ? 1 : 0)
         };
