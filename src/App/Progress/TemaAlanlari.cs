@@ -483,7 +483,7 @@ namespace App.Progress
             {
                 // Setting Owner through WindowInteropHelper links the WPF window to a native
                 // handle that has no WPF Window object.
-                var yardimci = new WindowInteropHelper(pencere) { Owner = GetOwner() };
+                new WindowInteropHelper(pencere) { Owner = GetOwner() };
                 // CenterOwner is set only after the owner is assigned, so it is never applied to a
                 // window without an owner.
                 pencere.WindowStartupLocation = WindowStartupLocation.CenterOwner;
