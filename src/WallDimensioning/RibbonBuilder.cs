@@ -30,9 +30,9 @@ public sealed class RibbonItem
 	public string Text => TelbeMex.Core.Yerellestirme.Dil.S(TextKey);
 
 	/// <summary>
-	/// Despite its name this returns the localized tooltip text for TooltipKey.
+	/// The localized tooltip text for TooltipKey.
 	/// </summary>
-	public string SolidContainment => TelbeMex.Core.Yerellestirme.Dil.S(TooltipKey);
+	public string Tooltip => TelbeMex.Core.Yerellestirme.Dil.S(TooltipKey);
 
 	public string Description => TelbeMex.Core.Yerellestirme.Dil.S(DescriptionKey);
 }

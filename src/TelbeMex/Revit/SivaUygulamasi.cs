@@ -43,7 +43,7 @@ public partial class SivaUygulamasi : IExternalApplication
 				acilirEklendi = true;
 			}
 			var buton = (PushButton)panel.AddItem(new PushButtonData(oge.Name, oge.Text, derleme, oge.CommandType));
-			buton.ToolTip = oge.SolidContainment;
+			buton.ToolTip = oge.Tooltip;
 			buton.LongDescription = oge.Description;
 			buton.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, YardimAdresi()));
 			IkonlariUygula(buton, oge.Name, koyu);
