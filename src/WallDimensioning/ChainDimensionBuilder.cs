@@ -5,10 +5,10 @@ using Autodesk.Revit.DB;
 
 namespace WallDimensioning
 {
-    // 墙段连续尺寸：以两端相交墙为端点，中间加入墙面 / 障碍物的参照。
+    // Chain dimensions of wall segments: the crossing walls at both ends are the end points, with references to wall faces / obstacles added in between.
     public static class ChainDimensionBuilder
     {
-        // 按 墙 Id + 法向 + 所在位置 分组，保持首次出现的顺序。
+        // Groups by wall Id + normal + position, keeping the order of first appearance.
         public static List<List<BoundarySegmentInfo>> GroupWallsByLocation(List<BoundarySegmentInfo> segments)
         {
             var groupsByKey = new Dictionary<string, List<BoundarySegmentInfo>>();
@@ -48,7 +48,7 @@ namespace WallDimensioning
             return groups;
         }
 
-        // 在墙组两端各找最近的一堵垂直相交墙，取其面作为端点参照。
+        // At each end of the wall group finds the nearest perpendicular crossing wall and takes its face as the end reference.
         public static List<OffsetReference> FindNearestReferences(List<BoundarySegmentInfo> segments, List<BoundarySegmentInfo> group)
         {
             BoundarySegmentInfo first = group[0];
@@ -125,7 +125,7 @@ namespace WallDimensioning
             return references;
         }
 
-        // 为至少 3 段的边界组生成连续尺寸数据：两端参照之间至少有一个内部参照。
+        // Builds chain dimension data for boundary groups of at least 3 segments: at least one inner reference between the two end references.
         public static List<SegmentGroup> BuildWallChains(List<List<BoundarySegmentInfo>> boundaryGroups, double mergeTolerance, IList<Element> obstacles = null, double searchRange = 0)
         {
             var chains = new List<SegmentGroup>();
@@ -190,7 +190,7 @@ namespace WallDimensioning
             return chains;
         }
 
-        // 沿墙段方向创建连续尺寸，尺寸线沿法向偏移 offset。
+        // Creates the chain dimension along the wall segment's direction, the dimension line shifted by offset along the normal.
         public static (Dimension, string) CreateChainDimension(Document doc, View view, SegmentGroup group, DimensionType dimensionType, double elevation, double offset)
         {
             BoundarySegmentInfo segment = group.Segment;

@@ -7,10 +7,10 @@ using Autodesk.Revit.DB.Architecture;
 
 namespace WallDimensioning
 {
-    // 墙 / 柱 轴向尺寸线的识别与生成。
+    // Finds and makes the axis-aligned dimension lines of walls / columns.
     public static class WallDimensionBuilder
     {
-        // 收集本视图中参与标注的墙（排除幕墙、指定类型名前缀、非直线墙）以及柱与结构柱。
+        // Collects the walls in this view that take part in dimensioning (leaving out curtain walls, the given type name prefix and non-straight walls), and the columns and structural columns.
         public static List<Element> CollectWallsForDimensioning(Document doc, View view, string excludedTypePrefix)
         {
             var elements = new List<Element>();
@@ -55,7 +55,7 @@ namespace WallDimensioning
             return elements;
         }
 
-        // 取得尺寸线的候选位置：与方向平行的墙起点 + 房间定位点，按容差去重后按位置升序。
+        // Gets the candidate positions of dimension lines: start points of walls parallel to the direction + room location points, duplicates within tolerance removed, in ascending order of position.
         private static List<AnchorPoint> CollectAnchorPoints(Document doc, View view, List<Element> elements, XYZ direction, XYZ perpendicular, double tolerance, double minWallLength)
         {
             var anchors = new List<AnchorPoint>();
@@ -146,7 +146,7 @@ namespace WallDimensioning
             return distinct;
         }
 
-        // 沿 X / Y 两个方向生成尺寸线：房间定位点在若干步长内寻找命中面最多的位置。
+        // Builds dimension lines along the X / Y directions: around a room location point, the position hitting the most faces within a number of steps is sought.
         public static List<LinearSpan> BuildDimensionLines(Document doc, View view, List<Element> elements, double searchRange, double mergeTolerance, double roomStep, int roomStepCount, double anchorTolerance, double minWallLength, int minReferenceCount, double minSpanRatio, double overlapTolerance)
         {
             var result = new List<LinearSpan>();
@@ -250,7 +250,7 @@ namespace WallDimensioning
                         }
                     }
 
-                    // 未触及墙柱且跨度过短的尺寸线不保留
+                    // A dimension line that touches no wall or column and spans too short is not kept
                     if (!touchesStructure && extentLength > 0 && span < extentLength * minSpanRatio)
                         continue;
 
@@ -285,7 +285,7 @@ namespace WallDimensioning
             return result;
         }
 
-        // 去掉参照点已全部被另一条（参照更多、跨度更长的）尺寸线覆盖的尺寸线。
+        // Removes the dimension lines whose references are all covered by another (with more references, a longer span) dimension line.
         public static List<LinearSpan> RemoveOverlappingDimensions(List<LinearSpan> spans, double tolerance)
         {
             var kept = new List<LinearSpan>();
@@ -323,7 +323,7 @@ namespace WallDimensioning
             return kept;
         }
 
-        // 将每条尺寸线拆成相邻参照之间的分段。
+        // Splits each dimension line into the segments between adjacent references.
         public static List<AxisSegment> GetAxisSegments(List<LinearSpan> spans)
         {
             var segments = new List<AxisSegment>();
@@ -351,7 +351,7 @@ namespace WallDimensioning
             return segments;
         }
 
-        // 判断墙段对是否已由同方向的某一分段标注过。
+        // Tells whether a wall segment pair is already dimensioned by some segment in the same direction.
         public static bool IsSegmentCovered(List<AxisSegment> segments, WallSegmentPair pair, double tolerance)
         {
             int orientation = Math.Abs(pair.First.Normal.X) > 0.5 ? 0 : 1;
@@ -371,7 +371,7 @@ namespace WallDimensioning
             return false;
         }
 
-        // 按尺寸线数据创建尺寸；offset > 0 时向外侧偏移。
+        // Creates the dimension from the dimension line data; when offset > 0 it is shifted outward.
         public static (Dimension, string) CreateDimension(Document doc, View view, LinearSpan span, DimensionType dimensionType, double elevation, double offset)
         {
             XYZ direction = span.Origin;
