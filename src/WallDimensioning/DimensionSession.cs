@@ -560,7 +560,7 @@ namespace WallDimensioning
                 List<OffsetReference> references = line.References;
                 BuildingRows.Add(new[]
                 {
-                    Math.Abs(line.Origin.X) > 0.5 ? "X" : "Y",
+                    Math.Abs(line.Direction.X) > 0.5 ? "X" : "Y",
                     (references.Count - 1).ToString(Dil.Bicim()),
                     FormatCm(references[references.Count - 1].Offset - references[0].Offset),
                 });
@@ -692,11 +692,11 @@ namespace WallDimensioning
 
     public sealed class LinearSpan
     {
-        public XYZ Origin;
-        public XYZ Axis;
-        public double Minimum;
-        public double Maximum;
-        public double? Extent;
+        public XYZ Direction;
+        public XYZ Perpendicular;
+        public double Position;
+        public double AnchorOffset;
+        public double? Center;
         public List<OffsetReference> References = new List<OffsetReference>();
     }
 

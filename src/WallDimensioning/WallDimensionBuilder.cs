@@ -262,17 +262,16 @@ namespace WallDimensioning
 
                     if (seenKeys.Add(key))
                     {
-                        // Field names are reused: Origin holds the direction, Minimum holds the
-                        // line position, Maximum holds the anchor half-width, and Extent holds the
-                        // across-axis center of all elements.
+                        // Position holds the line position, AnchorOffset holds the anchor
+                        // half-width, and Center holds the across-axis center of all elements.
                         lines.Add(new LinearSpan
                         {
-                            Origin = direction,
-                            Axis = perpendicular,
-                            Minimum = best.Value.Position,
+                            Direction = direction,
+                            Perpendicular = perpendicular,
+                            Position = best.Value.Position,
                             References = references,
-                            Maximum = anchor.Offset,
-                            Extent = center
+                            AnchorOffset = anchor.Offset,
+                            Center = center
                         });
                     }
                 }
@@ -332,7 +331,7 @@ namespace WallDimensioning
             {
                 // Orientation 0 marks lines running along X and 1 marks lines along Y; pairs in
                 // IsSegmentCovered use the same scheme, based on their normal.
-                int orientation = Math.Abs(span.Origin.X) > 0.5 ? 0 : 1;
+                int orientation = Math.Abs(span.Direction.X) > 0.5 ? 0 : 1;
                 // A span with n references gives n-1 segments, and a span with one reference gives
                 // none.
                 for (int i = 0; i < span.References.Count - 1; i++)
@@ -374,8 +373,8 @@ namespace WallDimensioning
         // Creates the dimension from the dimension line data; when offset > 0 it is shifted outward.
         public static (Dimension, string) CreateDimension(Document doc, View view, LinearSpan span, DimensionType dimensionType, double elevation, double offset)
         {
-            XYZ direction = span.Origin;
-            XYZ axis = span.Axis;
+            XYZ direction = span.Direction;
+            XYZ perpendicular = span.Perpendicular;
             List<OffsetReference> references = span.References;
             var referenceArray = new ReferenceArray();
 
@@ -389,21 +388,21 @@ namespace WallDimensioning
             double margin = UnitConverter.FromCentimeters(20);
             double start = references[0].Offset - margin;
             double end = references[references.Count - 1].Offset + margin;
-            double linePosition = span.Minimum;
+            double linePosition = span.Position;
 
             if (offset > 0)
             {
                 // The line moves away from the element center: if it lies above or right of the
                 // center it moves further out by +1, and if below or left by -1. When there is no
                 // center it always moves by +1.
-                double sign = span.Extent.HasValue && span.Extent.Value > linePosition ? -1 : 1;
+                double sign = span.Center.HasValue && span.Center.Value > linePosition ? -1 : 1;
                 // The offset is added on top of the anchor half-width, so a wall line clears the
                 // wall face.
-                linePosition += sign * (span.Maximum + offset);
+                linePosition += sign * (span.AnchorOffset + offset);
             }
 
-            var startPoint = new XYZ(direction.X * start + axis.X * linePosition, direction.Y * start + axis.Y * linePosition, elevation);
-            var endPoint = new XYZ(direction.X * end + axis.X * linePosition, direction.Y * end + axis.Y * linePosition, elevation);
+            var startPoint = new XYZ(direction.X * start + perpendicular.X * linePosition, direction.Y * start + perpendicular.Y * linePosition, elevation);
+            var endPoint = new XYZ(direction.X * end + perpendicular.X * linePosition, direction.Y * end + perpendicular.Y * linePosition, elevation);
 
             return DimensionCreator.Create(doc, view, startPoint, endPoint, referenceArray, dimensionType);
         }
