@@ -129,8 +129,8 @@ namespace WallDimensioning
                     requests.Add(new WallDimensionRequest
                     {
                         Label = label,
-                        Origin = normal,
-                        Normal = direction,
+                        FacadeNormal = normal,
+                        Axis = direction,
                         Offset = maxOffset.Value,
                         Points = merged,
                         Ends = new List<OffsetReference> { merged[0], merged[merged.Count - 1] },
@@ -143,8 +143,8 @@ namespace WallDimensioning
         public static (Dimension, string) CreateRequestDimension(Document doc, View view, WallDimensionRequest request,
             DimensionType dimensionType, double elevation, double extraOffset, List<OffsetReference> references)
         {
-            XYZ facadeNormal = request.Origin;
-            XYZ axis = request.Normal;
+            XYZ facadeNormal = request.FacadeNormal;
+            XYZ axis = request.Axis;
             var referenceArray = new ReferenceArray();
             foreach (OffsetReference item in references)
                 referenceArray.Append(item.Reference);
@@ -239,7 +239,7 @@ namespace WallDimensioning
                             Center = (overlapStart + overlapEnd) / 2.0,
                             StartOffset = overlapStart,
                             EndOffset = overlapEnd,
-                            Normal = axis,
+                            Axis = axis,
                             Width = overlap,
                         };
                     }
@@ -260,7 +260,7 @@ namespace WallDimensioning
             references.Append(firstReference);
             references.Append(secondReference);
 
-            XYZ axis = pair.Normal;
+            XYZ axis = pair.Axis;
             XYZ normal = pair.First.Normal;
             XYZ midPoint = pair.First.MidPoint;
 
@@ -680,7 +680,7 @@ namespace WallDimensioning
         public double Center;
         public double StartOffset;
         public double EndOffset;
-        public XYZ Normal;
+        public XYZ Axis;
         public double Width;
     }
 
@@ -703,8 +703,8 @@ namespace WallDimensioning
     public sealed class WallDimensionRequest
     {
         public string Label;
-        public XYZ Origin;
-        public XYZ Normal;
+        public XYZ FacadeNormal;
+        public XYZ Axis;
         public double Offset;
         public List<OffsetReference> Points = new List<OffsetReference>();
         public List<OffsetReference> Ends = new List<OffsetReference>();
