@@ -517,12 +517,12 @@ namespace WallDimensioning
         {
             if (interior)
             {
-                RemovedInterior = RoomDimensionCounter.CountDimensionsForRooms(_document, _view, _interiorType, rooms);
+                RemovedInterior = DimensionRemover.DeleteDimensionsForRooms(_document, _view, _interiorType, rooms);
                 if (_settings.IcOlcuBinaZincir)
-                    RemovedBuilding = RoomDimensionCounter.CountDimensionsOfType(_document, _view, _buildingType);
+                    RemovedBuilding = DimensionRemover.DeleteDimensionsOfType(_document, _view, _buildingType);
             }
             if (exterior)
-                RemovedExterior = RoomDimensionCounter.CountDimensionsOfType(_document, _view, _exteriorType);
+                RemovedExterior = DimensionRemover.DeleteDimensionsOfType(_document, _view, _exteriorType);
         }
 
         /// <summary>The chains across the whole plan; their pieces are kept so that DimensionRoom can drop net dimensions they repeat.</summary>
@@ -710,7 +710,7 @@ namespace WallDimensioning
         public List<OffsetReference> Ends = new List<OffsetReference>();
     }
 
-    public static class RoomDimensionCounter
+    public static class DimensionRemover
     {
         private static HashSet<long> GetReferencedElementIds(Dimension dimension)
         {
@@ -758,7 +758,7 @@ namespace WallDimensioning
             return ids;
         }
 
-        public static int CountDimensionsForRooms(Document doc, View view, DimensionType dimensionType, IEnumerable<Room> rooms)
+        public static int DeleteDimensionsForRooms(Document doc, View view, DimensionType dimensionType, IEnumerable<Room> rooms)
         {
             HashSet<long> roomElementIds = GetRoomElementIds(doc, rooms);
             if (roomElementIds.Count == 0)
@@ -781,7 +781,7 @@ namespace WallDimensioning
             return ElementHelpers.DeleteElements(doc, matches);
         }
 
-        public static int CountDimensionsOfType(Document doc, View view, DimensionType dimensionType)
+        public static int DeleteDimensionsOfType(Document doc, View view, DimensionType dimensionType)
         {
             if (dimensionType == null)
                 return 0;
