@@ -297,7 +297,7 @@ namespace WallDimensioning
             }
             catch (Exception ex)
             {
-                return (null, Dil.F("Hata_NewDimension", new object[] { ex.Message }));
+                return (null, Dil.F("Hata_NewDimension", ex.Message));
             }
 
             if (dimension != null && dimensionType != null)

@@ -52,11 +52,11 @@ public static partial class RoomSampling
         // At least two segments, so both ends are always tested; length 2 and step 0.8 give 2
         // segments 1.0 apart.
         int segments = Math.Max(2, (int)(length / step));
-        double spacing = length / (double)segments;
+        double spacing = length / segments;
         bool[] inside = new bool[segments + 1];
         for (int i = 0; i <= segments; i++)
         {
-            inside[i] = test(pointAt(start + (double)i * spacing));
+            inside[i] = test(pointAt(start + i * spacing));
         }
         int index = 0;
         while (index <= segments)
@@ -72,8 +72,8 @@ public static partial class RoomSampling
                 {
                     last++;
                 }
-                double from = start + (double)index * spacing;
-                double to = start + (double)last * spacing;
+                double from = start + index * spacing;
+                double to = start + last * spacing;
                 // Boundaries are refined only where an outside sample is adjacent; runs touching
                 // the range ends keep the end value.
                 if (index > 0)
@@ -251,7 +251,7 @@ public static partial class RoomSampling
         spatialElementBoundaryOptions.SpatialElementBoundaryLocation = SpatialElementBoundaryLocation.Finish;
         try
         {
-            IList<IList<BoundarySegment>> boundarySegments = ((SpatialElement)room).GetBoundarySegments(spatialElementBoundaryOptions);
+            IList<IList<BoundarySegment>> boundarySegments = room.GetBoundarySegments(spatialElementBoundaryOptions);
             if (boundarySegments == null)
             {
                 return new List<IList<BoundarySegment>>();

@@ -13,10 +13,10 @@ public static class WallKeys
     /// </summary>
     public static string FormatWallKey(string line, long elementId, string who, long? half)
     {
-        string key = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}", (object)line, (object)elementId, (object)who);
+        string key = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}", line, elementId, who);
         if (half.HasValue)
         {
-            key += string.Format(CultureInfo.InvariantCulture, "|H{0}", (object)half.Value);
+            key += string.Format(CultureInfo.InvariantCulture, "|H{0}", half.Value);
         }
 
         return key;
@@ -24,27 +24,27 @@ public static class WallKeys
 
     public static string FormatColumnKey(string line, long elementId, long noon)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KOLON {2}", (object)line, (object)elementId, (object)noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KOLON {2}", line, elementId, noon);
     }
 
     public static string FormatBeamKey(string line, long elementId, long noon)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KIRIS {2}", (object)line, (object)elementId, (object)noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KIRIS {2}", line, elementId, noon);
     }
 
     public static string FormatCeilingKey(string line, long elementId)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|TAVAN", (object)line, (object)elementId);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|TAVAN", line, elementId);
     }
 
     public static string FormatKeyWithInlineBuffer(string line, long elementId, string who, string room)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2} {3}", (object)line, (object)elementId, (object)who, (object)room);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2} {3}", line, elementId, who, room);
     }
 
     public static string FormatUncutKey(string line, long elementId, long noon)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|UC {2}", (object)line, (object)elementId, (object)noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|UC {2}", line, elementId, noon);
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public static class WallKeys
     /// </summary>
     public static string FormatDistanceKey(string line, long elementId, string who)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|DIS-{1}|{2}", (object)line, (object)elementId, (object)who);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|DIS-{1}|{2}", line, elementId, who);
     }
 
     public static string ReadWallKey(Element elemIleriz)
@@ -225,12 +225,12 @@ public static class WallKeys
     {
         foreach (Wall item in ElementHelpers.GetElementsOfType<Wall>(document))
         {
-            yield return (Element)(object)item;
+            yield return item;
         }
 
         foreach (Floor item2 in ElementHelpers.GetElementsOfType<Floor>(document))
         {
-            yield return (Element)(object)item2;
+            yield return item2;
         }
     }
 }

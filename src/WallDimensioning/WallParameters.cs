@@ -21,41 +21,41 @@ public static class WallParameters
             Wall sourceWall = source as Wall;
             if (sourceWall != null)
             {
-                Parameter baseParameter = ((Element)sourceWall).get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT);
+                Parameter baseParameter = sourceWall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT);
                 if (baseParameter != null && baseParameter.AsElementId() != invalidElementId)
                 {
                     ElementHelpers.SetElementIdParameter(wall, BuiltInParameter.WALL_BASE_CONSTRAINT, baseParameter.AsElementId());
                 }
                 // The base offset is copied even when the source base constraint is missing.
-                ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_BASE_OFFSET, ElementHelpers.GetParameterDouble((Element)sourceWall, BuiltInParameter.WALL_BASE_OFFSET));
-                Parameter topParameter = ((Element)sourceWall).get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
+                ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_BASE_OFFSET, ElementHelpers.GetParameterDouble(sourceWall, BuiltInParameter.WALL_BASE_OFFSET));
+                Parameter topParameter = sourceWall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
                 if (topParameter != null && topParameter.AsElementId() != invalidElementId)
                 {
                     ElementHelpers.SetElementIdParameter(wall, BuiltInParameter.WALL_HEIGHT_TYPE, topParameter.AsElementId());
-                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_TOP_OFFSET, ElementHelpers.GetParameterDouble((Element)sourceWall, BuiltInParameter.WALL_TOP_OFFSET));
+                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_TOP_OFFSET, ElementHelpers.GetParameterDouble(sourceWall, BuiltInParameter.WALL_TOP_OFFSET));
                 }
                 else
                 {
                     // An unconnected source wall yields its explicit height instead of a top level
                     // and offset.
-                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_USER_HEIGHT_PARAM, ElementHelpers.GetParameterDouble((Element)sourceWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM));
+                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_USER_HEIGHT_PARAM, ElementHelpers.GetParameterDouble(sourceWall, BuiltInParameter.WALL_USER_HEIGHT_PARAM));
                 }
                 return true;
             }
             FamilyInstance familyInstance = source as FamilyInstance;
             if (familyInstance != null)
             {
-                Parameter baseLevelParameter = ((Element)familyInstance).get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM);
-                Parameter topLevelParameter = ((Element)familyInstance).get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM);
+                Parameter baseLevelParameter = familyInstance.get_Parameter(BuiltInParameter.FAMILY_BASE_LEVEL_PARAM);
+                Parameter topLevelParameter = familyInstance.get_Parameter(BuiltInParameter.FAMILY_TOP_LEVEL_PARAM);
                 if (baseLevelParameter != null && baseLevelParameter.AsElementId() != invalidElementId)
                 {
                     ElementHelpers.SetElementIdParameter(wall, BuiltInParameter.WALL_BASE_CONSTRAINT, baseLevelParameter.AsElementId());
-                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_BASE_OFFSET, ElementHelpers.GetParameterDouble((Element)familyInstance, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM));
+                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_BASE_OFFSET, ElementHelpers.GetParameterDouble(familyInstance, BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM));
                 }
                 if (topLevelParameter != null && topLevelParameter.AsElementId() != invalidElementId)
                 {
                     ElementHelpers.SetElementIdParameter(wall, BuiltInParameter.WALL_HEIGHT_TYPE, topLevelParameter.AsElementId());
-                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_TOP_OFFSET, ElementHelpers.GetParameterDouble((Element)familyInstance, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM));
+                    ElementHelpers.SetDoubleParameter(wall, BuiltInParameter.WALL_TOP_OFFSET, ElementHelpers.GetParameterDouble(familyInstance, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM));
                     // A family instance without a top level returns false even if its base level
                     // was copied.
                     return true;
@@ -76,14 +76,14 @@ public static class WallParameters
     {
         try
         {
-            Parameter baseParameter = ((Element)wall).get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT);
+            Parameter baseParameter = wall.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT);
             Level baseLevel = (baseParameter == null) ? null : (document.GetElement(baseParameter.AsElementId()) as Level);
             if (baseLevel == null)
             {
                 return false;
             }
-            double baseZ = GeometryUtils.GetLevelElevation(baseLevel) + ElementHelpers.GetParameterDouble((Element)wall, BuiltInParameter.WALL_BASE_OFFSET);
-            Parameter topParameter = ((Element)wall).get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
+            double baseZ = GeometryUtils.GetLevelElevation(baseLevel) + ElementHelpers.GetParameterDouble(wall, BuiltInParameter.WALL_BASE_OFFSET);
+            Parameter topParameter = wall.get_Parameter(BuiltInParameter.WALL_HEIGHT_TYPE);
             Level topLevel = null;
             if (topParameter != null && topParameter.AsElementId() != ElementId.InvalidElementId)
             {
@@ -91,7 +91,7 @@ public static class WallParameters
             }
             // The current top comes from top level plus offset when attached, otherwise base plus
             // unconnected height.
-            double currentTop = (topLevel != null) ? (GeometryUtils.GetLevelElevation(topLevel) + ElementHelpers.GetParameterDouble((Element)wall, BuiltInParameter.WALL_TOP_OFFSET)) : (baseZ + ElementHelpers.GetParameterDouble((Element)wall, BuiltInParameter.WALL_USER_HEIGHT_PARAM));
+            double currentTop = (topLevel != null) ? (GeometryUtils.GetLevelElevation(topLevel) + ElementHelpers.GetParameterDouble(wall, BuiltInParameter.WALL_TOP_OFFSET)) : (baseZ + ElementHelpers.GetParameterDouble(wall, BuiltInParameter.WALL_USER_HEIGHT_PARAM));
             if (currentTop <= topZ + UnitConverter.FromCentimeters(0.5))
             {
                 return false;
@@ -103,7 +103,7 @@ public static class WallParameters
             }
             if (topLevel != null)
             {
-                Parameter topOffsetParameter = ((Element)wall).get_Parameter(BuiltInParameter.WALL_TOP_OFFSET);
+                Parameter topOffsetParameter = wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET);
                 if (topOffsetParameter == null || ((APIObject)topOffsetParameter).IsReadOnly)
                 {
                     return false;
@@ -114,7 +114,7 @@ public static class WallParameters
             }
             else
             {
-                Parameter heightParameter = ((Element)wall).get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
+                Parameter heightParameter = wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
                 if (heightParameter == null || ((APIObject)heightParameter).IsReadOnly)
                 {
                     return false;

@@ -89,8 +89,8 @@ public partial class SivaUygulamasi : IExternalApplication
 		// Falls back to the light icon when no dark variant exists, so a missing ".dark.png" never
 		// leaves the button without an image.
 		string text = (koyu && Ikon(ad + ".dark.png") != null) ? ".dark.png" : ".png";
-		buton.LargeImage = (ImageSource)Ikon(ad + text, 32.0);
-		buton.Image = (ImageSource)Ikon(ad + text, 16.0);
+		buton.LargeImage = Ikon(ad + text, 32.0);
+		buton.Image = Ikon(ad + text, 16.0);
 	}
 
 	/// <summary>
