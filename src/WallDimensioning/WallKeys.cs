@@ -8,78 +8,78 @@ namespace WallDimensioning;
 public static class WallKeys
 {
     /// <summary>
-    /// Builds "line|id|who", adding "|H&lt;half&gt;" only when half is given, e.g. ("L", 12, "A",
-    /// 345) gives "L|12|A|H345".
+    /// Builds "marker|id|source", adding "|H&lt;hostWallId&gt;" only when hostWallId is given, e.g.
+    /// ("L", 12, "A", 345) gives "L|12|A|H345".
     /// </summary>
-    public static string FormatWallKey(string line, long elementId, string who, long? half)
+    public static string FormatWallKey(string marker, long elementId, string source, long? hostWallId)
     {
-        string key = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}", line, elementId, who);
-        if (half.HasValue)
+        string key = string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2}", marker, elementId, source);
+        if (hostWallId.HasValue)
         {
-            key += string.Format(CultureInfo.InvariantCulture, "|H{0}", half.Value);
+            key += string.Format(CultureInfo.InvariantCulture, "|H{0}", hostWallId.Value);
         }
 
         return key;
     }
 
-    public static string FormatColumnKey(string line, long elementId, long noon)
+    public static string FormatColumnKey(string marker, long elementId, long columnId)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KOLON {2}", line, elementId, noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KOLON {2}", marker, elementId, columnId);
     }
 
-    public static string FormatBeamKey(string line, long elementId, long noon)
+    public static string FormatBeamKey(string marker, long elementId, long beamId)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KIRIS {2}", line, elementId, noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|KIRIS {2}", marker, elementId, beamId);
     }
 
-    public static string FormatCeilingKey(string line, long elementId)
+    public static string FormatCeilingKey(string marker, long elementId)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|TAVAN", line, elementId);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|TAVAN", marker, elementId);
     }
 
-    public static string FormatKeyWithInlineBuffer(string line, long elementId, string who, string room)
+    public static string FormatKeyWithInlineBuffer(string marker, long elementId, string source, string side)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2} {3}", line, elementId, who, room);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2} {3}", marker, elementId, source, side);
     }
 
-    public static string FormatUncutKey(string line, long elementId, long noon)
+    public static string FormatUncutKey(string marker, long elementId, long hostWallId)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|UC {2}", line, elementId, noon);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|UC {2}", marker, elementId, hostWallId);
     }
 
     /// <summary>
     /// The "DIS-" prefix on the id part marks an outer-face key; readers test for it before parsing
     /// the id as a number.
     /// </summary>
-    public static string FormatDistanceKey(string line, long elementId, string who)
+    public static string FormatDistanceKey(string marker, long elementId, string source)
     {
-        return string.Format(CultureInfo.InvariantCulture, "{0}|DIS-{1}|{2}", line, elementId, who);
+        return string.Format(CultureInfo.InvariantCulture, "{0}|DIS-{1}|{2}", marker, elementId, source);
     }
 
-    public static string ReadWallKey(Element elemIleriz)
+    public static string ReadWallKey(Element element)
     {
-        return ElementHelpers.GetParameterString(elemIleriz, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
+        return ElementHelpers.GetParameterString(element, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
     }
 
-    public static bool HasWallKey(Element elemIleriz)
+    public static bool HasWallKey(Element element)
     {
-        return !string.IsNullOrEmpty(ReadWallKey(elemIleriz));
+        return !string.IsNullOrEmpty(ReadWallKey(element));
     }
 
-    public static void WriteWallKey(Element elemIleriz, string value)
+    public static void WriteWallKey(Element element, string value)
     {
-        ElementHelpers.SetStringParameter(elemIleriz, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, value);
+        ElementHelpers.SetStringParameter(element, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, value);
     }
 
-    public static Wall FindWallFromKey(Document document, Element elemIleriz)
+    public static Wall FindWallFromKey(Document document, Element element)
     {
-        string panoKey = ReadWallKey(elemIleriz);
-        if (string.IsNullOrEmpty(panoKey))
+        string key = ReadWallKey(element);
+        if (string.IsNullOrEmpty(key))
         {
             return null;
         }
 
-        string[] parts = panoKey.Split('|');
+        string[] parts = key.Split('|');
         string wallIdText = null;
         // Keys carrying a trailing "|H<id>" part from FormatWallKey take the wall id from that
         // part, so a four-part key such as "L|12|A|H345" resolves to element 345.
@@ -115,17 +115,17 @@ public static class WallKeys
         }
     }
 
-    public static string GetWallLocationLabel(Document document, Element elemIleriz, string directionPrefix)
+    public static string GetWallLocationLabel(Document document, Element element, string marker)
     {
-        string panoKey = ReadWallKey(elemIleriz);
-        // Only keys that start with the given direction prefix are described; any other key gives
+        string key = ReadWallKey(element);
+        // Only keys that start with the given marker are described; any other key gives
         // an empty label.
-        if (string.IsNullOrEmpty(panoKey) || !panoKey.StartsWith(directionPrefix, StringComparison.Ordinal))
+        if (string.IsNullOrEmpty(key) || !key.StartsWith(marker, StringComparison.Ordinal))
         {
             return "";
         }
 
-        string[] parts = panoKey.Split('|');
+        string[] parts = key.Split('|');
         if (parts.Length < 2)
         {
             return "";
@@ -158,11 +158,11 @@ public static class WallKeys
             return "";
         }
 
-        string num = ElementHelpers.GetParameterString(sourceElement, BuiltInParameter.ROOM_NUMBER) ?? "";
+        string number = ElementHelpers.GetParameterString(sourceElement, BuiltInParameter.ROOM_NUMBER) ?? "";
         string name = ElementHelpers.GetParameterString(sourceElement, BuiltInParameter.ROOM_NAME) ?? "";
         // Trim drops the separating space when the room number or name is missing, so an element
         // without either gives "".
-        return (num + " " + name).Trim();
+        return (number + " " + name).Trim();
     }
 
     /// <summary>
@@ -170,51 +170,51 @@ public static class WallKeys
     /// matchByTarget, or whose third part is in matchByRoom, and returns the count from
     /// DeleteElements.
     /// </summary>
-    public static int SelectMatchingElements(Document document, string directionPrefix, ICollection<string> matchByTarget, ICollection<string> matchByRoom = null)
+    public static int SelectMatchingElements(Document document, string marker, ICollection<string> matchByTarget, ICollection<string> matchByRoom = null)
     {
-        List<ElementId> list = new List<ElementId>();
-        foreach (Element item in EnumeratePanoLines(document))
+        List<ElementId> ids = new List<ElementId>();
+        foreach (Element element in EnumeratePanoLines(document))
         {
-            string panoKey = ReadWallKey(item);
-            if (string.IsNullOrEmpty(panoKey) || !panoKey.StartsWith(directionPrefix, StringComparison.Ordinal))
+            string key = ReadWallKey(element);
+            if (string.IsNullOrEmpty(key) || !key.StartsWith(marker, StringComparison.Ordinal))
             {
                 continue;
             }
 
-            string[] parts = panoKey.Split('|');
+            string[] parts = key.Split('|');
             if (parts.Length > 1 && matchByTarget != null && matchByTarget.Contains(parts[1]))
             {
-                list.Add(item.Id);
+                ids.Add(element.Id);
             }
             else if (matchByRoom != null && parts.Length > 2 && matchByRoom.Contains(parts[2]))
             {
-                list.Add(item.Id);
+                ids.Add(element.Id);
             }
         }
 
-        return ElementHelpers.DeleteElements(document, list);
+        return ElementHelpers.DeleteElements(document, ids);
     }
 
-    public static List<long> CollectIdsByPrefix(Document document, string directionPrefix, string target)
+    public static List<long> CollectIdsByPrefix(Document document, string marker, string target)
     {
-        List<long> list = new List<long>();
-        foreach (Element item in EnumeratePanoLines(document))
+        List<long> ids = new List<long>();
+        foreach (Element element in EnumeratePanoLines(document))
         {
-            string panoKey = ReadWallKey(item);
-            if (string.IsNullOrEmpty(panoKey) || !panoKey.StartsWith(directionPrefix, StringComparison.Ordinal))
+            string key = ReadWallKey(element);
+            if (string.IsNullOrEmpty(key) || !key.StartsWith(marker, StringComparison.Ordinal))
             {
                 continue;
             }
 
-            string[] parts = panoKey.Split('|');
+            string[] parts = key.Split('|');
             // Prefix matching here, so a target of "DIS-" collects every outer-face key at once.
             if (parts.Length > 1 && parts[1].StartsWith(target, StringComparison.Ordinal))
             {
-                list.Add(ElementHelpers.GetIdValue(item.Id));
+                ids.Add(ElementHelpers.GetIdValue(element.Id));
             }
         }
 
-        return list;
+        return ids;
     }
 
     /// <summary>
@@ -223,14 +223,14 @@ public static class WallKeys
     /// </summary>
     internal static IEnumerable<Element> EnumeratePanoLines(Document document)
     {
-        foreach (Wall item in ElementHelpers.GetElementsOfType<Wall>(document))
+        foreach (Wall wall in ElementHelpers.GetElementsOfType<Wall>(document))
         {
-            yield return item;
+            yield return wall;
         }
 
-        foreach (Floor item2 in ElementHelpers.GetElementsOfType<Floor>(document))
+        foreach (Floor floor in ElementHelpers.GetElementsOfType<Floor>(document))
         {
-            yield return item2;
+            yield return floor;
         }
     }
 }
