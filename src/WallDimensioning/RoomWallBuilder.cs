@@ -736,7 +736,7 @@ namespace WallDimensioning
                         WallParameters.ClearWallOffset(cap);
                         // The cap key uses the room that contains the probe point, together with
                         // the host wall id.
-                        WallKeys.WriteWallKey(cap, WallKeys.FormatUncutKey(settings.Marker, ElementHelpers.GetIdValue(room.Id), pair.Key));
+                        WallKeys.WriteWallKey(cap, WallKeys.FormatEndCapKey(settings.Marker, ElementHelpers.GetIdValue(room.Id), pair.Key));
                         createdElements.Add(cap);
                         created++;
                     }

@@ -71,7 +71,7 @@ namespace WallDimensioning
 						Width = strip.Width
 					};
 					string[] parts = strip.Name.Split('|');
-					string key = WallKeys.FormatKeyWithInlineBuffer(parts[0], long.Parse(parts[1], CultureInfo.InvariantCulture), SoveMarker, strip.Side.ToString());
+					string key = WallKeys.FormatSideKey(parts[0], long.Parse(parts[1], CultureInfo.InvariantCulture), SoveMarker, strip.Side.ToString());
 					Element created = null;
 					try { created = side ? CreateWall(spec, wallType.Width / 2, wallType, key) : CreateFloor(spec, floorThickness, floorType, key); }
 					catch { }

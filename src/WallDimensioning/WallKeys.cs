@@ -37,12 +37,12 @@ public static class WallKeys
         return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|TAVAN", marker, elementId);
     }
 
-    public static string FormatKeyWithInlineBuffer(string marker, long elementId, string source, string side)
+    public static string FormatSideKey(string marker, long elementId, string source, string side)
     {
         return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|{2} {3}", marker, elementId, source, side);
     }
 
-    public static string FormatUncutKey(string marker, long elementId, long hostWallId)
+    public static string FormatEndCapKey(string marker, long elementId, long hostWallId)
     {
         return string.Format(CultureInfo.InvariantCulture, "{0}|{1}|UC {2}", marker, elementId, hostWallId);
     }
@@ -51,7 +51,7 @@ public static class WallKeys
     /// The "DIS-" prefix on the id part marks an outer-face key; readers test for it before parsing
     /// the id as a number.
     /// </summary>
-    public static string FormatDistanceKey(string marker, long elementId, string source)
+    public static string FormatExteriorKey(string marker, long elementId, string source)
     {
         return string.Format(CultureInfo.InvariantCulture, "{0}|DIS-{1}|{2}", marker, elementId, source);
     }
@@ -92,7 +92,7 @@ public static class WallKeys
             wallIdText = parts[1].Substring(4);
         }
 
-        // Column, beam, ceiling, uncut and inline-buffer keys match neither shape, so they resolve
+        // Column, beam, ceiling, end cap and side keys match neither shape, so they resolve
         // to no wall.
         if (string.IsNullOrEmpty(wallIdText))
         {
@@ -170,10 +170,10 @@ public static class WallKeys
     /// matchByTarget, or whose third part is in matchByRoom, and returns the count from
     /// DeleteElements.
     /// </summary>
-    public static int SelectMatchingElements(Document document, string marker, ICollection<string> matchByTarget, ICollection<string> matchByRoom = null)
+    public static int DeleteMatchingElements(Document document, string marker, ICollection<string> matchByTarget, ICollection<string> matchByRoom = null)
     {
         List<ElementId> ids = new List<ElementId>();
-        foreach (Element element in EnumeratePanoLines(document))
+        foreach (Element element in EnumerateWallsAndFloors(document))
         {
             string key = ReadWallKey(element);
             if (string.IsNullOrEmpty(key) || !key.StartsWith(marker, StringComparison.Ordinal))
@@ -198,7 +198,7 @@ public static class WallKeys
     public static List<long> CollectIdsByPrefix(Document document, string marker, string target)
     {
         List<long> ids = new List<long>();
-        foreach (Element element in EnumeratePanoLines(document))
+        foreach (Element element in EnumerateWallsAndFloors(document))
         {
             string key = ReadWallKey(element);
             if (string.IsNullOrEmpty(key) || !key.StartsWith(marker, StringComparison.Ordinal))
@@ -221,7 +221,7 @@ public static class WallKeys
     /// Only walls and floors are scanned, so keys written to other element kinds are never found or
     /// cleared.
     /// </summary>
-    internal static IEnumerable<Element> EnumeratePanoLines(Document document)
+    internal static IEnumerable<Element> EnumerateWallsAndFloors(Document document)
     {
         foreach (Wall wall in ElementHelpers.GetElementsOfType<Wall>(document))
         {

@@ -32,7 +32,7 @@ namespace TelbeMex.Tests
 
         private static Wall[] Sivasi(Document belge, Element kaynak, string kim = Cephe) =>
             new FilteredElementCollector(belge).OfClass(typeof(Wall)).Cast<Wall>()
-                .Where(e => WallKeys.ReadWallKey(e) == WallKeys.FormatDistanceKey("SIVA_AUTO", kaynak.Id.Value, kim)).ToArray();
+                .Where(e => WallKeys.ReadWallKey(e) == WallKeys.FormatExteriorKey("SIVA_AUTO", kaynak.Id.Value, kim)).ToArray();
 
         private static XYZ Orta(Wall duvar) => ((LocationCurve)duvar.Location).Curve.Evaluate(0.5, true);
 

@@ -58,7 +58,7 @@ namespace TelbeMex.Tests
             var ic = Duvar(belge, kat, WallType.Create(belge, "SIVA_IC_2cm", M(0.02)), P(0, 0.01), P(4, 0.01), 2.8,
                 WallKeys.FormatWallKey(Isaret, oda.Id.Value, "101 Salon", ana.Id.Value));
             var dis = Duvar(belge, kat, WallType.Create(belge, "SIVA_DIS_3cm", M(0.03)), P(-0.2, -0.215), P(4.2, -0.215), 3,
-                WallKeys.FormatDistanceKey(Isaret, ana.Id.Value, "G"));
+                WallKeys.FormatExteriorKey(Isaret, ana.Id.Value, "G"));
             return (ic, dis);
         }
 
@@ -128,7 +128,7 @@ namespace TelbeMex.Tests
             var kirisAlt = Doseme(belge, kat, FloorType.Create(belge, "SIVA_KIRISALTI_2cm", M(0.02)), 0, 1.4, 4, 1.6, 2.5, WallKeys.FormatBeamKey(Isaret, odaId, 998));
             var tavanTip = FloorType.Create(belge, "SIVA_TAVAN_2cm", M(0.02));
             var tavan = Doseme(belge, kat, tavanTip, 0, 0, 4, 3, 2.8, WallKeys.FormatCeilingKey(Isaret, odaId));
-            var uc = Duvar(belge, kat, icTip, P(3.99, 0), P(3.99, 0.3), 2.8, WallKeys.FormatUncutKey(Isaret, odaId, ana.Id.Value));
+            var uc = Duvar(belge, kat, icTip, P(3.99, 0), P(3.99, 0.3), 2.8, WallKeys.FormatEndCapKey(Isaret, odaId, ana.Id.Value));
             // Okunmayanlar: sıva tipi olmayan, başka işaretli, anahtarsız.
             Duvar(belge, kat, (WallType)belge.GetElement(ana.GetTypeId()), P(0, 5), P(4, 5), 2.8, WallKeys.FormatWallKey(Isaret, odaId, "101 Salon", null));
             Duvar(belge, kat, icTip, P(0, 6), P(4, 6), 2.8, "BASKA|" + odaId + "|X");

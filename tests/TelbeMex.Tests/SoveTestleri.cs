@@ -31,7 +31,7 @@ namespace TelbeMex.Tests
             Room.Create(belge, kat.Id, 9, new XYZ(x0, 0, 0), new XYZ(x1, 0, 0), new XYZ(x1, 16, 0), new XYZ(x0, 16, 0));
 
         private static Element[] Sove(Document belge, Room oda, string kenar) =>
-            new FilteredElementCollector(belge).Where(e => WallKeys.ReadWallKey(e) == WallKeys.FormatKeyWithInlineBuffer("SIVA_AUTO", oda.Id.Value, "SOVE", kenar)).ToArray();
+            new FilteredElementCollector(belge).Where(e => WallKeys.ReadWallKey(e) == WallKeys.FormatSideKey("SIVA_AUTO", oda.Id.Value, "SOVE", kenar)).ToArray();
 
         private static double[] Kutu(Element e)
         {

@@ -45,7 +45,7 @@ namespace TelbeMex.Tests
             }
 
             Wall ic = Siva(WallKeys.FormatWallKey("SIVA_AUTO", oda.Id.Value, "A", duvarlar[0].Id.Value));
-            Wall dis = Siva(WallKeys.FormatDistanceKey("SIVA_AUTO", duvarlar[2].Id.Value, "B"));
+            Wall dis = Siva(WallKeys.FormatExteriorKey("SIVA_AUTO", duvarlar[2].Id.Value, "B"));
 
             Assert.Same(duvarlar[0], WallKeys.FindWallFromKey(belge, ic));
             Assert.Same(duvarlar[2], WallKeys.FindWallFromKey(belge, dis));

@@ -97,7 +97,7 @@ public partial class DisSivaKomutu : KomutTemeli
             // The automatic run renews every earlier exterior plaster; a selection renews only that of the
             // selected walls and of the columns, so the other walls keep theirs.
             int silinen = secili
-                ? WallKeys.SelectMatchingElements(doc, cfg.Marker, duvarlar.Select(d => (Element)d.Duvar).Concat(kolonlar).Select(e => StatusCodes.DisPrefix + ElementHelpers.GetIdValue(e.Id).ToString(CultureInfo.InvariantCulture)).ToList())
+                ? WallKeys.DeleteMatchingElements(doc, cfg.Marker, duvarlar.Select(d => (Element)d.Duvar).Concat(kolonlar).Select(e => StatusCodes.DisPrefix + ElementHelpers.GetIdValue(e.Id).ToString(CultureInfo.InvariantCulture)).ToList())
                 : ElementHelpers.DeleteElements(doc, WallKeys.CollectIdsByPrefix(doc, cfg.Marker, StatusCodes.DisPrefix).Select(ElementHelpers.ToElementId).ToList());
 
             int duvarSayisi = 0, kolonSayisi = 0, acilan = 0, acilamayan = 0;
@@ -120,7 +120,7 @@ public partial class DisSivaKomutu : KomutTemeli
                 }
                 WallParameters.CopyWallParameters(siva, duvar);
                 WallParameters.ClearWallOffset(siva);
-                WallKeys.WriteWallKey(siva, WallKeys.FormatDistanceKey(cfg.Marker, id, LocationLocalizer.ExternalFacadeLabel));
+                WallKeys.WriteWallKey(siva, WallKeys.FormatExteriorKey(cfg.Marker, id, LocationLocalizer.ExternalFacadeLabel));
                 var (a, b) = WallOpeningReader.TransferOpenings(doc, duvar, siva, eksen, uyarilar);
                 acilan += a;
                 acilamayan += b;
@@ -138,7 +138,7 @@ public partial class DisSivaKomutu : KomutTemeli
                     {
                         try
                         {
-                            if (WallCreator.CreateWall(doc, yuz, aralik.Start, aralik.End, kalinlik, tip, WallKeys.FormatDistanceKey(cfg.Marker, id, "KOLON")) != null)
+                            if (WallCreator.CreateWall(doc, yuz, aralik.Start, aralik.End, kalinlik, tip, WallKeys.FormatExteriorKey(cfg.Marker, id, "KOLON")) != null)
                             {
                                 kolonSayisi++;
                             }

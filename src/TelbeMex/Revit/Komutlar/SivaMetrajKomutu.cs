@@ -69,7 +69,7 @@ public partial class SivaMetrajKomutu : KomutTemeli
         var kalemler = new List<ProjectDetails>();
         var acikliklar = new List<Estimating.Opening>();
         var pozNosuz = new SortedSet<string>(System.StringComparer.Ordinal);
-        foreach (Element e in WallKeys.EnumeratePanoLines(doc))
+        foreach (Element e in WallKeys.EnumerateWallsAndFloors(doc))
         {
             string tip = ElementHelpers.GetTypeName(doc, e);
             string anahtar = WallKeys.ReadWallKey(e);

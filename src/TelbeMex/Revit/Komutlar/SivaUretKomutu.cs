@@ -85,7 +85,7 @@ public partial class SivaUretKomutu : KomutTemeli
             WallType kirisTipi = RevitElementLookup.FindOrCreateWallType(doc, cfg.KirisTipAdi, cfg.KirisKalinlikCm, cfg.MalzemeAdi, cfg.TipOnEki, notlar);
             FloorType kirisAltTipi = RevitElementLookup.FindOrCreateFloorType(doc, cfg.KirisAltTipAdi, cfg.KirisKalinlikCm, cfg.MalzemeAdi, cfg.TipOnEki, notlar);
             // Keys read "marker|room id|...", so the room ids pick this run's rooms' earlier plaster.
-            int silinen = WallKeys.SelectMatchingElements(doc, cfg.Marker, odalar.Select(o => ElementHelpers.GetIdValue(o.Id).ToString(CultureInfo.InvariantCulture)).ToList());
+            int silinen = WallKeys.DeleteMatchingElements(doc, cfg.Marker, odalar.Select(o => ElementHelpers.GetIdValue(o.Id).ToString(CultureInfo.InvariantCulture)).ToList());
 
             var uretici = new RoomWallBuilder(doc, cfg);
             uretici.Build(odalar, duvarTipi, tavanTipi, kirisTipi, kirisAltTipi);
