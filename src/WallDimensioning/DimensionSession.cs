@@ -335,7 +335,7 @@ namespace WallDimensioning
             var loops = new List<List<BoundarySegmentInfo>>();
             var warnings = new List<string>();
 
-            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments2(room))
+            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments(room))
             {
                 var segments = new List<BoundarySegmentInfo>();
                 foreach (BoundarySegment segment in loop)

@@ -118,7 +118,7 @@ namespace WallDimensioning
         private static double? FindDominantWallTop(Document doc, Room room, string excludedTypePrefix)
         {
             var countsByCentimeter = new Dictionary<int, int>();
-            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments2(room))
+            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments(room))
             {
                 foreach (BoundarySegment segment in loop)
                 {
@@ -181,7 +181,7 @@ namespace WallDimensioning
         public static List<CurveLoop> GetRoomLoops(Room room, double elevation, double offset)
         {
             List<CurveLoop> result = new List<CurveLoop>();
-            foreach (IList<BoundarySegment> segments in RoomSampling.GetBoundarySegments2(room))
+            foreach (IList<BoundarySegment> segments in RoomSampling.GetBoundarySegments(room))
             {
                 List<Curve> curves = new List<Curve>();
                 foreach (BoundarySegment segment in segments)

@@ -234,7 +234,7 @@ public static partial class RoomSampling
     public static HashSet<long> CollectBoundaryIds(Document document, Room room)
     {
         HashSet<long> ids = new HashSet<long>();
-        foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments2(room))
+        foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments(room))
         {
             foreach (BoundarySegment boundarySegment in loop)
             {
@@ -244,7 +244,7 @@ public static partial class RoomSampling
         return ids;
     }
 
-    public static IList<IList<BoundarySegment>> GetBoundarySegments2(Room room)
+    public static IList<IList<BoundarySegment>> GetBoundarySegments(Room room)
     {
         SpatialElementBoundaryOptions spatialElementBoundaryOptions = new SpatialElementBoundaryOptions();
         // Finish boundaries follow wall faces rather than centrelines or cores.

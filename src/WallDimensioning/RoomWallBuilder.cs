@@ -232,7 +232,7 @@ namespace WallDimensioning
             double baseOffset = ElementHelpers.GetParameterDouble(room, BuiltInParameter.ROOM_LOWER_OFFSET);
             int Basarili = 0, Atlandi = 0;
 
-            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments2(room))
+            foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments(room))
             {
                 var segments = new List<(Element, Curve, Curve)>();
                 foreach (BoundarySegment segment in loop)
@@ -537,7 +537,7 @@ namespace WallDimensioning
         {
             try
             {
-                foreach (IList<BoundarySegment> segment in RoomSampling.GetBoundarySegments2(room))
+                foreach (IList<BoundarySegment> segment in RoomSampling.GetBoundarySegments(room))
                 {
                     foreach (BoundarySegment current in segment)
                     {
