@@ -51,10 +51,10 @@ public static class SharedParameters
         return System.IO.Path.Combine(dizin, "TelbeMex_Paylasilan_Parametreler.txt");
     }
 
-    private static void EnsureParameterFile(string x)
+    private static void EnsureParameterFile(string yol)
     {
         // Dosya yoksa VEYA boşsa yaz.
-        if (System.IO.File.Exists(x) && new System.IO.FileInfo(x).Length > 0)
+        if (System.IO.File.Exists(yol) && new System.IO.FileInfo(yol).Length > 0)
         {
             return;
         }
@@ -69,12 +69,12 @@ public static class SharedParameters
         sb.Append("*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\tHIDEWHENNOVALUE\n");
 
         // UTF-8, BOM'suz.
-        System.IO.File.WriteAllText(x, sb.ToString(), new System.Text.UTF8Encoding(false));
+        System.IO.File.WriteAllText(yol, sb.ToString(), new System.Text.UTF8Encoding(false));
     }
 
-    private static ForgeTypeId ToSpecType(ParameterKind x)
+    private static ForgeTypeId ToSpecType(ParameterKind tur)
     {
-        switch (x)
+        switch (tur)
         {
             case ParameterKind.Alan:    return SpecTypeId.Area;
             case ParameterKind.Length:  return SpecTypeId.Length;
@@ -88,21 +88,21 @@ public static class SharedParameters
     /// Kullanıcının paylaşılan parametre dosyası ayarı sonra geri konur. Dosya açılamazsa hata atar.
     /// Dönüş: bağlanamayan parametrelerin uyarıları.
     /// </summary>
-    public static List<string> BindParameters(DB.Document x)
+    public static List<string> BindParameters(DB.Document doc)
     {
         string yol = GetParameterFilePath();
         EnsureParameterFile(yol);
         var uyarilar = new List<string>();
-        string oncekiDosya = x.Application.SharedParametersFilename;
+        string oncekiDosya = doc.Application.SharedParametersFilename;
         try
         {
-            x.Application.SharedParametersFilename = yol;
-            DefinitionFile dosya = x.Application.OpenSharedParameterFile()
+            doc.Application.SharedParametersFilename = yol;
+            DefinitionFile dosya = doc.Application.OpenSharedParameterFile()
                 ?? throw new InvalidOperationException(Dil.F("Sp_DosyaAcilamadi", yol));
             var kategoriler = new CategorySet();
             foreach (BuiltInCategory k in Categories)
             {
-                kategoriler.Insert(Category.GetCategory(x, k));
+                kategoriler.Insert(Category.GetCategory(doc, k));
             }
             foreach (var s in ParameterSpecs)
             {
@@ -112,7 +112,7 @@ public static class SharedParameters
                     Definition tanim = grup.Definitions.get_Item(s.Ad) ?? grup.Definitions.Create(new ExternalDefinitionCreationOptions(s.Ad, ToSpecType(s.Type)));
                     var baglama = new InstanceBinding(kategoriler);
                     // Önceden (veya listede daha önce) bağlanmış ad yeniden bağlanır.
-                    if (!x.ParameterBindings.Insert(tanim, baglama) && !x.ParameterBindings.ReInsert(tanim, baglama))
+                    if (!doc.ParameterBindings.Insert(tanim, baglama) && !doc.ParameterBindings.ReInsert(tanim, baglama))
                     {
                         uyarilar.Add(Dil.F("Sp_ParametreBaglanamadi", s.Ad));
                     }
@@ -125,7 +125,7 @@ public static class SharedParameters
         }
         finally
         {
-            x.Application.SharedParametersFilename = oncekiDosya;
+            doc.Application.SharedParametersFilename = oncekiDosya;
         }
         return uyarilar;
     }
@@ -134,14 +134,14 @@ public static class SharedParameters
     /// Parametreleri bulunan instance'lara yazar. Tanımlı olmayan/salt-okunur olanlar atlanır.
     /// Dönüş: başarıyla yazılan değer sayısı.
     /// </summary>
-    public static int SetParameterValues(DB.Element x, System.Collections.Generic.IDictionary<string, object> y)
+    public static int SetParameterValues(DB.Element eleman, System.Collections.Generic.IDictionary<string, object> degerler)
     {
-        int ad = 0;
-        foreach (var kv in y)
+        int yazilan = 0;
+        foreach (var kv in degerler)
         {
-            Parameter yd;
-            try { yd = x.LookupParameter(kv.Key); } catch { continue; }
-            if (yd == null || yd.IsReadOnly)
+            Parameter parametre;
+            try { parametre = eleman.LookupParameter(kv.Key); } catch { continue; }
+            if (parametre == null || parametre.IsReadOnly)
             {
                 continue;
             }
@@ -151,10 +151,10 @@ public static class SharedParameters
                 switch (kv.Value)
                 {
                     case string sVal:
-                        if (yd.Set(sVal)) ad++;
+                        if (parametre.Set(sVal)) yazilan++;
                         break;
                     case double dVal:
-                        if (yd.Set(dVal)) ad++;
+                        if (parametre.Set(dVal)) yazilan++;
                         break;
                 }
             }
@@ -163,18 +163,18 @@ public static class SharedParameters
                 // Tek parametre hatası diğerlerini engellemesin.
             }
         }
-        return ad;
+        return yazilan;
     }
 
     /// <summary>
     /// Projede bağlı parametre adlarını listeyle karşılaştırır — listedeki tüm adlar bağlıysa
     /// <c>true</c>.
     /// </summary>
-    public static bool HasAllParameters(DB.Document x)
+    public static bool HasAllParameters(DB.Document doc)
     {
         // Bu projede bağlı parametre adları
         var mevcut = new HashSet<string>();
-        var iter = x.ParameterBindings.ForwardIterator();
+        var iter = doc.ParameterBindings.ForwardIterator();
         iter.Reset();
         while (iter.MoveNext())
         {

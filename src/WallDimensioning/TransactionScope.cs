@@ -8,10 +8,10 @@ namespace WallDimensioning
     {
         private readonly TransactionGroup _group;
         private readonly Transaction _tr;
-        private readonly UyariYutucu _fixed;
+        private readonly UyariYutucu _uyariYutucu;
         private bool _committed;
 
-        public int WarningCount => _fixed.FailureCount;
+        public int WarningCount => _uyariYutucu.FailureCount;
 
         public TransactionScope(Document doc, string ad, IFailuresPreprocessor yutucu = null)
         {
@@ -20,16 +20,16 @@ namespace WallDimensioning
             _group = new TransactionGroup(doc, ad);
             _group.Start();
 
-            _fixed = new UyariYutucu();
+            _uyariYutucu = new UyariYutucu();
             _tr = new Transaction(doc, ad);
             _tr.Start();
-            FailureHandlingOptions o = _tr.GetFailureHandlingOptions();
+            FailureHandlingOptions secenekler = _tr.GetFailureHandlingOptions();
             // A caller-supplied preprocessor replaces the internal one, and WarningCount then
             // stays zero because the internal counter never runs.
-            o.SetFailuresPreprocessor(yutucu ?? _fixed);
-            o.SetClearAfterRollback(true);
-            o.SetForcedModalHandling(false);
-            _tr.SetFailureHandlingOptions(o);
+            secenekler.SetFailuresPreprocessor(yutucu ?? _uyariYutucu);
+            secenekler.SetClearAfterRollback(true);
+            secenekler.SetForcedModalHandling(false);
+            _tr.SetFailureHandlingOptions(secenekler);
         }
 
         public void CommitTransactions()

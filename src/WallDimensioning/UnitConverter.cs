@@ -9,15 +9,15 @@ public static class UnitConverter
 {
     public static double ToMeters(double ft) => UnitUtils.ConvertFromInternalUnits(ft, UnitTypeId.Meters);
 
-    public static double ToSquareMeters(double fi) => UnitUtils.ConvertFromInternalUnits(fi, UnitTypeId.SquareMeters);
+    public static double ToSquareMeters(double ft2) => UnitUtils.ConvertFromInternalUnits(ft2, UnitTypeId.SquareMeters);
 
-    public static double ToCubicMeters(double fv) => UnitUtils.ConvertFromInternalUnits(fv, UnitTypeId.CubicMeters);
+    public static double ToCubicMeters(double ft3) => UnitUtils.ConvertFromInternalUnits(ft3, UnitTypeId.CubicMeters);
 
     /// <summary>
     /// Goes through meters and then scales by 100, so 1 internal foot gives 0.3048 m, which becomes
     /// 30.48 cm.
     /// </summary>
-    public static double ToCentimeters(double fMetre) => UnitUtils.ConvertFromInternalUnits(fMetre, UnitTypeId.Meters) * 100.0;
+    public static double ToCentimeters(double ft) => UnitUtils.ConvertFromInternalUnits(ft, UnitTypeId.Meters) * 100.0;
 
     /// <summary>
     /// This is the inverse of ToCentimeters: 30.48 cm becomes 0.3048 m and then 1 internal foot.
