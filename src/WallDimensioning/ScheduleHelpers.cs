@@ -162,7 +162,7 @@ public static class ScheduleHelpers
 
         // Grouping by item number first, with header and footer, gives per-item subtotals; room is
         // a second, silent sort level.
-        if (sfMap.TryGetValue("SVT_POZ", out ScheduleField? pozSf))
+        if (sfMap.TryGetValue(PozFieldName, out ScheduleField? pozSf))
         {
             var pozSort = new ScheduleSortGroupField(pozSf.FieldId)
             {
@@ -173,7 +173,7 @@ public static class ScheduleHelpers
             def.AddSortGroupField(pozSort);
         }
 
-        if (sfMap.TryGetValue("SVT_MAHAL", out ScheduleField? mahalSf))
+        if (sfMap.TryGetValue(MahalFieldName, out ScheduleField? mahalSf))
         {
             var mahalSort = new ScheduleSortGroupField(mahalSf.FieldId)
             {
