@@ -242,8 +242,7 @@ public static class ScheduleHelpers
         }
 
         XYZ pos = new XYZ(xMm / 304.8, yMm / 304.8, 0);
-        ScheduleSheetInstance sinst2 = ScheduleSheetInstance.Create(doc, vsheet.Id, vs.Id, pos);
-        return (sinst2, true);
+        return (ScheduleSheetInstance.Create(doc, vsheet.Id, vs.Id, pos), true);
     }
 
     public static List<ViewSheet> GetSheetsForSchedule(Document doc, ViewSchedule vs)

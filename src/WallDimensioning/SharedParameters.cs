@@ -183,8 +183,7 @@ public static class SharedParameters
 
         foreach (var s in ParameterSpecs)
         {
-            string ad = s.Ad;
-            if (!mevcut.Contains(ad))
+            if (!mevcut.Contains(s.Ad))
             {
                 return false;
             }
