@@ -88,9 +88,9 @@ public partial class SivaUygulamasi : IExternalApplication
 	{
 		// Falls back to the light icon when no dark variant exists, so a missing ".dark.png" never
 		// leaves the button without an image.
-		string text = (koyu && Ikon(ad + ".dark.png") != null) ? ".dark.png" : ".png";
-		buton.LargeImage = Ikon(ad + text, 32.0);
-		buton.Image = Ikon(ad + text, 16.0);
+		string uzanti = (koyu && Ikon(ad + ".dark.png") != null) ? ".dark.png" : ".png";
+		buton.LargeImage = Ikon(ad + uzanti, 32.0);
+		buton.Image = Ikon(ad + uzanti, 16.0);
 	}
 
 	/// <summary>

@@ -121,9 +121,9 @@ public partial class DisSivaKomutu : KomutTemeli
                 WallParameters.CopyWallParameters(siva, duvar);
                 WallParameters.ClearWallOffset(siva);
                 WallKeys.WriteWallKey(siva, WallKeys.FormatExteriorKey(cfg.Marker, id, LocationLocalizer.ExternalFacadeLabel));
-                var (a, b) = WallOpeningReader.TransferOpenings(doc, duvar, siva, eksen, uyarilar);
-                acilan += a;
-                acilamayan += b;
+                var (aktarilan, atlanan) = WallOpeningReader.TransferOpenings(doc, duvar, siva, eksen, uyarilar);
+                acilan += aktarilan;
+                acilamayan += atlanan;
                 duvarSayisi++;
             }
 
