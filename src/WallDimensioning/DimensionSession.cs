@@ -45,7 +45,7 @@ namespace WallDimensioning
             return walls;
         }
 
-        public static List<WallDimensionRequest> CreateWallDimensions(Document doc, View view, string excludedTypePrefix, double mergeTolerance)
+        public static List<WallDimensionRequest> BuildWallDimensionRequests(Document doc, View view, string excludedTypePrefix, double mergeTolerance)
         {
             List<Wall> walls = GetLinearWalls(doc, view, excludedTypePrefix);
             if (walls.Count == 0)
@@ -619,7 +619,7 @@ namespace WallDimensioning
         /// <summary>For each facade its chain and its overall dimension.</summary>
         public void DimensionFacades()
         {
-            List<WallDimensionRequest> requests = WallDimensionFactory.CreateWallDimensions(_document, _view, _settings.TipOnEki,
+            List<WallDimensionRequest> requests = WallDimensionFactory.BuildWallDimensionRequests(_document, _view, _settings.TipOnEki,
                 Cm(_settings.IcOlcuZincirTekillestirmeCm));
             if (requests.Count == 0)
                 _warnings.Add(Dil.S("Uyari_DisOlcuDuvarYok"));
