@@ -338,7 +338,7 @@ namespace WallDimensioning
             {
                 // The slab is built from its bottom face upward by the thickness, so its top sits
                 // at the requested elevation.
-                slab = GeometryCreationUtilities.CreateExtrusionGeometry(GeometryHelpers2.OrientLoops(FlattenLoops(loops, bottom)), XYZ.BasisZ, thickness);
+                slab = GeometryCreationUtilities.CreateExtrusionGeometry(SolidOperations.OrientLoops(FlattenLoops(loops, bottom)), XYZ.BasisZ, thickness);
             }
             catch (Exception ex)
             {
@@ -347,7 +347,7 @@ namespace WallDimensioning
                 return null;
             }
 
-            remaining = GeometryHelpers2.SubtractSolids(slab, cutters, out hitCount);
+            remaining = SolidOperations.SubtractSolids(slab, cutters, out hitCount);
             // When no cutter touches the slab, the plain outline is used instead of profiles read
             // back from the solid.
             if (hitCount == 0 || remaining == null)
@@ -355,7 +355,7 @@ namespace WallDimensioning
 
             // Outlines are read from the horizontal faces at the slab bottom, within a 0.2 cm
             // tolerance; each face can yield several loops, with holes left by the cutters.
-            faceLoops = GeometryHelpers2.GetHorizontalFaceLoops(remaining, bottom, UnitConverter.FromCentimeters(0.2));
+            faceLoops = SolidOperations.GetHorizontalFaceLoops(remaining, bottom, UnitConverter.FromCentimeters(0.2));
             if (faceLoops.Count == 0)
             {
                 if (warnings != null)
@@ -374,7 +374,7 @@ namespace WallDimensioning
                         profile.Add(rebuilt);
                 }
                 if (profile.Count > 0)
-                    profiles.Add(GeometryHelpers2.OrientLoops(profile));
+                    profiles.Add(SolidOperations.OrientLoops(profile));
             }
 
             if (profiles.Count <= 0)

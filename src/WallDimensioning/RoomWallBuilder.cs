@@ -620,10 +620,10 @@ namespace WallDimensioning
             // Regenerate first so that elements created earlier in the same transaction have
             // geometry to collect.
             document.Regenerate();
-            List<Solid> list = GeometryHelpers2.CollectSolidsInBox(documentElements, bb, null);
+            List<Solid> list = SolidOperations.CollectSolidsInBox(documentElements, bb, null);
             if (roomCutters.TryGetValue(ElementHelpers.GetIdValue(room.Id), out var ctListe))
             {
-                list.AddRange(GeometryHelpers2.CollectSolidsInBox(ctListe, bb, null));
+                list.AddRange(SolidOperations.CollectSolidsInBox(ctListe, bb, null));
             }
             // Returns null, not an empty list, when nothing is found or the room has no box.
             return list.Count > 0 ? list : null;

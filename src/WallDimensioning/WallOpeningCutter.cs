@@ -38,13 +38,13 @@ namespace WallDimensioning
             if (kutu == null) return (0, 0.0);
 
             // The wall may have several solids; they are merged so each beam is intersected once.
-            var duvarSolid = GeometryHelpers2.UnionSolids(GeometryUtils.GetSolids(duvar, false));
+            var duvarSolid = SolidOperations.UnionSolids(GeometryUtils.GetSolids(duvar, false));
             if (duvarSolid == null) return (0, 0.0);
 
-            var solidler = GeometryHelpers2.CollectSolidsInBox(elemanlar, kutu, null);
+            var solidler = SolidOperations.CollectSolidsInBox(elemanlar, kutu, null);
             if (solidler.Count == 0) return (0, 0.0);
 
-            var araliklar = GeometryHelpers2.GetSpansAlongLine(duvarSolid, solidler, cizgi);
+            var araliklar = SolidOperations.GetSpansAlongLine(duvarSolid, solidler, cizgi);
             if (araliklar.Count == 0) return (0, 0.0);
 
             XYZ baslangic = cizgi.GetEndPoint(0);

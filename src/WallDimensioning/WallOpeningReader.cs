@@ -270,7 +270,7 @@ public static class WallOpeningReader
 		{
 			return false;
 		}
-		if (GeometryHelpers2.IntersectsAnySolid(griSolidler, acilanMerkez))
+		if (SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez))
 		{
 			return true;
 		}
@@ -301,9 +301,9 @@ public static class WallOpeningReader
 		{
 			return false;
 		}
-		if (!GeometryHelpers2.IntersectsAnySolid(griSolidler, acilanMerkez + xYZ * num))
+		if (!SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez + xYZ * num))
 		{
-			return GeometryHelpers2.IntersectsAnySolid(griSolidler, acilanMerkez - xYZ * num);
+			return SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez - xYZ * num);
 		}
 		return true;
 	}

@@ -9,7 +9,7 @@ namespace WallDimensioning
     /// Static geometry helpers that turn wall and beam solids into rectangular opening spans
     /// measured along the wall line.
     /// </summary>
-    public static class GeometryHelpers2
+    public static class SolidOperations
     {
         /// <summary>
         /// Smallest volume change that counts a subtraction as having actually cut the solid;
