@@ -3,18 +3,19 @@ using Autodesk.Revit.DB;
 namespace WallDimensioning
 {
     /// <summary>
-    /// Holds box corners, an axis and per-axis limits as plain public fields.
+    /// Holds a wall-aligned frame (origin, direction and normal) and the limits along, across and
+    /// in Z as plain public fields.
     /// </summary>
     public sealed class BoundingBoxData
     {
-        public XYZ MinCorner;
-        public XYZ MaxCorner;
-        public XYZ Axis;
-        public double MinX;
-        public double MinY;
+        public XYZ Origin;
+        public XYZ Direction;
+        public XYZ Normal;
+        public double MinAlong;
+        public double MaxAlong;
+        public double MinAcross;
+        public double MaxAcross;
         public double MinZ;
-        public double MaxX;
-        public double MaxY;
         public double MaxZ;
     }
 }

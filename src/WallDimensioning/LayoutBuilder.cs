@@ -73,19 +73,16 @@ public static class LayoutBuilder
         {
             return null;
         }
-        // The fields are reused with different meanings: MinCorner is the origin, MaxCorner the
-        // unit direction, MinX/MinY the along range, MinZ/MaxX the across range, MaxY/MaxZ the
-        // bottom and top Z.
         return new BoundingBoxData
         {
-            MinCorner = origin,
-            MaxCorner = direction,
-            Axis = normal,
-            MinX = minAlong.Value,
-            MinY = maxAlong.Value,
-            MinZ = minAcross.Value,
-            MaxX = maxAcross.Value,
-            MaxY = minZ.Value,
+            Origin = origin,
+            Direction = direction,
+            Normal = normal,
+            MinAlong = minAlong.Value,
+            MaxAlong = maxAlong.Value,
+            MinAcross = minAcross.Value,
+            MaxAcross = maxAcross.Value,
+            MinZ = minZ.Value,
             MaxZ = maxZ.Value
         };
     }
@@ -96,7 +93,7 @@ public static class LayoutBuilder
     /// </summary>
     public static XYZ PointOnFrame(BoundingBoxData frame, double along, double across, double z)
     {
-        XYZ point = frame.MinCorner.Add(frame.MaxCorner.Multiply(along)).Add(frame.Axis.Multiply(across));
+        XYZ point = frame.Origin.Add(frame.Direction.Multiply(along)).Add(frame.Normal.Multiply(across));
         return new XYZ(point.X, point.Y, z);
     }
 
@@ -104,16 +101,16 @@ public static class LayoutBuilder
     {
         // Samples 0.33 below the frame's bottom (a beam's underside, for RoomWallBuilder) so the
         // test point sits inside the room volume under it rather than on its bottom face.
-        double sampleZ = frame.MaxY - 0.33;
+        double sampleZ = frame.MinZ - 0.33;
         Dictionary<string, double> offsets = new Dictionary<string, double>();
         // Each side is probed 1.5 clearances beyond the outermost face, so a clearance of 0.2
         // probes 0.3 past each face.
-        offsets.Add("arti", frame.MaxX + clearance * 1.5);
-        offsets.Add("eksi", frame.MinZ - clearance * 1.5);
+        offsets.Add("arti", frame.MaxAcross + clearance * 1.5);
+        offsets.Add("eksi", frame.MinAcross - clearance * 1.5);
         Dictionary<string, List<Interval>> result = new Dictionary<string, List<Interval>>();
         foreach (KeyValuePair<string, double> entry in offsets)
         {
-            result[entry.Key] = RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, p, entry.Value, sampleZ), frame.MinX, frame.MinY, step);
+            result[entry.Key] = RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, p, entry.Value, sampleZ), frame.MinAlong, frame.MaxAlong, step);
         }
         return result;
     }
@@ -124,16 +121,16 @@ public static class LayoutBuilder
     /// </summary>
     public static List<SpanBounds> BuildHeightSamples(Room room, BoundingBoxData frame, double clearance, double step = 0.8, int rows = 8)
     {
-        double sampleZ = frame.MaxY - 0.33;
-        double low = frame.MinZ - clearance;
-        double high = frame.MaxX + clearance;
+        double sampleZ = frame.MinZ - 0.33;
+        double low = frame.MinAcross - clearance;
+        double high = frame.MaxAcross + clearance;
         List<Interval> samples = new List<Interval>();
         for (int i = 0; i <= rows; i++)
         {
             // rows + 1 lines spread evenly from low to high inclusive; with rows 8 both edges and
             // seven inner lines are sampled.
             double across = low + (high - low) * (double)i / (double)rows;
-            samples.AddRange(RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, p, across, sampleZ), frame.MinX, frame.MinY, step));
+            samples.AddRange(RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, p, across, sampleZ), frame.MinAlong, frame.MaxAlong, step));
         }
         // Stretches found on different across-lines are unioned, joining gaps up to 1 cm.
         List<Interval> merged = RoomSampling.MergeIntervals(samples, UnitConverter.FromCentimeters(1.0));
@@ -245,8 +242,8 @@ public static class LayoutBuilder
     /// </summary>
     public static Wall CreateWall(Document document, BoundingBoxData frame, double start, double end, double offset, WallType wallType, string key, double baseDrop = 0.0)
     {
-        Level level = GeometryUtils.FindNearestLevel(document, frame.MaxY);
-        double baseZ = frame.MaxY - baseDrop;
+        Level level = GeometryUtils.FindNearestLevel(document, frame.MinZ);
+        double baseZ = frame.MinZ - baseDrop;
         double height = frame.MaxZ - baseZ;
         XYZ startPoint = LayoutBuilder.PointOnFrame(frame, start, offset, baseZ);
         XYZ endPoint = LayoutBuilder.PointOnFrame(frame, end, offset, baseZ);
@@ -264,8 +261,8 @@ public static class LayoutBuilder
     /// </summary>
     public static Floor CreateFloor(Document document, BoundingBoxData frame, double start, double end, double clearance, FloorType floorType, string key, double? lowerBound = null, double? upperBound = null)
     {
-        double defaultLow = frame.MinZ - clearance;
-        double defaultHigh = frame.MaxX + clearance;
+        double defaultLow = frame.MinAcross - clearance;
+        double defaultHigh = frame.MaxAcross + clearance;
         double low = lowerBound ?? defaultLow;
         double high = upperBound ?? defaultHigh;
         double extension = UnitConverter.FromCentimeters(1.2);
@@ -283,7 +280,7 @@ public static class LayoutBuilder
         {
             return null;
         }
-        Level level = GeometryUtils.FindNearestLevel(document, frame.MaxY);
+        Level level = GeometryUtils.FindNearestLevel(document, frame.MinZ);
         double elevation = GeometryUtils.GetLevelElevation(level);
         // Corners run start-low, end-low, end-high, start-high, giving a closed loop without
         // crossing edges.
@@ -305,7 +302,7 @@ public static class LayoutBuilder
         }, ((Element)floorType).Id, ((Element)level).Id);
         // The sketch is drawn at level elevation and the slab raised by offset so its top meets
         // the frame bottom.
-        ElementHelpers.SetDoubleParameter(floor, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, frame.MaxY - elevation);
+        ElementHelpers.SetDoubleParameter(floor, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, frame.MinZ - elevation);
         WallKeys.WriteWallKey(floor, key);
         return floor;
     }

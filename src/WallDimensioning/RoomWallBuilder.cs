@@ -154,7 +154,7 @@ namespace WallDimensioning
                 // to its top; the bottom runs under both of them.
                 foreach (KeyValuePair<string, List<Interval>> side in LayoutBuilder.SampleSideIntervals(room, frame, thickness))
                 {
-                    double across = side.Key == "arti" ? frame.MaxX + thickness / 2.0 : frame.MinZ - thickness / 2.0;
+                    double across = side.Key == "arti" ? frame.MaxAcross + thickness / 2.0 : frame.MinAcross - thickness / 2.0;
                     foreach (Interval interval in side.Value.Where(i => !(i.Length < RoomSampling.MinStep)))
                     {
                         try
