@@ -444,8 +444,8 @@ namespace WallDimensioning
         public static Wall CreateWall(Document doc, BoundingBox box, double start, double end, double thickness, WallType wallType, string key, double? minimumBottom = null, double? maximumTop = null)
         {
             // Bottom is raised to minimumBottom and top lowered to maximumTop when given.
-            double bottom = minimumBottom.HasValue ? Math.Max(box.Height, minimumBottom.Value) : box.Height;
-            double top = maximumTop.HasValue ? Math.Min(box.Rotation, maximumTop.Value) : box.Rotation;
+            double bottom = minimumBottom.HasValue ? Math.Max(box.MinZ, minimumBottom.Value) : box.MinZ;
+            double top = maximumTop.HasValue ? Math.Min(box.MaxZ, maximumTop.Value) : box.MaxZ;
             // A wall under 1 cm tall after clamping is not created and null is returned.
             if (top - bottom < UnitConverter.FromCentimeters(1d))
                 return null;

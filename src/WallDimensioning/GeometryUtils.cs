@@ -249,18 +249,15 @@ namespace WallDimensioning
                     {
                         continue;
                     }
-                    // The BoundingBox fields are reused as storage: MinCorner holds the normal,
-                    // MaxCorner the origin, Origin the axis, Width/Depth hold the u range, and
-                    // Height/Rotation hold the z range. ComputeFacePoint depends on this mapping.
                     list.Add(new BoundingBox
                     {
-                        MinCorner = normal,
-                        MaxCorner = origin,
-                        Origin = axis,
-                        Width = minU.Value,
-                        Depth = maxU.Value,
-                        Height = minZ.Value,
-                        Rotation = maxZ.Value
+                        Normal = normal,
+                        Origin = origin,
+                        Axis = axis,
+                        MinAlong = minU.Value,
+                        MaxAlong = maxU.Value,
+                        MinZ = minZ.Value,
+                        MaxZ = maxZ.Value
                     });
                 }
             }
@@ -271,7 +268,7 @@ namespace WallDimensioning
         {
             // The point is origin + axis·along + normal·offset, with z then set to the given
             // height.
-            XYZ point = face.MaxCorner.Add(face.Origin.Multiply(along)).Add(face.MinCorner.Multiply(offset));
+            XYZ point = face.Origin.Add(face.Axis.Multiply(along)).Add(face.Normal.Multiply(offset));
             return new XYZ(point.X, point.Y, z);
         }
 

@@ -103,9 +103,9 @@ public static partial class RoomSampling
             depth + UnitConverter.FromCentimeters(1.0)
         })
         {
-            // The sampled range is box.Width to box.Depth, and is empty when Width is not below
-            // Depth.
-            List<Interval> intervals = RoomSampling.SamplePredicateIntervals(test, (double p) => GeometryUtils.ComputeFacePoint(box, p, candidate, height), box.Width, box.Depth, step);
+            // The sampled range is box.MinAlong to box.MaxAlong, and is empty when MinAlong is not below
+            // MaxAlong.
+            List<Interval> intervals = RoomSampling.SamplePredicateIntervals(test, (double p) => GeometryUtils.ComputeFacePoint(box, p, candidate, height), box.MinAlong, box.MaxAlong, step);
             if (intervals.Count > 0)
             {
                 return intervals;
@@ -155,7 +155,7 @@ public static partial class RoomSampling
             depth + UnitConverter.FromCentimeters(1.0)
         })
         {
-            List<Interval> intervals = RoomSampling.SampleRoomIntervals(room, (double p) => GeometryUtils.ComputeFacePoint(box, p, candidate, height), box.Width, box.Depth, step);
+            List<Interval> intervals = RoomSampling.SampleRoomIntervals(room, (double p) => GeometryUtils.ComputeFacePoint(box, p, candidate, height), box.MinAlong, box.MaxAlong, step);
             if (intervals.Count > 0)
             {
                 return intervals;
@@ -216,7 +216,7 @@ public static partial class RoomSampling
     /// </summary>
     private static double FindBoundaryOffsetAt(Room room, BoundingBox face, double height, double fallback, double direction, double step, double depth)
     {
-        return Estimating.RootFinder.FindBoundary((double t) => RoomSampling.IsPointInRoom(room, GeometryUtils.ComputeFacePoint(face, t, depth, height)), fallback, direction, face.Depth - face.Width, step);
+        return Estimating.RootFinder.FindBoundary((double t) => RoomSampling.IsPointInRoom(room, GeometryUtils.ComputeFacePoint(face, t, depth, height)), fallback, direction, face.MaxAlong - face.MinAlong, step);
     }
 
     private static bool IsPointInRoom(Room room, XYZ point)

@@ -469,10 +469,10 @@ namespace WallDimensioning
 
                     foreach (BoundingBox face in GeometryUtils.GetPlanarFaceData(current))
                     {
-                        // The sampling height is kept between the face's Height plus 5 cm and its
-                        // Rotation minus 5 cm, so the sample never sits right on the face's own
+                        // The sampling height is kept between the face's MinZ plus 5 cm and its
+                        // MaxZ minus 5 cm, so the sample never sits right on the face's own
                         // limits.
-                        double sampleZ = Math.Min(Math.Max(midZ, face.Height + UnitConverter.FromCentimeters(5)), face.Rotation - UnitConverter.FromCentimeters(5));
+                        double sampleZ = Math.Min(Math.Max(midZ, face.MinZ + UnitConverter.FromCentimeters(5)), face.MaxZ - UnitConverter.FromCentimeters(5));
                         foreach (Interval interval in RoomSampling.SampleRoomBand(room, face, offset, sampleZ, 0.5))
                         {
                             if (!(interval.Length < RoomSampling.MinStep))
@@ -480,8 +480,8 @@ namespace WallDimensioning
                                 // An interval edge within 0.5 cm of the face limit is extended
                                 // past the face by the offset. Otherwise the boundary is searched
                                 // for within 10 cm, stepping inward from that edge.
-                                double start = ((interval.Start - face.Width) <= snapTolerance) ? (interval.Start - faceOffset) : RoomSampling.FindBoundaryOffset(room, face, offset, sampleZ, interval.Start, 1.0, UnitConverter.FromCentimeters(10));
-                                double end = ((face.Depth - interval.End) <= snapTolerance) ? (interval.End + faceOffset) : RoomSampling.FindBoundaryOffset(room, face, offset, sampleZ, interval.End, -1.0, UnitConverter.FromCentimeters(10));
+                                double start = ((interval.Start - face.MinAlong) <= snapTolerance) ? (interval.Start - faceOffset) : RoomSampling.FindBoundaryOffset(room, face, offset, sampleZ, interval.Start, 1.0, UnitConverter.FromCentimeters(10));
+                                double end = ((face.MaxAlong - interval.End) <= snapTolerance) ? (interval.End + faceOffset) : RoomSampling.FindBoundaryOffset(room, face, offset, sampleZ, interval.End, -1.0, UnitConverter.FromCentimeters(10));
                                 // Spans shorter than RoomSampling.MinStep after adjustment are
                                 // dropped.
                                 if (!(end - start < RoomSampling.MinStep))

@@ -134,7 +134,7 @@ public partial class DisSivaKomutu : KomutTemeli
                 foreach (BoundingBox yuz in GeometryUtils.GetPlanarFaceData(kolon))
                 {
                     // Sampled at the face's mid height, just beyond the plaster thickness off the face.
-                    foreach (Interval aralik in RoomSampling.SampleBandIntervals(p => !odada(p), yuz, kalinlik, (yuz.Height + yuz.Rotation) / 2.0).Where(i => !(i.Length < RoomSampling.MinStep)))
+                    foreach (Interval aralik in RoomSampling.SampleBandIntervals(p => !odada(p), yuz, kalinlik, (yuz.MinZ + yuz.MaxZ) / 2.0).Where(i => !(i.Length < RoomSampling.MinStep)))
                     {
                         try
                         {
