@@ -28,7 +28,7 @@ namespace WallDimensioning
                     ElementHelpers.GetIdValue(segment.Host.Id),
                     (int)Math.Round(segment.Normal.X * 1000),
                     (int)Math.Round(segment.Normal.Y * 1000),
-                    (int)Math.Round(GeometryUtils.DotProduct2(segment.MidPoint, segment.Normal) * 1000));
+                    (int)Math.Round(GeometryUtils.DotProductXY(segment.MidPoint, segment.Normal) * 1000));
 
                 if (!groupsByKey.ContainsKey(key))
                 {
@@ -54,13 +54,13 @@ namespace WallDimensioning
             BoundarySegmentInfo first = group[0];
             XYZ direction = first.Direction;
             XYZ normal = first.Normal;
-            double level = GeometryUtils.DotProduct2(first.MidPoint, normal);
+            double level = GeometryUtils.DotProductXY(first.MidPoint, normal);
 
             double minimum = double.MaxValue;
             double maximum = double.MinValue;
             foreach (BoundarySegmentInfo segment in group)
             {
-                foreach (double value in new[] { GeometryUtils.DotProduct2(segment.StartPoint, direction), GeometryUtils.DotProduct2(segment.EndPoint, direction) })
+                foreach (double value in new[] { GeometryUtils.DotProductXY(segment.StartPoint, direction), GeometryUtils.DotProductXY(segment.EndPoint, direction) })
                 {
                     if (value < minimum)
                         minimum = value;
@@ -81,15 +81,15 @@ namespace WallDimensioning
                 if (members.Contains(other) || Math.Abs(other.Normal.DotProduct(direction)) < 0.999)
                     continue;
 
-                double startAcross = GeometryUtils.DotProduct2(other.StartPoint, normal);
-                double endAcross = GeometryUtils.DotProduct2(other.EndPoint, normal);
+                double startAcross = GeometryUtils.DotProductXY(other.StartPoint, normal);
+                double endAcross = GeometryUtils.DotProductXY(other.EndPoint, normal);
                 double low = Math.Min(startAcross, endAcross);
                 double high = Math.Max(startAcross, endAcross);
 
                 // The crossing segment must span the group line across, with 1 cm of slack.
                 if (low - tolerance <= level && level <= high + tolerance)
                 {
-                    double position = GeometryUtils.DotProduct2(other.MidPoint, direction);
+                    double position = GeometryUtils.DotProductXY(other.MidPoint, direction);
 
                     // The nearest crossing at or before the group start becomes one end and the
                     // nearest at or after its end becomes the other; with 1 cm slack a crossing
@@ -212,8 +212,8 @@ namespace WallDimensioning
             var basePoint = new XYZ(segment.MidPoint.X + normal.X * offset, segment.MidPoint.Y + normal.Y * offset, elevation);
             // The shifts measure along the direction from the base point, so the line runs from 20
             // cm before the first reference to 20 cm past the last.
-            double startShift = start - GeometryUtils.DotProduct2(basePoint, direction);
-            double endShift = end - GeometryUtils.DotProduct2(basePoint, direction);
+            double startShift = start - GeometryUtils.DotProductXY(basePoint, direction);
+            double endShift = end - GeometryUtils.DotProductXY(basePoint, direction);
 
             var startPoint = new XYZ(basePoint.X + direction.X * startShift, basePoint.Y + direction.Y * startShift, elevation);
             var endPoint = new XYZ(basePoint.X + direction.X * endShift, basePoint.Y + direction.Y * endShift, elevation);

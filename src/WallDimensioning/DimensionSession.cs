@@ -192,10 +192,10 @@ namespace WallDimensioning
                         continue;
 
                     XYZ axis = first.Direction;
-                    double firstStart = GeometryUtils.DotProduct2(first.StartPoint, axis);
-                    double firstEnd = GeometryUtils.DotProduct2(first.EndPoint, axis);
-                    double secondStart = GeometryUtils.DotProduct2(second.StartPoint, axis);
-                    double secondEnd = GeometryUtils.DotProduct2(second.EndPoint, axis);
+                    double firstStart = GeometryUtils.DotProductXY(first.StartPoint, axis);
+                    double firstEnd = GeometryUtils.DotProductXY(first.EndPoint, axis);
+                    double secondStart = GeometryUtils.DotProductXY(second.StartPoint, axis);
+                    double secondEnd = GeometryUtils.DotProductXY(second.EndPoint, axis);
                     double firstMin = Math.Min(firstStart, firstEnd);
                     double firstMax = Math.Max(firstStart, firstEnd);
                     double secondMin = Math.Min(secondStart, secondEnd);
@@ -216,8 +216,8 @@ namespace WallDimensioning
                     if (keyNormal.X + keyNormal.Y < 0.0 || (Math.Abs(keyNormal.X) < 1e-06 && keyNormal.Y < 0.0))
                         keyNormal = keyNormal.Negate();
 
-                    double firstCoord = GeometryUtils.DotProduct2(first.MidPoint, keyNormal);
-                    double secondCoord = GeometryUtils.DotProduct2(second.MidPoint, keyNormal);
+                    double firstCoord = GeometryUtils.DotProductXY(first.MidPoint, keyNormal);
+                    double secondCoord = GeometryUtils.DotProductXY(second.MidPoint, keyNormal);
                     // The key holds the rounded normal and the two wall positions along it,
                     // smaller first, so the order of the segments does not matter. Different
                     // overlapping segment pairs between the same two wall lines share one key.
@@ -271,7 +271,7 @@ namespace WallDimensioning
             if (position > pair.EndOffset - UnitConverter.FromCentimeters(5.0))
                 position = (pair.StartOffset + pair.EndOffset) / 2.0;
 
-            double shift = position - GeometryUtils.DotProduct2(midPoint, axis);
+            double shift = position - GeometryUtils.DotProductXY(midPoint, axis);
             double overshoot = UnitConverter.FromCentimeters(30.0);
             // The line starts a margin behind the first face and runs Separation plus twice that
             // margin, so it extends 30 cm past each face.

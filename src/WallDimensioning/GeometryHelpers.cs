@@ -153,7 +153,7 @@ public static class GeometryHelpers
 
             if (fRef == null) continue;
 
-            double s = GeometryUtils.DotProduct2(face.Origin, duvarNormal);
+            double s = GeometryUtils.DotProductXY(face.Origin, duvarNormal);
             hits.Add(new OffsetReference(s, fRef));
         }
 
@@ -202,7 +202,7 @@ public static class GeometryHelpers
                 catch { fRef = null; }
 
                 if (fRef == null) continue;
-                faceAdaylari.Add(new OffsetReference(GeometryUtils.DotProduct2(face.Origin, duvarFaceNormal), fRef));
+                faceAdaylari.Add(new OffsetReference(GeometryUtils.DotProductXY(face.Origin, duvarFaceNormal), fRef));
             }
 
             // Elements with no usable parallel face are dropped whole.
@@ -246,7 +246,7 @@ public static class GeometryHelpers
                     try { p = curve.GetEndPoint(i); }
                     catch { continue; }
 
-                    double s = GeometryUtils.DotProduct2(p, wallNormal);
+                    double s = GeometryUtils.DotProductXY(p, wallNormal);
                     minS = minS.HasValue ? Math.Min(minS.Value, s) : s;
                     maxS = maxS.HasValue ? Math.Max(maxS.Value, s) : s;
                     minZ = minZ.HasValue ? Math.Min(minZ.Value, p.Z) : p.Z;
@@ -302,7 +302,7 @@ public static class GeometryHelpers
 
             if (fRef == null) continue;
 
-            double s = GeometryUtils.DotProduct2(face.Origin, duvarFaceNormal);
+            double s = GeometryUtils.DotProductXY(face.Origin, duvarFaceNormal);
             hits.Add(new OffsetReference(s, fRef));
         }
 
@@ -334,7 +334,7 @@ public static class GeometryHelpers
 
             if (fRef == null) continue;
 
-            double s = GeometryUtils.DotProduct2(face.Origin, duvarNormal);
+            double s = GeometryUtils.DotProductXY(face.Origin, duvarNormal);
             hits.Add(new OffsetReference(s, fRef));
         }
 

@@ -358,7 +358,7 @@ namespace WallDimensioning
             return overlapX * overlapY / area;
         }
 
-        public static double DotProduct2(XYZ first, XYZ second)
+        public static double DotProductXY(XYZ first, XYZ second)
         {
             return first.X * second.X + first.Y * second.Y;
         }

@@ -93,7 +93,7 @@ namespace WallDimensioning
 
                     anchors.Add(new AnchorPoint
                     {
-                        Position = GeometryUtils.DotProduct2(line.GetEndPoint(0), perpendicular),
+                        Position = GeometryUtils.DotProductXY(line.GetEndPoint(0), perpendicular),
                         IsRoom = false,
                         Offset = halfWidth
                     });
@@ -115,7 +115,7 @@ namespace WallDimensioning
 
                     anchors.Add(new AnchorPoint
                     {
-                        Position = GeometryUtils.DotProduct2(point, perpendicular),
+                        Position = GeometryUtils.DotProductXY(point, perpendicular),
                         IsRoom = true,
                         Offset = 0
                     });
@@ -179,11 +179,11 @@ namespace WallDimensioning
 
                     foreach (XYZ corner in new[] { box.Min, box.Max })
                     {
-                        double along = GeometryUtils.DotProduct2(corner, direction);
+                        double along = GeometryUtils.DotProductXY(corner, direction);
                         minAlong = minAlong.HasValue ? Math.Min(minAlong.Value, along) : along;
                         maxAlong = maxAlong.HasValue ? Math.Max(maxAlong.Value, along) : along;
 
-                        double across = GeometryUtils.DotProduct2(corner, perpendicular);
+                        double across = GeometryUtils.DotProductXY(corner, perpendicular);
                         minAcross = minAcross.HasValue ? Math.Min(minAcross.Value, across) : across;
                         maxAcross = maxAcross.HasValue ? Math.Max(maxAcross.Value, across) : across;
                     }

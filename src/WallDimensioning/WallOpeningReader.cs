@@ -97,14 +97,14 @@ public static class WallOpeningReader
 		foreach (var (merkez, w, alt, ust) in acikliklar)
 		{
 			// Distances along a line are taken in plan, so the insert's own Z does not matter.
-			double boy = GeometryUtils.DotProduct2(merkez - sinir.GetEndPoint(0), sinir.Direction);
+			double boy = GeometryUtils.DotProductXY(merkez - sinir.GetEndPoint(0), sinir.Direction);
 			if (boy < 0.0 || boy > sinir.Length)
 			{
 				continue;
 			}
 			XYZ baslangic = yeni.GetEndPoint(0);
 			XYZ yon = yeni.Direction;
-			double s = GeometryUtils.DotProduct2(merkez - baslangic, yon);
+			double s = GeometryUtils.DotProductXY(merkez - baslangic, yon);
 			try
 			{
 				document.Create.NewOpening(newWall, new XYZ(baslangic.X + yon.X * (s - w / 2.0), baslangic.Y + yon.Y * (s - w / 2.0), alt), new XYZ(baslangic.X + yon.X * (s + w / 2.0), baslangic.Y + yon.Y * (s + w / 2.0), ust));
