@@ -352,7 +352,7 @@ namespace WallDimensioning
             }
         }
 
-        public static bool IsConcreteStructuralMember(Element element)
+        public static bool IsSteelStructuralMember(Element element)
         {
             if (element == null)
                 return false;
@@ -364,8 +364,7 @@ namespace WallDimensioning
             }
             try
             {
-                // The result is true only for steel family instances, whatever the method name
-                // says.
+                // The result is true only for steel family instances.
                 return element is FamilyInstance { StructuralMaterialType: StructuralMaterialType.Steel };
             }
             catch
@@ -403,7 +402,7 @@ namespace WallDimensioning
 
             // Non-wall candidates must be in one of the two categories and must not be steel
             // family instances.
-            return !IsConcreteStructuralMember(element);
+            return !IsSteelStructuralMember(element);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace WallDimensioning
         private int skippedOpenings;
 
         private readonly HashSet<long> curtainWallIds = new HashSet<long>();
-        private readonly HashSet<long> structuralMemberIds = new HashSet<long>();
+        private readonly HashSet<long> steelMemberIds = new HashSet<long>();
         private readonly HashSet<long> curvedCeilingRooms = new HashSet<long>();
         private readonly List<string> notes = new List<string>();
         private readonly Dictionary<long, List<Element>> roomCutters = new Dictionary<long, List<Element>>();
@@ -114,9 +114,9 @@ namespace WallDimensioning
             {
                 notes.Add(Dil.F("Atlandi_CamCephe", curtainWallIds.Count, FormatIdList(curtainWallIds.ToList())));
             }
-            if (structuralMemberIds.Count > 0)
+            if (steelMemberIds.Count > 0)
             {
-                notes.Add(Dil.F("Atlandi_CelikKolon", structuralMemberIds.Count, FormatIdList(structuralMemberIds.ToList())));
+                notes.Add(Dil.F("Atlandi_CelikKolon", steelMemberIds.Count, FormatIdList(steelMemberIds.ToList())));
             }
             if (curvedCeilingRooms.Count > 0)
             {
@@ -245,9 +245,9 @@ namespace WallDimensioning
                     {
                         curtainWallIds.Add(ElementHelpers.GetIdValue(source.Id));
                     }
-                    else if (ElementJoiner.IsConcreteStructuralMember(source))
+                    else if (ElementJoiner.IsSteelStructuralMember(source))
                     {
-                        structuralMemberIds.Add(ElementHelpers.GetIdValue(source.Id));
+                        steelMemberIds.Add(ElementHelpers.GetIdValue(source.Id));
                     }
 
                     // IsStraightOrWarn is evaluated last, so the curve warning is raised only for
@@ -453,9 +453,9 @@ namespace WallDimensioning
                 // free-standing candidates get face walls here.
                 if (!boundaryIds.Contains(ElementHelpers.GetIdValue(current.Id)))
                 {
-                    if (ElementJoiner.IsConcreteStructuralMember(current))
+                    if (ElementJoiner.IsSteelStructuralMember(current))
                     {
-                        structuralMemberIds.Add(ElementHelpers.GetIdValue(current.Id));
+                        steelMemberIds.Add(ElementHelpers.GetIdValue(current.Id));
                         continue;
                     }
                     BoundingBoxXYZ bb = current.get_BoundingBox(null);
