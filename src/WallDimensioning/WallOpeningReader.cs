@@ -28,28 +28,28 @@ public static class WallOpeningReader
 	private static (double W, double Alt, double Ust)? GetInsertBounds(Document doc, FamilyInstance ist)
 	{
 		FamilySymbol symbol = ist.Symbol;
-		double num = ElementHelpers.GetPositiveDouble(ist, WidthParameters);
-		if (num <= 0.0)
+		double genislik = ElementHelpers.GetPositiveDouble(ist, WidthParameters);
+		if (genislik <= 0.0)
 		{
-			num = ElementHelpers.GetPositiveDouble(symbol, WidthParameters);
+			genislik = ElementHelpers.GetPositiveDouble(symbol, WidthParameters);
 		}
-		double num2 = ElementHelpers.GetPositiveDouble(ist, HeightParameters);
-		if (num2 <= 0.0)
+		double yukseklik = ElementHelpers.GetPositiveDouble(ist, HeightParameters);
+		if (yukseklik <= 0.0)
 		{
-			num2 = ElementHelpers.GetPositiveDouble(symbol, HeightParameters);
+			yukseklik = ElementHelpers.GetPositiveDouble(symbol, HeightParameters);
 		}
-		if (num <= 0.0 || num2 <= 0.0)
+		if (genislik <= 0.0 || yukseklik <= 0.0)
 		{
 			return null;
 		}
-		double num4;
+		double alt;
 		try
 		{
 			if (!(doc.GetElement(ist.LevelId) is Level level))
 			{
 				return null;
 			}
-			num4 = GeometryUtils.GetLevelElevation(level);
+			alt = GeometryUtils.GetLevelElevation(level);
 		}
 		catch
 		{
@@ -57,8 +57,8 @@ public static class WallOpeningReader
 		}
 		// Adds the parameter's value to the level elevation; GetPositiveDouble's result for a
 		// missing parameter is not shown here.
-		num4 += ElementHelpers.GetPositiveDouble(ist, new BuiltInParameter[1] { (BuiltInParameter)(-1001361) });
-		return (num, num4, num4 + num2);
+		alt += ElementHelpers.GetPositiveDouble(ist, new BuiltInParameter[1] { (BuiltInParameter)(-1001361) });
+		return (genislik, alt, alt + yukseklik);
 	}
 
 	/// <summary>
@@ -122,44 +122,44 @@ public static class WallOpeningReader
 	public static List<InsertInfo> FindWallInserts(Document doc, Wall duvar, IList<Solid> griSolidler = null)
 	{
 		List<InsertInfo> list = new List<InsertInfo>();
-		ICollection<ElementId> collection;
+		ICollection<ElementId> ekler;
 		try
 		{
 			// Failure to list inserts yields an empty list rather than an exception.
-			collection = duvar.FindInserts(true, false, false, true);
+			ekler = duvar.FindInserts(true, false, false, true);
 		}
 		catch
 		{
 			return list;
 		}
-		BoundingBoxXYZ boundingBox = duvar.get_BoundingBox(null);
-		double? num = boundingBox?.Min.Z;
-		foreach (ElementId item in collection)
+		BoundingBoxXYZ duvarKutusu = duvar.get_BoundingBox(null);
+		double? duvarAltZ = duvarKutusu?.Min.Z;
+		foreach (ElementId item in ekler)
 		{
 			if (!(doc.GetElement(item) is Opening opening))
 			{
 				continue;
 			}
-			double num2 = 0.0;
-			double num3 = 0.0;
-			double z = 0.0;
-			XYZ xYZ = null;
-			XYZ xYZ2 = null;
+			double genislik = 0.0;
+			double yukseklik = 0.0;
+			double altZ = 0.0;
+			XYZ planMerkez = null;
+			XYZ merkez = null;
 			try
 			{
 				IList<XYZ> boundaryRect = opening.BoundaryRect;
 				if (boundaryRect != null && boundaryRect.Count >= 2)
 				{
-					XYZ xYZ3 = boundaryRect[0];
-					XYZ xYZ4 = boundaryRect[1];
+					XYZ kose1 = boundaryRect[0];
+					XYZ kose2 = boundaryRect[1];
 					// Width is the horizontal distance between the two rectangle corners, height
 					// the vertical one; e.g. corners (0,0,1) and (3,4,3) give width 5 and height
 					// 2.
-					num2 = Math.Sqrt((xYZ4.X - xYZ3.X) * (xYZ4.X - xYZ3.X) + (xYZ4.Y - xYZ3.Y) * (xYZ4.Y - xYZ3.Y));
-					num3 = Math.Abs(xYZ4.Z - xYZ3.Z);
-					z = Math.Min(xYZ3.Z, xYZ4.Z);
-					xYZ = new XYZ((xYZ3.X + xYZ4.X) / 2.0, (xYZ3.Y + xYZ4.Y) / 2.0, 0.0);
-					xYZ2 = new XYZ((xYZ3.X + xYZ4.X) / 2.0, (xYZ3.Y + xYZ4.Y) / 2.0, (xYZ3.Z + xYZ4.Z) / 2.0);
+					genislik = Math.Sqrt((kose2.X - kose1.X) * (kose2.X - kose1.X) + (kose2.Y - kose1.Y) * (kose2.Y - kose1.Y));
+					yukseklik = Math.Abs(kose2.Z - kose1.Z);
+					altZ = Math.Min(kose1.Z, kose2.Z);
+					planMerkez = new XYZ((kose1.X + kose2.X) / 2.0, (kose1.Y + kose2.Y) / 2.0, 0.0);
+					merkez = new XYZ((kose1.X + kose2.X) / 2.0, (kose1.Y + kose2.Y) / 2.0, (kose1.Z + kose2.Z) / 2.0);
 				}
 			}
 			catch
@@ -168,42 +168,42 @@ public static class WallOpeningReader
 			// Falls back to the bounding box when the rectangle is missing or degenerate; width
 			// then takes the larger plan extent, which overstates it for walls that are not
 			// axis-aligned.
-			if (num2 <= 0.0 || num3 <= 0.0)
+			if (genislik <= 0.0 || yukseklik <= 0.0)
 			{
-				BoundingBoxXYZ boundingBox2 = opening.get_BoundingBox(null);
-				if (boundingBox2 == null)
+				BoundingBoxXYZ kutu = opening.get_BoundingBox(null);
+				if (kutu == null)
 				{
 					continue;
 				}
-				num2 = Math.Max(boundingBox2.Max.X - boundingBox2.Min.X, boundingBox2.Max.Y - boundingBox2.Min.Y);
-				num3 = boundingBox2.Max.Z - boundingBox2.Min.Z;
-				z = boundingBox2.Min.Z;
-				xYZ = new XYZ((boundingBox2.Min.X + boundingBox2.Max.X) / 2.0, (boundingBox2.Min.Y + boundingBox2.Max.Y) / 2.0, 0.0);
-				xYZ2 = new XYZ(xYZ.X, xYZ.Y, (boundingBox2.Min.Z + boundingBox2.Max.Z) / 2.0);
-				if (num2 <= 0.0 || num3 <= 0.0)
+				genislik = Math.Max(kutu.Max.X - kutu.Min.X, kutu.Max.Y - kutu.Min.Y);
+				yukseklik = kutu.Max.Z - kutu.Min.Z;
+				altZ = kutu.Min.Z;
+				planMerkez = new XYZ((kutu.Min.X + kutu.Max.X) / 2.0, (kutu.Min.Y + kutu.Max.Y) / 2.0, 0.0);
+				merkez = new XYZ(planMerkez.X, planMerkez.Y, (kutu.Min.Z + kutu.Max.Z) / 2.0);
+				if (genislik <= 0.0 || yukseklik <= 0.0)
 				{
 					continue;
 				}
 			}
 			// Openings whose centre lies in the given solids are skipped, so they are not
 			// deducted.
-			if (griSolidler == null || griSolidler.Count <= 0 || !IsInsideSolids(duvar, griSolidler, xYZ2))
+			if (griSolidler == null || griSolidler.Count <= 0 || !IsInsideSolids(duvar, griSolidler, merkez))
 			{
 				// An opening starting within 2 cm of the wall bottom counts as on level; its
 				// bottom edge then drops out of the perimeter, e.g. 1 x 2 gives 2*2+1 = 5 instead
 				// of 6.
-				bool flag = num.HasValue && Math.Abs(z - num.Value) < UnitConverter.FromCentimeters(2.0);
-				double num4 = 2.0 * num3 + (flag ? num2 : (2.0 * num2));
+				bool kotta = duvarAltZ.HasValue && Math.Abs(altZ - duvarAltZ.Value) < UnitConverter.FromCentimeters(2.0);
+				double cevre = 2.0 * yukseklik + (kotta ? genislik : (2.0 * genislik));
 				list.Add(new InsertInfo
 				{
-					Width = num2,
-					Height = num3,
-					Area = num2 * num3,
-					Perimeter = num4,
-					IsOnLevel = flag,
-					Location = xYZ,
-					CenterElevation = z + num3 / 2.0,
-					TouchesWallEnd = IsAtWallEdge(duvar, boundingBox, xYZ, z, z + num3)
+					Width = genislik,
+					Height = yukseklik,
+					Area = genislik * yukseklik,
+					Perimeter = cevre,
+					IsOnLevel = kotta,
+					Location = planMerkez,
+					CenterElevation = altZ + yukseklik / 2.0,
+					TouchesWallEnd = IsAtWallEdge(duvar, duvarKutusu, planMerkez, altZ, altZ + yukseklik)
 				});
 			}
 		}
@@ -216,14 +216,14 @@ public static class WallOpeningReader
 	/// </summary>
 	private static bool IsAtWallEdge(Wall duvar, BoundingBoxXYZ hostBb, XYZ acilanMerkez, double acilanZmin, double acilanZmax)
 	{
-		double num = UnitConverter.FromCentimeters(2.0);
+		double tolerans = UnitConverter.FromCentimeters(2.0);
 		if (hostBb != null)
 		{
-			if (Math.Abs(acilanZmin - hostBb.Min.Z) < num)
+			if (Math.Abs(acilanZmin - hostBb.Min.Z) < tolerans)
 			{
 				return true;
 			}
-			if (Math.Abs(acilanZmax - hostBb.Max.Z) < num)
+			if (Math.Abs(acilanZmax - hostBb.Max.Z) < tolerans)
 			{
 				return true;
 			}
@@ -251,8 +251,8 @@ public static class WallOpeningReader
 			}
 			// Converts the projected parameter to a distance along the curve so the tolerance is
 			// in length units.
-			double num2 = curve.ComputeNormalizedParameter(intersectionResult.Parameter) * length;
-			return num2 <= num || num2 >= length - num;
+			double boy = curve.ComputeNormalizedParameter(intersectionResult.Parameter) * length;
+			return boy <= tolerans || boy >= length - tolerans;
 		}
 		catch
 		{
@@ -274,36 +274,36 @@ public static class WallOpeningReader
 		{
 			return true;
 		}
-		XYZ xYZ;
-		double num;
+		XYZ normal;
+		double yariKalinlik;
 		try
 		{
-			xYZ = duvar?.Orientation;
-			num = (duvar?.Width ?? 0.0) / 2.0;
+			normal = duvar?.Orientation;
+			yariKalinlik = (duvar?.Width ?? 0.0) / 2.0;
 		}
 		catch
 		{
 			return false;
 		}
-		if (xYZ == null || num <= 0.0)
+		if (normal == null || yariKalinlik <= 0.0)
 		{
 			return false;
 		}
 		try
 		{
-			xYZ = xYZ.Normalize();
+			normal = normal.Normalize();
 		}
 		catch
 		{
 			return false;
 		}
-		if (xYZ.IsZeroLength())
+		if (normal.IsZeroLength())
 		{
 			return false;
 		}
-		if (!SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez + xYZ * num))
+		if (!SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez + normal * yariKalinlik))
 		{
-			return SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez - xYZ * num);
+			return SolidOperations.IntersectsAnySolid(griSolidler, acilanMerkez - normal * yariKalinlik);
 		}
 		return true;
 	}
@@ -325,10 +325,10 @@ public static class WallOpeningReader
 				return null;
 			}
 			XYZ endPoint = line.GetEndPoint(0);
-			XYZ xYZ = line.Direction;
-			double value = (acilanMerkez.X - endPoint.X) * xYZ.X + (acilanMerkez.Y - endPoint.Y) * xYZ.Y;
-			double num = UnitConverter.FromCentimeters(5.0);
-			return string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}", ElementHelpers.GetIdValue(duvar.Id), (int)Math.Round(value / num), (int)Math.Round(acilanY / num));
+			XYZ yon = line.Direction;
+			double boy = (acilanMerkez.X - endPoint.X) * yon.X + (acilanMerkez.Y - endPoint.Y) * yon.Y;
+			double adim = UnitConverter.FromCentimeters(5.0);
+			return string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}", ElementHelpers.GetIdValue(duvar.Id), (int)Math.Round(boy / adim), (int)Math.Round(acilanY / adim));
 		}
 		catch
 		{
