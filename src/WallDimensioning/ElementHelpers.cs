@@ -88,17 +88,17 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Parametreyi string olarak okur; bulunmazsa null.</para>
     /// </summary>
-    /// <param name="x">Parametrenin okunduğu element — null ise her zaman null dönülür.</param>
-    /// <param name="y">İstenen built-in parametre.</param>
-    public static string GetParameterString(DB.Element x, DB.BuiltInParameter y)
+    /// <param name="element">Parametrenin okunduğu element — null ise her zaman null dönülür.</param>
+    /// <param name="parameter">İstenen built-in parametre.</param>
+    public static string GetParameterString(DB.Element element, DB.BuiltInParameter parameter)
     {
         try
         {
-            if (x == null)
+            if (element == null)
             {
                 return null;
             }
-            DB.Parameter p = x.get_Parameter(y);
+            DB.Parameter p = element.get_Parameter(parameter);
             // A parameter that exists but has no value is treated the same as a missing one, so
             // null can mean either.
             if (p == null || !p.HasValue)
@@ -116,17 +116,17 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Parametreyi double olarak okur; bulunmazsa/okunamazsa 0.</para>
     /// </summary>
-    /// <param name="x">Parametrenin okunduğu element — null ise 0 dönülür.</param>
-    /// <param name="y">İstenen built-in parametre.</param>
-    public static double GetParameterDouble(DB.Element x, DB.BuiltInParameter y)
+    /// <param name="element">Parametrenin okunduğu element — null ise 0 dönülür.</param>
+    /// <param name="parameter">İstenen built-in parametre.</param>
+    public static double GetParameterDouble(DB.Element element, DB.BuiltInParameter parameter)
     {
         try
         {
-            if (x == null)
+            if (element == null)
             {
                 return 0;
             }
-            DB.Parameter p = x.get_Parameter(y);
+            DB.Parameter p = element.get_Parameter(parameter);
             // Absent, empty and unreadable all give 0, so a stored value of 0 cannot be told apart
             // from a failure.
             if (p == null || !p.HasValue)
@@ -144,17 +144,17 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Parametreyi ElementId olarak okur; bulunmazsa InvalidElementId.</para>
     /// </summary>
-    /// <param name="x">Parametrenin okunduğu element — null ise InvalidElementId dönülür.</param>
-    /// <param name="y">İstenen built-in parametre.</param>
-    public static DB.ElementId GetParameterElementId(DB.Element x, DB.BuiltInParameter y)
+    /// <param name="element">Parametrenin okunduğu element — null ise InvalidElementId dönülür.</param>
+    /// <param name="parameter">İstenen built-in parametre.</param>
+    public static DB.ElementId GetParameterElementId(DB.Element element, DB.BuiltInParameter parameter)
     {
         try
         {
-            if (x == null)
+            if (element == null)
             {
                 return DB.ElementId.InvalidElementId;
             }
-            DB.Parameter p = x.get_Parameter(y);
+            DB.Parameter p = element.get_Parameter(parameter);
             if (p == null || !p.HasValue)
             {
                 return DB.ElementId.InvalidElementId;
@@ -170,21 +170,21 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Elementin bir ElementId parametresinin gösterdiği elementin adı; bulunmazsa boş.</para>
     /// </summary>
-    /// <param name="output">Gösterilen elementi çözmek için belge.</param>
-    /// <param name="x">Adı okunacak element (ör. Room).</param>
-    /// <param name="y">İçinde ElementId bulunan built-in parametre.</param>
-    public static string GetParameterElementName(DB.Document output, DB.Element x, DB.BuiltInParameter y)
+    /// <param name="document">Gösterilen elementi çözmek için belge.</param>
+    /// <param name="element">Adı okunacak element (ör. Room).</param>
+    /// <param name="parameter">İçinde ElementId bulunan built-in parametre.</param>
+    public static string GetParameterElementName(DB.Document document, DB.Element element, DB.BuiltInParameter parameter)
     {
         try
         {
-            DB.ElementId id = ElementHelpers.GetParameterElementId(x, y);
+            DB.ElementId id = ElementHelpers.GetParameterElementId(element, parameter);
             // InvalidElementId covers a missing parameter, an empty value and a read error, so all
             // three give "".
             if (id == DB.ElementId.InvalidElementId)
             {
                 return "";
             }
-            return ElementHelpers.GetName(output.GetElement(id));
+            return ElementHelpers.GetName(document.GetElement(id));
         }
         catch
         {
@@ -195,21 +195,21 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Birden fazla BuiltInParameter'i sırayla dener, ilk &gt;0 geleni döner.</para>
     /// </summary>
-    /// <param name="x">Değerin aranacağı element — null ise 0 döner.</param>
-    /// <param name="y">Sırayla denenecek built-in parametreler.</param>
-    public static double GetPositiveDouble(DB.Element x, params DB.BuiltInParameter[] y)
+    /// <param name="element">Değerin aranacağı element — null ise 0 döner.</param>
+    /// <param name="parameters">Sırayla denenecek built-in parametreler.</param>
+    public static double GetPositiveDouble(DB.Element element, params DB.BuiltInParameter[] parameters)
     {
-        if (x == null)
+        if (element == null)
         {
             return 0;
         }
         // Order matters: the first parameter with a positive value wins, and later ones are not
         // read.
-        foreach (var bip in y)
+        foreach (var bip in parameters)
         {
             try
             {
-                var p = x.get_Parameter(bip);
+                var p = element.get_Parameter(bip);
                 // HasValue is not checked, because an empty parameter reads as 0 and simply falls
                 // through to the next candidate.
                 if (p != null && p.AsDouble() > 0)
@@ -230,49 +230,49 @@ public static class ElementHelpers
     /// <summary>
     /// Elementin bir BuiltInParameter'ine double yazar.
     /// </summary>
-    public static bool SetDoubleParameter(DB.Element x, DB.BuiltInParameter y, double ad)
+    public static bool SetDoubleParameter(DB.Element element, DB.BuiltInParameter parameter, double value)
     {
         // Returns false for a null element, a missing or read-only parameter, or any exception;
         // otherwise Set decides the result.
-        return ElementHelpers.SetParameter(x, y, p => p.Set(ad));
+        return ElementHelpers.SetParameter(element, parameter, p => p.Set(value));
     }
 
     /// <summary>
     /// Elementin bir BuiltInParameter'ine int yazar.
     /// </summary>
-    public static bool SetIntParameter(DB.Element x, DB.BuiltInParameter y, int ad)
+    public static bool SetIntParameter(DB.Element element, DB.BuiltInParameter parameter, int value)
     {
-        return ElementHelpers.SetParameter(x, y, p => p.Set(ad));
+        return ElementHelpers.SetParameter(element, parameter, p => p.Set(value));
     }
 
     /// <summary>
     /// Elementin bir BuiltInParameter'ine string yazar.
     /// </summary>
-    public static bool SetStringParameter(DB.Element x, DB.BuiltInParameter y, string ad)
+    public static bool SetStringParameter(DB.Element element, DB.BuiltInParameter parameter, string value)
     {
-        return ElementHelpers.SetParameter(x, y, p => p.Set(ad));
+        return ElementHelpers.SetParameter(element, parameter, p => p.Set(value));
     }
 
     /// <summary>
     /// Elementin bir BuiltInParameter'ine ElementId yazar.
     /// </summary>
-    public static bool SetElementIdParameter(DB.Element x, DB.BuiltInParameter y, DB.ElementId ad)
+    public static bool SetElementIdParameter(DB.Element element, DB.BuiltInParameter parameter, DB.ElementId value)
     {
-        return ElementHelpers.SetParameter(x, y, p => p.Set(ad));
+        return ElementHelpers.SetParameter(element, parameter, p => p.Set(value));
     }
 
     /// <summary>
-    /// Ortak yazma çekirdeği — bulunamaz/read-only ise false, aksi halde <paramref name="ah"/> sonucu.
+    /// Ortak yazma çekirdeği — bulunamaz/read-only ise false, aksi halde <paramref name="write"/> sonucu.
     /// </summary>
-    private static bool SetParameter(DB.Element x, DB.BuiltInParameter y, Func<DB.Parameter, bool> ah)
+    private static bool SetParameter(DB.Element element, DB.BuiltInParameter parameter, Func<DB.Parameter, bool> write)
     {
         try
         {
-            if (x == null)
+            if (element == null)
             {
                 return false;
             }
-            DB.Parameter p = x.get_Parameter(y);
+            DB.Parameter p = element.get_Parameter(parameter);
             // Read-only parameters are rejected before the write delegate runs, so Set is never
             // attempted on them.
             if (p == null || p.IsReadOnly)
@@ -281,7 +281,7 @@ public static class ElementHelpers
             }
             // Exceptions from Set are swallowed below and reported as false, so a failed write
             // never reaches the caller as an exception.
-            return ah(p);
+            return write(p);
         }
         catch
         {
@@ -294,56 +294,56 @@ public static class ElementHelpers
     /// <summary>
     /// <para>Belgedeki belirli bir kategorideki tüm element örnekleri (tip değil).</para>
     /// </summary>
-    /// <param name="output">Toplayıcıyı çalıştıran belge.</param>
-    /// <param name="aa">Kategori filtresi.</param>
-    public static System.Collections.Generic.IEnumerable<DB.Element> GetElementsByCategory(DB.Document output, DB.BuiltInCategory aa)
+    /// <param name="document">Toplayıcıyı çalıştıran belge.</param>
+    /// <param name="category">Kategori filtresi.</param>
+    public static System.Collections.Generic.IEnumerable<DB.Element> GetElementsByCategory(DB.Document document, DB.BuiltInCategory category)
     {
         // Only instances are returned, not element types. The collector is lazy, so each
         // enumeration runs the query again.
-        return new DB.FilteredElementCollector(output)
-            .OfCategory(aa)
+        return new DB.FilteredElementCollector(document)
+            .OfCategory(category)
             .WhereElementIsNotElementType();
     }
 
     /// <summary>
     /// <para>Verilen görünümde görünen, belirli bir kategorideki element örnekleri (tip değil).</para>
     /// </summary>
-    /// <param name="linkedDoc">Toplayıcıyı çalıştıran belge.</param>
-    /// <param name="instanceId">Elementlerin görünür olduğu görünümün kimliği.</param>
-    /// <param name="cat">Kategori filtresi.</param>
-    public static System.Collections.Generic.IEnumerable<DB.Element> GetElementsByCategoryInScope(DB.Document linkedDoc, DB.ElementId instanceId, DB.BuiltInCategory cat)
+    /// <param name="document">Toplayıcıyı çalıştıran belge.</param>
+    /// <param name="viewId">Elementlerin görünür olduğu görünümün kimliği.</param>
+    /// <param name="category">Kategori filtresi.</param>
+    public static System.Collections.Generic.IEnumerable<DB.Element> GetElementsByCategoryInScope(DB.Document document, DB.ElementId viewId, DB.BuiltInCategory category)
     {
         // Scoping by view id limits the result to elements visible in that view of the given
         // document.
-        return new DB.FilteredElementCollector(linkedDoc, instanceId)
-            .OfCategory(cat)
+        return new DB.FilteredElementCollector(document, viewId)
+            .OfCategory(category)
             .WhereElementIsNotElementType();
     }
 
     /// <summary>
     /// <para>Belgedeki belirli bir sınıftaki tüm elemanlar; tipler de dahil (ör. DimensionType).</para>
     /// </summary>
-    /// <param name="output">Toplayıcıyı çalıştıran belge.</param>
-    public static System.Collections.Generic.IEnumerable<T> GetElementsOfType<T>(DB.Document output) where T : DB.Element
+    /// <param name="document">Toplayıcıyı çalıştıran belge.</param>
+    public static System.Collections.Generic.IEnumerable<T> GetElementsOfType<T>(DB.Document document) where T : DB.Element
     {
-        return new DB.FilteredElementCollector(output).OfClass(typeof(T)).Cast<T>();
+        return new DB.FilteredElementCollector(document).OfClass(typeof(T)).Cast<T>();
     }
 
     /// <summary>
     /// <para>Verilen elemanları siler; silinebilenlerin sayısını döner. Toplu silme başarısız olursa
     /// tek tek dener.</para>
     /// </summary>
-    /// <param name="output">Elemanların silindiği belge.</param>
+    /// <param name="document">Elemanların silindiği belge.</param>
     /// <param name="ids">Silinecek elemanların kimlikleri.</param>
-    public static int DeleteElements(DB.Document output, System.Collections.Generic.ICollection<DB.ElementId> ids)
+    public static int DeleteElements(DB.Document document, System.Collections.Generic.ICollection<DB.ElementId> ids)
     {
-        if (output == null || ids == null || ids.Count == 0)
+        if (document == null || ids == null || ids.Count == 0)
         {
             return 0;
         }
         try
         {
-            System.Collections.Generic.ICollection<DB.ElementId> silinen = output.Delete(ids);
+            System.Collections.Generic.ICollection<DB.ElementId> silinen = document.Delete(ids);
             return ids.Count(silinen.Contains);
         }
         catch
@@ -354,7 +354,7 @@ public static class ElementHelpers
         {
             try
             {
-                output.Delete(id);
+                document.Delete(id);
                 sayi++;
             }
             catch
