@@ -25,16 +25,16 @@ namespace WallDimensioning
             Element element,
             string haricKod = null,
             IEnumerable<BuiltInCategory> kategoriler = null,
-            System.Collections.Generic.ISet<long> hariciMalzemeler = null)
+            System.Collections.Generic.ISet<long> egriDuvarIdleri = null)
         {
             // Returns the number of elements joined or reordered, with zero for null input or a
             // filter that cannot be built.
             if (element == null) return 0;
 
-            ElementIntersectsElementFilter sef;
+            ElementIntersectsElementFilter kesisimFiltresi;
             try
             {
-                sef = new ElementIntersectsElementFilter(element);
+                kesisimFiltresi = new ElementIntersectsElementFilter(element);
             }
             catch
             {
@@ -52,7 +52,7 @@ namespace WallDimensioning
                     kesisenler = new FilteredElementCollector(doc)
                         .OfCategory(cat)
                         .WhereElementIsNotElementType()
-                        .WherePasses(sef)
+                        .WherePasses(kesisimFiltresi)
                         .ToElements();
                 }
                 catch
@@ -69,7 +69,7 @@ namespace WallDimensioning
                     // caller can handle them separately.
                     if (BoundaryCurveReport.IsCurvedWall(diger))
                     {
-                        hariciMalzemeler?.Add(ElementHelpers.GetIdValue(diger.Id));
+                        egriDuvarIdleri?.Add(ElementHelpers.GetIdValue(diger.Id));
                         continue;
                     }
                     try
@@ -119,14 +119,14 @@ namespace WallDimensioning
                 BoundingBoxXYZ bb = element.get_BoundingBox(null);
                 if (bb == null) continue;
 
-                ElementIntersectsElementFilter sef;
+                ElementIntersectsElementFilter kesisimFiltresi;
                 try
                 {
-                    sef = new ElementIntersectsElementFilter(element);
+                    kesisimFiltresi = new ElementIntersectsElementFilter(element);
                 }
                 catch
                 {
-                    sef = null;
+                    kesisimFiltresi = null;
                 }
 
                 // Axis-aligned box rejection is done before the more costly solid intersection
@@ -140,12 +140,12 @@ namespace WallDimensioning
                     if (bb.Max.Y < digerKutu.Min.Y - tolerans || bb.Min.Y > digerKutu.Max.Y + tolerans) continue;
                     if (bb.Max.Z < digerKutu.Min.Z - tolerans || bb.Min.Z > digerKutu.Max.Z + tolerans) continue;
 
-                    if (sef != null)
+                    if (kesisimFiltresi != null)
                     {
                         bool gecer;
                         try
                         {
-                            gecer = sef.PassesFilter(eleman);
+                            gecer = kesisimFiltresi.PassesFilter(eleman);
                         }
                         catch
                         {
@@ -221,27 +221,27 @@ namespace WallDimensioning
         public static int DeleteSmallElements(
             Document doc,
             System.Collections.Generic.List<Element> list,
-            double sayi = 0.001)
+            double minAlanM2 = 0.001)
         {
             int silinen = 0;
             var kalanlar = new System.Collections.Generic.List<Element>(list.Count);
-            foreach (Element p in list)
+            foreach (Element eleman in list)
             {
                 try
                 {
-                    if (p == null || !p.IsValidObject) continue;
+                    if (eleman == null || !eleman.IsValidObject) continue;
                     // The area is converted to square meters before the comparison, so the 0.001
                     // threshold means 0.001 m² (10 cm²).
-                    double d = UnitConverter.ToSquareMeters(ElementHelpers.GetParameterDouble(p, BuiltInParameter.HOST_AREA_COMPUTED));
-                    if (d < sayi)
+                    double alanM2 = UnitConverter.ToSquareMeters(ElementHelpers.GetParameterDouble(eleman, BuiltInParameter.HOST_AREA_COMPUTED));
+                    if (alanM2 < minAlanM2)
                     {
-                        doc.Delete(p.Id);
+                        doc.Delete(eleman.Id);
                         silinen++;
                         continue;
                     }
                 }
                 catch { }
-                kalanlar.Add(p);
+                kalanlar.Add(eleman);
             }
             list.Clear();
             list.AddRange(kalanlar);
@@ -279,12 +279,12 @@ namespace WallDimensioning
             if (doc == null || elementler == null) return 0;
             int sayi = 0;
 
-            foreach (Element elementt in elementler)
+            foreach (Element eleman in elementler)
             {
-                if (elementt == null) continue;
+                if (eleman == null) continue;
 
-                ElementIntersectsElementFilter sef;
-                try { sef = new ElementIntersectsElementFilter(elementt); }
+                ElementIntersectsElementFilter kesisimFiltresi;
+                try { kesisimFiltresi = new ElementIntersectsElementFilter(eleman); }
                 catch { continue; }
 
                 System.Collections.Generic.IList<Element> elements;
@@ -293,7 +293,7 @@ namespace WallDimensioning
                     elements = new FilteredElementCollector(doc)
                         .OfClass(typeof(Wall))
                         .WhereElementIsNotElementType()
-                        .WherePasses(sef)
+                        .WherePasses(kesisimFiltresi)
                         .ToElements();
                 }
                 catch { continue; }
@@ -315,14 +315,14 @@ namespace WallDimensioning
                     {
                         // Pairs that are already joined are skipped entirely, so their existing
                         // join order is left unchanged.
-                        if (JoinGeometryUtils.AreElementsJoined(doc, elementt, duvar))
+                        if (JoinGeometryUtils.AreElementsJoined(doc, eleman, duvar))
                             continue;
-                        JoinGeometryUtils.JoinGeometry(doc, elementt, duvar);
+                        JoinGeometryUtils.JoinGeometry(doc, eleman, duvar);
 
                         // The given element is made the cutter and the wall becomes the element
                         // that is cut.
-                        if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, elementt, duvar))
-                            JoinGeometryUtils.SwitchJoinOrder(doc, elementt, duvar);
+                        if (!JoinGeometryUtils.IsCuttingElementInJoin(doc, eleman, duvar))
+                            JoinGeometryUtils.SwitchJoinOrder(doc, eleman, duvar);
 
                         sayi++;
                     }
@@ -330,7 +330,7 @@ namespace WallDimensioning
                     {
                         if (uyarilar != null)
                             uyarilar.Add(string.Format(CultureInfo.InvariantCulture,
-                                Dil.S("Uyari_KolonDuvarJoinKurulamadi"), ElementHelpers.GetIdValue(elementt.Id), ElementHelpers.GetIdValue(duvar.Id), ex.Message));
+                                Dil.S("Uyari_KolonDuvarJoinKurulamadi"), ElementHelpers.GetIdValue(eleman.Id), ElementHelpers.GetIdValue(duvar.Id), ex.Message));
                     }
                 }
             }
