@@ -25,7 +25,7 @@ namespace WallDimensioning
         private readonly HashSet<long> curvedWarnedElements = new HashSet<long>();
         private readonly HashSet<long> reportedRooms = new HashSet<long>();
 
-        private List<Element> documentElements;
+        private List<Element> beamElements;
         private List<Element> columnCandidates;
         private int copiedOpenings;
         private int skippedOpenings;
@@ -77,7 +77,7 @@ namespace WallDimensioning
         /// </summary>
         public void Build(IList<Room> rooms, WallType wallType, FloorType ceilingType, WallType beamType, FloorType beamBottomType)
         {
-            documentElements = WallOpeningCutter.CollectDocumentElements(document);
+            beamElements = WallOpeningCutter.CollectBeams(document);
             columnCandidates = ElementHelpers.GetElementsByCategory(document, BuiltInCategory.OST_Columns)
                 .Concat(ElementHelpers.GetElementsByCategory(document, BuiltInCategory.OST_StructuralColumns)).ToList();
             double thickness = UnitConverter.FromCentimeters(settings.SivaKalinlikCm);
@@ -135,7 +135,7 @@ namespace WallDimensioning
             long roomId = ElementHelpers.GetIdValue(room.Id);
             double thickness = UnitConverter.FromCentimeters(settings.KirisKalinlikCm);
             int created = 0;
-            foreach (Element beam in documentElements)
+            foreach (Element beam in beamElements)
             {
                 if (!GeometryUtils.BoundingBoxesOverlap(beam.get_BoundingBox(null), roomBox, 0.0))
                 {
@@ -620,7 +620,7 @@ namespace WallDimensioning
             // Regenerate first so that elements created earlier in the same transaction have
             // geometry to collect.
             document.Regenerate();
-            List<Solid> list = SolidOperations.CollectSolidsInBox(documentElements, bb, null);
+            List<Solid> list = SolidOperations.CollectSolidsInBox(beamElements, bb, null);
             if (roomCutters.TryGetValue(ElementHelpers.GetIdValue(room.Id), out var ctListe))
             {
                 list.AddRange(SolidOperations.CollectSolidsInBox(ctListe, bb, null));
@@ -632,8 +632,8 @@ namespace WallDimensioning
         // Üretilen duvarlarda boşlukları kes.
         private void CutOpenings()
         {
-            // If no document elements were collected, nothing is cut.
-            if (documentElements == null || documentElements.Count == 0)
+            // If no beams were collected, nothing is cut.
+            if (beamElements == null || beamElements.Count == 0)
             {
                 return;
             }
@@ -645,7 +645,7 @@ namespace WallDimensioning
                 {
                     continue;
                 }
-                var (count, volume) = WallOpeningCutter.CutWallOpenings(document, wall, documentElements, warnings);
+                var (count, volume) = WallOpeningCutter.CutWallOpenings(document, wall, beamElements, warnings);
                 cutCount += count;
                 cutVolume += volume;
             }

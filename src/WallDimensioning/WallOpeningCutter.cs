@@ -78,7 +78,7 @@ namespace WallDimensioning
             return (sayi, toplamAlan);
         }
 
-        public static List<Element> CollectDocumentElements(Document doc)
+        public static List<Element> CollectBeams(Document doc)
         {
             var sonuc = new List<Element>();
             foreach (var eleman in ElementHelpers.GetElementsByCategory(doc, BuiltInCategory.OST_StructuralFraming))
@@ -86,10 +86,10 @@ namespace WallDimensioning
             return sonuc;
         }
 
-        public static List<Solid> CollectDocumentSolids(Document doc)
+        public static List<Solid> CollectBeamSolids(Document doc)
         {
             var sonuc = new List<Solid>();
-            foreach (var eleman in CollectDocumentElements(doc))
+            foreach (var eleman in CollectBeams(doc))
                 sonuc.AddRange(GeometryUtils.GetSolids(eleman, false));
             return sonuc;
         }
