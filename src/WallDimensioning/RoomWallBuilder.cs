@@ -39,7 +39,7 @@ namespace WallDimensioning
 
         private readonly HashSet<long> roomCutterIds = new HashSet<long>();
         private int cutCount;
-        private double cutVolume;
+        private double cutArea;
         private int splitCeilingCount;
 
         private readonly List<string[]> roomRows = new List<string[]>();
@@ -67,8 +67,8 @@ namespace WallDimensioning
         public int HeightSetCount => heightSetCount;
         public int SplitCeilingCount => splitCeilingCount;
         public int CutCount => cutCount;
-        /// <summary>Kiriş geçişlerinde açılan boşlukların alanı (iç birim); cutVolume bu alanı tutar.</summary>
-        public double CutArea => cutVolume;
+        /// <summary>Kiriş geçişlerinde açılan boşlukların alanı (iç birim).</summary>
+        public double CutArea => cutArea;
 
         /// <summary>
         /// Mahallerin sıvasını üretir: her mahal bir kez (duvarlar, kolon yüzleri, kirişler, tavan ve
@@ -645,9 +645,9 @@ namespace WallDimensioning
                 {
                     continue;
                 }
-                var (count, volume) = WallOpeningCutter.CutWallOpenings(document, wall, beamElements, warnings);
+                var (count, area) = WallOpeningCutter.CutWallOpenings(document, wall, beamElements, warnings);
                 cutCount += count;
-                cutVolume += volume;
+                cutArea += area;
             }
         }
 
