@@ -254,9 +254,9 @@ namespace WallDimensioning
                     // sources that already passed the join-candidate and minimum-length checks.
                     if (ElementJoiner.IsJoinCandidate(document, source, settings.TipOnEki) && boundaryCurve.Length >= UnitConverter.FromCentimeters(settings.MinSegmentCm) && IsStraightOrWarn(source, boundaryCurve, roomName))
                     {
-                        if (source is Wall asil)
+                        if (source is Wall hostWall)
                         {
-                            hostWalls[ElementHelpers.GetIdValue(asil.Id)] = asil;
+                            hostWalls[ElementHelpers.GetIdValue(hostWall.Id)] = hostWall;
                         }
                         XYZ inward = GeometryUtils.FindInwardDirection(room, boundaryCurve);
                         if (inward != null)
@@ -425,7 +425,7 @@ namespace WallDimensioning
         /// The cutter id is also recorded in roomCutterIds so that CutOpenings does not cut
         /// openings into the cutter itself. A null cutter is ignored.
         /// </summary>
-        private void AddRoomCutter(long roomId, Element cutter) { if (cutter == null) return; if (!roomCutters.TryGetValue(roomId, out var li)) { li = new List<Element>(); roomCutters[roomId] = li; } li.Add(cutter); roomCutterIds.Add(ElementHelpers.GetIdValue(cutter.Id)); }
+        private void AddRoomCutter(long roomId, Element cutter) { if (cutter == null) return; if (!roomCutters.TryGetValue(roomId, out var cutters)) { cutters = new List<Element>(); roomCutters[roomId] = cutters; } cutters.Add(cutter); roomCutterIds.Add(ElementHelpers.GetIdValue(cutter.Id)); }
 
         private int CreateColumnFaceWalls(Room room, WallType wallType, double offset)
         {
@@ -537,11 +537,11 @@ namespace WallDimensioning
         {
             try
             {
-                foreach (IList<BoundarySegment> segment in RoomSampling.GetBoundarySegments(room))
+                foreach (IList<BoundarySegment> loop in RoomSampling.GetBoundarySegments(room))
                 {
-                    foreach (BoundarySegment current in segment)
+                    foreach (BoundarySegment segment in loop)
                     {
-                        Curve curve = current.GetCurve();
+                        Curve curve = segment.GetCurve();
                         if (curve != null && !BoundaryCurveReport.IsLine(curve))
                         {
                             return true;
@@ -583,10 +583,10 @@ namespace WallDimensioning
             string key = WallKeys.FormatCeilingKey(settings.Marker, ElementHelpers.GetIdValue(room.Id));
             List<Solid> cutters = CollectCeilingCutters(room);
 
-            List<Floor> list;
+            List<Floor> floors;
             try
             {
-                list = CeilingBuilder.CreateCeilingFloors(document, room, floorType, key, height.Value, offset, thickness, cutters, warnings);
+                floors = CeilingBuilder.CreateCeilingFloors(document, room, floorType, key, height.Value, offset, thickness, cutters, warnings);
             }
             catch (Exception ex)
             {
@@ -594,19 +594,19 @@ namespace WallDimensioning
                 return 0;
             }
 
-            if (list.Count == 0)
+            if (floors.Count == 0)
             {
                 warnings.Add(Dil.F("Uyari_TavanSinirYok", roomName));
                 return 0;
             }
 
-            createdElements.AddRange(list);
-            if (list.Count > 1)
+            createdElements.AddRange(floors);
+            if (floors.Count > 1)
             {
                 // One room producing n slabs adds n−1 to the split count.
-                splitCeilingCount += list.Count - 1;
+                splitCeilingCount += floors.Count - 1;
             }
-            return list.Count;
+            return floors.Count;
         }
 
         // Tavanı kesecek katıları oda kutusu içinde topla.
@@ -620,13 +620,13 @@ namespace WallDimensioning
             // Regenerate first so that elements created earlier in the same transaction have
             // geometry to collect.
             document.Regenerate();
-            List<Solid> list = SolidOperations.CollectSolidsInBox(beamElements, bb, null);
-            if (roomCutters.TryGetValue(ElementHelpers.GetIdValue(room.Id), out var ctListe))
+            List<Solid> solids = SolidOperations.CollectSolidsInBox(beamElements, bb, null);
+            if (roomCutters.TryGetValue(ElementHelpers.GetIdValue(room.Id), out var cutterElements))
             {
-                list.AddRange(SolidOperations.CollectSolidsInBox(ctListe, bb, null));
+                solids.AddRange(SolidOperations.CollectSolidsInBox(cutterElements, bb, null));
             }
             // Returns null, not an empty list, when nothing is found or the room has no box.
-            return list.Count > 0 ? list : null;
+            return solids.Count > 0 ? solids : null;
         }
 
         // Üretilen duvarlarda boşlukları kes.
