@@ -61,7 +61,7 @@ public static class GeometryHelpers
     /// Yields every planar face of every non-empty solid; curved faces are skipped and a solid
     /// whose faces cannot be read is passed over.
     /// </summary>
-    private static IEnumerable<PlanarFace> Planarlar(GeometryElement? geomElem)
+    private static IEnumerable<PlanarFace> EnumeratePlanarFaces(GeometryElement? geomElem)
     {
         foreach (var solid in EnumerateSolids(geomElem))
         {
@@ -88,7 +88,7 @@ public static class GeometryHelpers
         Reference? bestRef = null;
         double? minDist = null;
 
-        foreach (var face in Planarlar(geomElem))
+        foreach (var face in EnumeratePlanarFaces(geomElem))
         {
             XYZ normFace;
             try { normFace = face.FaceNormal; }
@@ -136,7 +136,7 @@ public static class GeometryHelpers
         GeometryElement? geomElem = GetGeometry(elem);
         if (geomElem == null) return hits;
 
-        foreach (var face in Planarlar(geomElem))
+        foreach (var face in EnumeratePlanarFaces(geomElem))
         {
             XYZ normFace;
             try { normFace = face.FaceNormal; }
@@ -163,14 +163,14 @@ public static class GeometryHelpers
     /// <summary>
     /// Collects faces parallel to the wall face from each element, but keeps an element only if its
     /// nearest face, measured from the wall center along the wall normal, is at or below
-    /// duvarLokmanMaxS.
+    /// duvarMaxS.
     /// </summary>
     public static List<OffsetReference> CollectFaceHits(
         IEnumerable<Element> elemanlar,
         XYZ duvarFaceNormal,
         XYZ duvarNormal,
         XYZ duvarMerkez,
-        double duvarLokmanMaxS)
+        double duvarMaxS)
     {
         var hits = new List<OffsetReference>();
 
@@ -182,7 +182,7 @@ public static class GeometryHelpers
             var faceAdaylari = new List<OffsetReference>();
             double? elemMinS = null;
 
-            foreach (var face in Planarlar(geomElem))
+            foreach (var face in EnumeratePlanarFaces(geomElem))
             {
                 XYZ normFace;
                 try { normFace = face.FaceNormal; }
@@ -209,7 +209,7 @@ public static class GeometryHelpers
             if (faceAdaylari.Count == 0 || !elemMinS.HasValue)
                 continue;
 
-            if (elemMinS.Value > duvarLokmanMaxS)
+            if (elemMinS.Value > duvarMaxS)
                 continue;
 
             hits.AddRange(faceAdaylari);
@@ -222,7 +222,7 @@ public static class GeometryHelpers
     /// Returns the face's extent as offsets along wallNormal and as Z, from the edge endpoints;
     /// null when no endpoint could be read.
     /// </summary>
-    private static (double MinS, double MaxS, double MinZ, double MaxZ)? FaceSinirlariPenceve(
+    private static (double MinS, double MaxS, double MinZ, double MaxZ)? GetFaceBounds(
         PlanarFace face,
         XYZ wallNormal)
     {
@@ -276,10 +276,10 @@ public static class GeometryHelpers
         GeometryElement? geomElem = GetGeometry(elem);
         if (geomElem == null) return hits;
 
-        // Despite its name, this tolerance also widens the offset (S) range.
-        double tolZ = UnitConverter.FromCentimeters(0.5);
+        // This tolerance widens both the offset (S) range and the Z range.
+        double tolerans = UnitConverter.FromCentimeters(0.5);
 
-        foreach (var face in Planarlar(geomElem))
+        foreach (var face in EnumeratePlanarFaces(geomElem))
         {
             XYZ normFace;
             try { normFace = face.FaceNormal; }
@@ -288,13 +288,13 @@ public static class GeometryHelpers
             if (Math.Abs(normFace.Z) > 0.05) continue;
             if (Math.Abs(normFace.DotProduct(duvarFaceNormal)) < 0.999) continue;
 
-            var sinirlar = FaceSinirlariPenceve(face, duvarNormal);
+            var sinirlar = GetFaceBounds(face, duvarNormal);
             if (sinirlar == null) continue;
 
             var (minS, maxS, minZ, maxZ) = sinirlar.Value;
 
-            if (duvarS < minS - tolZ || duvarS > maxS + tolZ) continue;
-            if (duvarZ < minZ - tolZ || duvarZ > maxZ + tolZ) continue;
+            if (duvarS < minS - tolerans || duvarS > maxS + tolerans) continue;
+            if (duvarZ < minZ - tolerans || duvarZ > maxZ + tolerans) continue;
 
             Reference? fRef;
             try { fRef = face.Reference; }
@@ -319,7 +319,7 @@ public static class GeometryHelpers
         GeometryElement? geomElem = GetGeometry(elem);
         if (geomElem == null) return hits;
 
-        foreach (var face in Planarlar(geomElem))
+        foreach (var face in EnumeratePlanarFaces(geomElem))
         {
             XYZ normFace;
             try { normFace = face.FaceNormal; }
@@ -349,16 +349,16 @@ public static class GeometryHelpers
     {
         hits.Sort((a, b) => a.Offset.CompareTo(b.Offset));
 
-        var lokmanlar = new List<OffsetReference>();
+        var kalanlar = new List<OffsetReference>();
         foreach (var h in hits)
         {
-            if (lokmanlar.Count > 0 &&
-                Math.Abs(h.Offset - lokmanlar[lokmanlar.Count - 1].Offset) < toleransS)
+            if (kalanlar.Count > 0 &&
+                Math.Abs(h.Offset - kalanlar[kalanlar.Count - 1].Offset) < toleransS)
                 continue;
 
-            lokmanlar.Add(h);
+            kalanlar.Add(h);
         }
 
-        return lokmanlar;
+        return kalanlar;
     }
 }
