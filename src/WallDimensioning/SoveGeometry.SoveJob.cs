@@ -104,9 +104,9 @@ namespace WallDimensioning
 			/// <summary>Running metres of reveal: the strips' widths along the opening's edges.</summary>
 			public double MetrajMetre => Result.Strips.Sum(static s => UnitConverter.ToMeters(s.Width));
 			/// <summary>Approximate: measured on a nominal profile or up to the wall's mid plane.</summary>
-			public bool IsRadiator => Result.UsesMidPlane;
+			public bool IsApproximate => Result.UsesMidPlane;
 			public SoveRet ReportKey() { return Result.Result; }
-			public long RuleId() { return SourceId; }
+			public long GetSourceId() { return SourceId; }
 		}
 	}
 }

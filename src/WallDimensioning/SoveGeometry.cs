@@ -37,7 +37,7 @@ namespace WallDimensioning
 					}
 				}
 			}
-			foreach (FamilyInstance fi in SubcomponentCatalog(doc))
+			foreach (FamilyInstance fi in EnumerateDoorsAndWindows(doc))
 			{
 				SoveCandidate c = BuildCandidateFor(doc, settings, fi, typeWalls);
 				if (c != null) { list.Add(c); }
@@ -48,7 +48,7 @@ namespace WallDimensioning
 		/// Yields doors first, then windows; elements in those categories that are not family
 		/// instances are skipped.
 		/// </summary>
-		private static IEnumerable<FamilyInstance> SubcomponentCatalog(Document doc)
+		private static IEnumerable<FamilyInstance> EnumerateDoorsAndWindows(Document doc)
 		{
 			BuiltInCategory[] cats = { BuiltInCategory.OST_Doors, BuiltInCategory.OST_Windows };
 			foreach (BuiltInCategory bic in cats)

@@ -35,9 +35,9 @@ namespace WallDimensioning
 		public List<long> GetMatchingIds(SoveRet kind)
 		{
 			// Includes selected and unselected jobs alike; only the report kind filters.
-			return GetCandidates().Where(x => x.Job != null && x.Job.ReportKey() == kind).Select(static x => x.Job.RuleId()).ToList();
+			return GetCandidates().Where(x => x.Job != null && x.Job.ReportKey() == kind).Select(static x => x.Job.GetSourceId()).ToList();
 		}
-		public List<long> GetFilteredIds() { return GetCandidates().Where(static x => x.Job != null && x.Job.Selected && x.Job.IsRadiator).Select(static x => x.Job.RuleId()).ToList(); }
+		public List<long> GetApproximateIds() { return GetCandidates().Where(static x => x.Job != null && x.Job.Selected && x.Job.IsApproximate).Select(static x => x.Job.GetSourceId()).ToList(); }
 
 		/// <summary>
 		/// Replaces the reveal strips: removes the earlier ones, builds the candidates and places each
@@ -77,7 +77,7 @@ namespace WallDimensioning
 					catch { }
 					if (created == null)
 					{
-						_warnings.Add(Dil.F("Sove_UretilemeyenSegment", job.RuleId()));
+						_warnings.Add(Dil.F("Sove_UretilemeyenSegment", job.GetSourceId()));
 						continue;
 					}
 					_sivaCreatedElements.Add(created);
@@ -89,7 +89,7 @@ namespace WallDimensioning
 			{
 				("Sove_KapanisCozulemedi", GetMatchingIds(SoveRet.KapanisDuzlemiCozulemedi).Concat(GetMatchingIds(SoveRet.KapanisKonumuGecersiz)).ToList()),
 				("Sove_KasaTamKapatiyor", GetMatchingIds(SoveRet.KasaTamKapatiyor)),
-				("Sove_YaklasikOlcu", GetFilteredIds())
+				("Sove_YaklasikOlcu", GetApproximateIds())
 			};
 			_warnings.AddRange(notes.Where(static n => n.Ids.Count > 0).Select(static n => Dil.F(n.Key, string.Join(", ", n.Ids))));
 		}
