@@ -232,10 +232,10 @@ namespace WallDimensioning
                                     // u is the distance along the face's horizontal axis, measured
                                     // from the face origin.
                                     double u = point.Subtract(origin).DotProduct(axis);
-                                    minU = ((!minU.HasValue) ? new double?(u) : new double?(Math.Min(minU.Value, u)));
-                                    maxU = ((!maxU.HasValue) ? new double?(u) : new double?(Math.Max(maxU.Value, u)));
-                                    minZ = ((!minZ.HasValue) ? new double?(point.Z) : new double?(Math.Min(minZ.Value, point.Z)));
-                                    maxZ = ((!maxZ.HasValue) ? new double?(point.Z) : new double?(Math.Max(maxZ.Value, point.Z)));
+                                    minU = ((!minU.HasValue) ? u : Math.Min(minU.Value, u));
+                                    maxU = ((!maxU.HasValue) ? u : Math.Max(maxU.Value, u));
+                                    minZ = ((!minZ.HasValue) ? point.Z : Math.Min(minZ.Value, point.Z));
+                                    maxZ = ((!maxZ.HasValue) ? point.Z : Math.Max(maxZ.Value, point.Z));
                                 }
                             }
                         }
@@ -299,8 +299,8 @@ namespace WallDimensioning
                         foreach (XYZ point in edge.Tessellate())
                         {
                             double projection = point.Subtract(endPoint).DotProduct(direction);
-                            min = ((!min.HasValue) ? new double?(projection) : new double?(Math.Min(min.Value, projection)));
-                            max = ((!max.HasValue) ? new double?(projection) : new double?(Math.Max(max.Value, projection)));
+                            min = ((!min.HasValue) ? projection : Math.Min(min.Value, projection));
+                            max = ((!max.HasValue) ? projection : Math.Max(max.Value, projection));
                         }
                     }
                 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -47,21 +46,21 @@ public static class LayoutBuilder
             // A solid whose edges cannot be read is skipped rather than aborting the whole frame.
             try
             {
-                foreach (object edge in ((IEnumerable)solid.Edges))
+                foreach (Edge edge in solid.Edges)
                 {
-                    foreach (XYZ point in ((Edge)edge).Tessellate())
+                    foreach (XYZ point in edge.Tessellate())
                     {
                         // Every tessellated edge point is projected onto the wall axis, its normal
                         // and Z, so the extents cover joins and layers beyond the location line.
                         XYZ offset = point.Subtract(origin);
                         double along = offset.DotProduct(direction);
                         double across = offset.DotProduct(normal);
-                        minAlong = new double?(minAlong.HasValue ? Math.Min(minAlong.Value, along) : along);
-                        maxAlong = new double?(maxAlong.HasValue ? Math.Max(maxAlong.Value, along) : along);
-                        minAcross = new double?(minAcross.HasValue ? Math.Min(minAcross.Value, across) : across);
-                        maxAcross = new double?(maxAcross.HasValue ? Math.Max(maxAcross.Value, across) : across);
-                        minZ = new double?(minZ.HasValue ? Math.Min(minZ.Value, point.Z) : point.Z);
-                        maxZ = new double?(maxZ.HasValue ? Math.Max(maxZ.Value, point.Z) : point.Z);
+                        minAlong = minAlong.HasValue ? Math.Min(minAlong.Value, along) : along;
+                        maxAlong = maxAlong.HasValue ? Math.Max(maxAlong.Value, along) : along;
+                        minAcross = minAcross.HasValue ? Math.Min(minAcross.Value, across) : across;
+                        maxAcross = maxAcross.HasValue ? Math.Max(maxAcross.Value, across) : across;
+                        minZ = minZ.HasValue ? Math.Min(minZ.Value, point.Z) : point.Z;
+                        maxZ = maxZ.HasValue ? Math.Max(maxZ.Value, point.Z) : point.Z;
                     }
                 }
             }
@@ -129,7 +128,7 @@ public static class LayoutBuilder
         {
             // rows + 1 lines spread evenly from low to high inclusive; with rows 8 both edges and
             // seven inner lines are sampled.
-            double across = low + (high - low) * (double)i / (double)rows;
+            double across = low + (high - low) * (double)i / rows;
             samples.AddRange(RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, p, across, sampleZ), frame.MinAlong, frame.MaxAlong, step));
         }
         // Stretches found on different across-lines are unioned, joining gaps up to 1 cm.
@@ -148,11 +147,11 @@ public static class LayoutBuilder
             {
                 count = 2;
             }
-            double spacing = (end - start) / (double)(count - 1);
+            double spacing = (end - start) / (count - 1);
             List<(double, List<Interval>)> columns = new List<(double, List<Interval>)>();
             for (int j = 0; j < count; j++)
             {
-                double along = start + spacing * (double)j;
+                double along = start + spacing * j;
                 columns.Add((along, RoomSampling.SampleRoomIntervals(room, (double p) => LayoutBuilder.PointOnFrame(frame, along, p, sampleZ), low, high, UnitConverter.FromCentimeters(2.0))));
             }
             List<(double, double, List<Interval>)> groups = new List<(double, double, List<Interval>)>();
@@ -249,7 +248,7 @@ public static class LayoutBuilder
         XYZ endPoint = LayoutBuilder.PointOnFrame(frame, end, offset, baseZ);
         // The base offset is measured from the level nearest the frame bottom, so the wall bottom
         // lands at baseZ whatever that level's elevation.
-        Wall wall = Wall.Create(document, (Curve)Line.CreateBound(startPoint, endPoint), ((Element)wallType).Id, ((Element)level).Id, height, baseZ - GeometryUtils.GetLevelElevation(level), false, false);
+        Wall wall = Wall.Create(document, Line.CreateBound(startPoint, endPoint), wallType.Id, level.Id, height, baseZ - GeometryUtils.GetLevelElevation(level), false, false);
         WallParameters.ClearWallOffset(wall);
         WallKeys.WriteWallKey(wall, key);
         return wall;
@@ -299,7 +298,7 @@ public static class LayoutBuilder
         Floor floor = Floor.Create(document, new List<CurveLoop>
         {
             curveLoop
-        }, ((Element)floorType).Id, ((Element)level).Id);
+        }, floorType.Id, level.Id);
         // The sketch is drawn at level elevation and the slab raised by offset so its top meets
         // the frame bottom.
         ElementHelpers.SetDoubleParameter(floor, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, frame.MinZ - elevation);

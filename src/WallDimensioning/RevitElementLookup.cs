@@ -18,9 +18,9 @@ public static class RevitElementLookup
     {
         foreach (Material item in ElementHelpers.GetElementsOfType<Material>(document))
         {
-            if (ElementHelpers.GetName((Element)item) == markerName)
+            if (ElementHelpers.GetName(item) == markerName)
             {
-                return ((Element)item).Id;
+                return item.Id;
             }
         }
 
@@ -38,7 +38,7 @@ public static class RevitElementLookup
         try
         {
             // Only basic walls give a width; curtain and stacked kinds give NaN.
-            if (((WallType)type).Kind != WallKind.Basic)
+            if (type.Kind != WallKind.Basic)
             {
                 return double.NaN;
             }
@@ -55,8 +55,8 @@ public static class RevitElementLookup
     {
         try
         {
-            CompoundStructure structure = ((HostObjAttributes)type).GetCompoundStructure();
-            if ((object)structure == null)
+            CompoundStructure structure = type.GetCompoundStructure();
+            if (structure == null)
             {
                 return double.NaN;
             }
@@ -71,7 +71,7 @@ public static class RevitElementLookup
 
     private static string FormatWidth(double value)
     {
-        return value.ToString("0.##", (IFormatProvider)Dil.Bicim());
+        return value.ToString("0.##", Dil.Bicim());
     }
 
     /// <summary>
@@ -151,7 +151,7 @@ public static class RevitElementLookup
                 continue;
             }
 
-            if (ElementHelpers.GetName((Element)item) == name)
+            if (ElementHelpers.GetName(item) == name)
             {
                 return item;
             }
@@ -171,7 +171,7 @@ public static class RevitElementLookup
             throw new InvalidOperationException(Dil.S("Hata_OlcuTipiYok"));
         }
 
-        return (DimensionType)(object)((ElementType)dimensionType).Duplicate(name);
+        return (DimensionType)dimensionType.Duplicate(name);
     }
 
     public static bool StartsWithIgnoreCase(string value, string prefix)
