@@ -77,13 +77,13 @@ namespace WallDimensioning
                 if (S.Volume <= 1e-9) continue;
                 try
                 {
-                    var cik = BooleanOperationsUtils.ExecuteBooleanOperation(sonuc, S, BooleanOperationsType.Difference);
-                    if (cik == null) continue;
+                    var fark = BooleanOperationsUtils.ExecuteBooleanOperation(sonuc, S, BooleanOperationsType.Difference);
+                    if (fark == null) continue;
                     // Only counts solids that removed more than VolumeTolerance, so tools that
                     // merely touch the main solid are not reported as changes.
-                    if (Math.Abs(cik.Volume - sonuc.Volume) > VolumeTolerance)
+                    if (Math.Abs(fark.Volume - sonuc.Volume) > VolumeTolerance)
                         degisenSayisi++;
-                    sonuc = cik;
+                    sonuc = fark;
                 }
                 catch { }
             }
@@ -103,10 +103,10 @@ namespace WallDimensioning
                 if (birlesik == null) { birlesik = s; continue; }
                 try
                 {
-                    var u = BooleanOperationsUtils.ExecuteBooleanOperation(birlesik, s, BooleanOperationsType.Union);
+                    var birlesim = BooleanOperationsUtils.ExecuteBooleanOperation(birlesik, s, BooleanOperationsType.Union);
                     // A null union result keeps the previous solid rather than losing everything
                     // merged so far.
-                    if (u != null) birlesik = u;
+                    if (birlesim != null) birlesik = birlesim;
                 }
                 catch { }
             }
@@ -119,10 +119,10 @@ namespace WallDimensioning
             if (solid1 == null || solid2 == null) return null;
             try
             {
-                var x = BooleanOperationsUtils.ExecuteBooleanOperation(solid1, solid2, BooleanOperationsType.Intersect);
+                var kesisim = BooleanOperationsUtils.ExecuteBooleanOperation(solid1, solid2, BooleanOperationsType.Intersect);
                 // Near-empty intersections are reported as null so callers need only one check for
                 // "no overlap".
-                return (x != null && x.Volume > 1e-9) ? x : null;
+                return (kesisim != null && kesisim.Volume > 1e-9) ? kesisim : null;
             }
             catch { return null; }
         }
