@@ -14,11 +14,11 @@ public static class RevitElementLookup
     /// Reuses a material by exact name; if creation throws, InvalidElementId is returned and
     /// callers must check for it.
     /// </summary>
-    public static ElementId FindOrCreateMaterial(Document document, string markerName)
+    public static ElementId FindOrCreateMaterial(Document document, string materialName)
     {
         foreach (Material item in ElementHelpers.GetElementsOfType<Material>(document))
         {
-            if (ElementHelpers.GetName(item) == markerName)
+            if (ElementHelpers.GetName(item) == materialName)
             {
                 return item.Id;
             }
@@ -26,7 +26,7 @@ public static class RevitElementLookup
 
         try
         {
-            return Material.Create(document, markerName);
+            return Material.Create(document, materialName);
         }
         catch
         {
