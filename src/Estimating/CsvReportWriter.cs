@@ -31,7 +31,7 @@ namespace Estimating
             // Headers are joined without Temizle, so a localized header that contains a separator
             // would split into two columns.
             sb.Append(string.Join(";", satirBasliklari.ToArray())).Append(SatirSonu);
-            // Rows come out in the order ReportBuilder2 sorted them. Each row must add cells in
+            // Rows come out in the order EstimateBuilder sorted them. Each row must add cells in
             // the same order as the headers above.
             foreach (var satir in doc.Rooms)
             {
@@ -98,7 +98,7 @@ namespace Estimating
             }
             sb.Append(string.Join(";", mahalBasliklari.ToArray())).Append(SatirSonu);
             // Rows with no location are grouped under the localized Metraj_Mahalsiz label that
-            // ReportBuilder2 put in the key.
+            // EstimateBuilder put in the key.
             foreach (var kv in doc.Materials)
             {
                 var ozet = kv.Value;

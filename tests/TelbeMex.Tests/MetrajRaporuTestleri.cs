@@ -37,7 +37,7 @@ namespace TelbeMex.Tests
                 new Opening { Id = 2, Width = 1, Height = 0.5, Label = "K1", Sill = 0.9, Depth = 2.1, Elevation = 1.89 },
             };
 
-            var tahmin = ReportBuilder2.BuildReport(kalemler, acikliklar, ayarlar);
+            var tahmin = EstimateBuilder.BuildReport(kalemler, acikliklar, ayarlar);
             Assert.Equal(1, tahmin.Revision);
             var satirlar = Satirlar(CsvReportWriter.ExportCsv(tahmin, ayarlar));
 
@@ -76,7 +76,7 @@ namespace TelbeMex.Tests
                 new Opening { Id = 1, Sill = 0, Depth = 2, Elevation = 1 },
             };
 
-            var tahmin = ReportBuilder2.BuildReport(kalemler, acikliklar, ayarlar);
+            var tahmin = EstimateBuilder.BuildReport(kalemler, acikliklar, ayarlar);
             var satirlar = Satirlar(CsvReportWriter.ExportCsv(tahmin, ayarlar));
 
             Assert.Equal(14, satirlar[0].Split(';').Length);

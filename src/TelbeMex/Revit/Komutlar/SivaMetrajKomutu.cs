@@ -59,7 +59,7 @@ public partial class SivaMetrajKomutu : KomutTemeli
 
     /// <summary>
     /// Eklentinin ürettiği sıva (tipi TipOnEki ile, anahtarı Marker ile başlayan duvar ve döşemeler): eleman başına
-    /// bir kalem, içindeki her boşluk için bir açıklık ve ReportBuilder2'nin hesabı. PozNosuzTipler poz numarası
+    /// bir kalem, içindeki her boşluk için bir açıklık ve EstimateBuilder'ın hesabı. PozNosuzTipler poz numarası
     /// girilmemiş tiplerdir. MetrajTabloKomutu da bu çağrıyı kullanır.
     /// </summary>
     public static (List<ProjectDetails> Kalemler, List<Estimating.Opening> Acikliklar, Estimate Tahmin, SortedSet<string> PozNosuzTipler) Metraj(Document doc, SivaAyarlari cfg)
@@ -132,7 +132,7 @@ public partial class SivaMetrajKomutu : KomutTemeli
             }
             kalemler.Add(kalem);
         }
-        return (kalemler, acikliklar, ReportBuilder2.BuildReport(kalemler, acikliklar, cfg), pozNosuz);
+        return (kalemler, acikliklar, EstimateBuilder.BuildReport(kalemler, acikliklar, cfg), pozNosuz);
     }
 
     /// <summary>Metrajın CSV'si, Excel'in UTF-8 tanıması için BOM ile.</summary>

@@ -5,7 +5,7 @@ namespace Estimating
     using TelbeMex.Core.Config;
     using TelbeMex.Core.Yerellestirme;
 
-    public static class ReportBuilder2
+    public static class EstimateBuilder
     {
         public const double MinQuantity = 0.001;
 
