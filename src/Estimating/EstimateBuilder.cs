@@ -46,11 +46,11 @@ namespace Estimating
             }
 
             // Openings are deducted only for items that will appear as rows, meaning those whose
-            // Height reaches MinQuantity.
+            // NetArea reaches MinQuantity.
             var olculenler = new HashSet<long>();
             foreach (var kalem in kalemListesi)
             {
-                if (kalem.Height >= MinQuantity)
+                if (kalem.NetArea >= MinQuantity)
                 {
                     olculenler.Add(kalem.Id);
                 }
@@ -74,7 +74,7 @@ namespace Estimating
                 {
                     continue;
                 }
-                if (kalem.Height < MinQuantity)
+                if (kalem.NetArea < MinQuantity)
                 {
                     // Each item too small to measure is skipped and increments Revision.
                     doc.Revision++;
@@ -90,21 +90,21 @@ namespace Estimating
 
                 var satir = new RoomRecord();
                 satir.Id = kalem.Id;
-                satir.Name = kalem.Name ?? "";
-                satir.Code = kalem.Number ?? "";
-                satir.Level = kalem.Client ?? "";
-                satir.Department = kalem.Address ?? "";
+                satir.Name = kalem.Level ?? "";
+                satir.Code = kalem.Location ?? "";
+                satir.Level = kalem.PozNo ?? "";
+                satir.Department = kalem.Category ?? "";
                 satir.Area = kalem.Length;
-                satir.Perimeter = kalem.Width;
-                satir.Height = kalem.Weight;
-                satir.Volume = kalem.Height;
+                satir.Perimeter = kalem.Height;
+                satir.Height = kalem.GrossArea;
+                satir.Volume = kalem.NetArea;
                 satir.Cost = sove;
                 // The plaster area is the net area plus the share from openings. The billed figure
                 // also adds the undeducted opening area. For example, 10 + 1,5 + 0,5 gives 12.
-                satir.Unit = kalem.Height + sove;
+                satir.Unit = kalem.NetArea + sove;
                 satir.Rate = bosluk;
-                satir.Margin = kalem.Height + sove + bosluk;
-                satir.Total = kalem.Price;
+                satir.Margin = kalem.NetArea + sove + bosluk;
+                satir.Total = kalem.Volume;
                 satir.Note = kalem.Notes ?? "";
                 satirlar.Add(satir);
             }

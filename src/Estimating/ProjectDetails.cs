@@ -1,7 +1,7 @@
 namespace Estimating
 {
     /// <summary>
-    /// General details of a project: identity, client, dimensions and price.
+    /// One plaster element to measure: identity, level, location, poz, category, dimensions and volume.
     /// </summary>
     public sealed class ProjectDetails
     {
@@ -10,15 +10,15 @@ namespace Estimating
         /// default to zero.
         /// </summary>
         public long Id { get; set; }
-        public string Name { get; set; } = "";
-        public string Number { get; set; } = "";
-        public string Client { get; set; } = "";
-        public string Address { get; set; } = "";
+        public string Level { get; set; } = "";
+        public string Location { get; set; } = "";
+        public string PozNo { get; set; } = "";
+        public string Category { get; set; } = "";
         public double Length { get; set; }
-        public double Width { get; set; }
         public double Height { get; set; }
-        public double Weight { get; set; }
-        public double Price { get; set; }
+        public double NetArea { get; set; }
+        public double GrossArea { get; set; }
+        public double Volume { get; set; }
         public string Notes { get; set; } = "";
     }
 }

@@ -13,8 +13,8 @@ namespace TelbeMex.Tests
         private static ProjectDetails Kalem(long id, string kat, string mahal, string poz, string kategori,
             double uzunluk, double yukseklik, double brut, double net, double hacim)
         {
-            return new ProjectDetails { Id = id, Name = kat, Number = mahal, Client = poz, Address = kategori,
-                Length = uzunluk, Width = yukseklik, Weight = brut, Height = net, Price = hacim };
+            return new ProjectDetails { Id = id, Level = kat, Location = mahal, PozNo = poz, Category = kategori,
+                Length = uzunluk, Height = yukseklik, GrossArea = brut, NetArea = net, Volume = hacim };
         }
 
         private static string[] Satirlar(string csv) => csv.Split(new[] { "\r\n" }, StringSplitOptions.None);

@@ -141,20 +141,20 @@ namespace TelbeMex.Tests
             var kalemler = metraj.Kalemler.ToDictionary(k => k.Id);
             Element[] okunanlar = { ic, dis, kolon, kirisYan, kirisAlt, tavan, uc };
             Assert.Equal(okunanlar.Select(e => e.Id.Value).OrderBy(v => v), kalemler.Keys.OrderBy(v => v));
-            Assert.All(kalemler.Values, k => Assert.Equal("Zemin", k.Name));
+            Assert.All(kalemler.Values, k => Assert.Equal("Zemin", k.Level));
             Assert.Equal(new[] { PlasterLabels.WallPlaster, PlasterLabels.WallPlaster, PlasterLabels.WallPlaster, PlasterLabels.BeamSidePlaster,
-                PlasterLabels.BeamUnderPlaster, PlasterLabels.CeilingPlaster, PlasterLabels.WallPlaster }, okunanlar.Select(e => kalemler[e.Id.Value].Address));
-            Assert.Equal(LocationLocalizer.ExternalFacadeLabel, kalemler[dis.Id.Value].Number);
-            Assert.All(okunanlar.Where(e => e != dis), e => Assert.Equal("101 Salon", kalemler[e.Id.Value].Number));
+                PlasterLabels.BeamUnderPlaster, PlasterLabels.CeilingPlaster, PlasterLabels.WallPlaster }, okunanlar.Select(e => kalemler[e.Id.Value].Category));
+            Assert.Equal(LocationLocalizer.ExternalFacadeLabel, kalemler[dis.Id.Value].Location);
+            Assert.All(okunanlar.Where(e => e != dis), e => Assert.Equal("101 Salon", kalemler[e.Id.Value].Location));
             Assert.Equal(new[] { "15.280.1001", "SIVA_DIS_3cm", "15.280.1001", "SIVA_KIRIS_2cm", "SIVA_KIRISALTI_2cm", "SIVA_TAVAN_2cm", "15.280.1001" },
-                okunanlar.Select(e => kalemler[e.Id.Value].Client));
+                okunanlar.Select(e => kalemler[e.Id.Value].PozNo));
             Assert.Equal(new[] { "SIVA_DIS_3cm", "SIVA_KIRISALTI_2cm", "SIVA_KIRIS_2cm", "SIVA_TAVAN_2cm" }, metraj.PozNosuzTipler);
             Assert.Equal(Dil.C("Poz_IcDuvar"), kalemler[ic.Id.Value].Notes);
 
             var duvar = kalemler[kolon.Id.Value];
-            Assert.Equal(new[] { 0.4, 2.8, 1.12, 1.12, 0.0224 }, new[] { duvar.Length, duvar.Width, duvar.Weight, duvar.Height, duvar.Price }.Select(v => System.Math.Round(v, 6)));
+            Assert.Equal(new[] { 0.4, 2.8, 1.12, 1.12, 0.0224 }, new[] { duvar.Length, duvar.Height, duvar.GrossArea, duvar.NetArea, duvar.Volume }.Select(v => System.Math.Round(v, 6)));
             var doseme = kalemler[tavan.Id.Value];
-            Assert.Equal(new[] { 4, 0, 12, 12, 0.24 }, new[] { doseme.Length, doseme.Width, doseme.Weight, doseme.Height, doseme.Price }.Select(v => System.Math.Round(v, 6)));
+            Assert.Equal(new[] { 4, 0, 12, 12, 0.24 }, new[] { doseme.Length, doseme.Height, doseme.GrossArea, doseme.NetArea, doseme.Volume }.Select(v => System.Math.Round(v, 6)));
         }
 
         [Fact]

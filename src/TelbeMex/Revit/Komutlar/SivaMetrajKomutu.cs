@@ -92,13 +92,13 @@ public partial class SivaMetrajKomutu : KomutTemeli
             var kalem = new ProjectDetails
             {
                 Id = ElementHelpers.GetIdValue(e.Id),
-                Name = ElementHelpers.GetName(doc.GetElement(e.LevelId)),
-                Number = WallKeys.GetWallLocationLabel(doc, e, cfg.Marker),
-                Client = pozNo,
-                Address = kategori,
-                Weight = net,
-                Height = net,
-                Price = UnitConverter.ToCubicMeters(ElementHelpers.GetParameterDouble(e, BuiltInParameter.HOST_VOLUME_COMPUTED)),
+                Level = ElementHelpers.GetName(doc.GetElement(e.LevelId)),
+                Location = WallKeys.GetWallLocationLabel(doc, e, cfg.Marker),
+                PozNo = pozNo,
+                Category = kategori,
+                GrossArea = net,
+                NetArea = net,
+                Volume = UnitConverter.ToCubicMeters(ElementHelpers.GetParameterDouble(e, BuiltInParameter.HOST_VOLUME_COMPUTED)),
                 Notes = cfg.GetPozNameForCsv(tip, kategori)
             };
             BoundingBoxXYZ kutu = e.get_BoundingBox(null);
@@ -110,14 +110,14 @@ public partial class SivaMetrajKomutu : KomutTemeli
                 continue;
             }
             kalem.Length = UnitConverter.ToMeters(GeometryUtils.GetWallLength(duvar));
-            kalem.Width = kutu == null ? 0 : UnitConverter.ToMeters(kutu.Max.Z - kutu.Min.Z);
+            kalem.Height = kutu == null ? 0 : UnitConverter.ToMeters(kutu.Max.Z - kutu.Min.Z);
             // Bir boşluğun iki yüzündeki sıvalar ana duvardaki konum anahtarını paylaşır; Böl paylaşımı söveyi bölüştürür.
             Wall ana = WallKeys.FindWallFromKey(doc, duvar);
             double derinlik = cfg.SoveDerinlikCm > 0 ? cfg.SoveDerinlikCm / 100.0 : (ana == null ? 0 : UnitConverter.ToMeters(ana.Width));
             foreach (WallOpeningReader.InsertInfo bosluk in WallOpeningReader.FindWallInserts(doc, duvar))
             {
                 double alan = UnitConverter.ToSquareMeters(bosluk.Area);
-                kalem.Weight += alan;
+                kalem.GrossArea += alan;
                 acikliklar.Add(new Estimating.Opening
                 {
                     Id = kalem.Id,
