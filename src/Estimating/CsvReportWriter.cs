@@ -18,7 +18,7 @@ namespace Estimating
             // Extra opening and billed-area columns appear only when a rule other than Turkiye is
             // set. Every header list and every row list below must test this same flag, or columns
             // shift.
-            bool boslukVar = doc.Rules != null && doc.Rules.Rule.Rule != OlcumKurali.Turkiye;
+            bool boslukVar = doc.Deductions != null && doc.Deductions.Rule.Rule != OlcumKurali.Turkiye;
 
             var satirBasliklari = new List<string> { Dil.C("Csv_Kat"), Dil.C("Csv_Mahal"), Dil.C("Csv_TipPoz"), Dil.C("Csv_Kategori"), Dil.C("Csv_Uzunluk"), Dil.C("Csv_Yukseklik"), Dil.C("Csv_Brut"), Dil.C("Csv_Net"), Dil.C("Csv_Sove"), Dil.C("Csv_SivaAlani") };
             if (boslukVar)
@@ -37,23 +37,23 @@ namespace Estimating
             {
                 var alan = new List<string>
                 {
-                    satir.Name,
-                    LocationLocalizer.LocalizeForCsv(satir.Code),
                     satir.Level,
-                    CategoryLocalizer.LocalizeForCsv(satir.Department),
-                    NumberFormatter.FormatTwoDecimals(satir.Area),
-                    satir.Perimeter != 0 ? NumberFormatter.FormatTwoDecimals(satir.Perimeter) : "-",
-                    NumberFormatter.FormatTwoDecimals(satir.Height),
-                    NumberFormatter.FormatTwoDecimals(satir.Volume),
-                    NumberFormatter.FormatTwoDecimals(satir.Cost),
-                    NumberFormatter.FormatTwoDecimals(satir.Unit),
+                    LocationLocalizer.LocalizeForCsv(satir.Location),
+                    satir.PozNo,
+                    CategoryLocalizer.LocalizeForCsv(satir.Category),
+                    NumberFormatter.FormatTwoDecimals(satir.Length),
+                    satir.Height != 0 ? NumberFormatter.FormatTwoDecimals(satir.Height) : "-",
+                    NumberFormatter.FormatTwoDecimals(satir.GrossArea),
+                    NumberFormatter.FormatTwoDecimals(satir.NetArea),
+                    NumberFormatter.FormatTwoDecimals(satir.SoveArea),
+                    NumberFormatter.FormatTwoDecimals(satir.PlasterArea),
                 };
                 if (boslukVar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.Rate));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.Margin));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.AddedOpeningArea));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.BilledArea));
                 }
-                alan.Add(NumberFormatter.FormatTwoDecimals(satir.Total));
+                alan.Add(NumberFormatter.FormatTwoDecimals(satir.Volume));
                 alan.Add(satir.Note ?? "");
                 Satir(sb, alan.ToArray());
             }
@@ -75,17 +75,17 @@ namespace Estimating
                     kv.Key,
                     ozet.Count.ToString(),
                     NumberFormatter.FormatTwoDecimals(ozet.Length),
-                    NumberFormatter.FormatTwoDecimals(ozet.Width),
-                    NumberFormatter.FormatTwoDecimals(ozet.Height),
-                    NumberFormatter.FormatTwoDecimals(ozet.Area),
-                    NumberFormatter.FormatTwoDecimals(ozet.Depth),
+                    NumberFormatter.FormatTwoDecimals(ozet.GrossArea),
+                    NumberFormatter.FormatTwoDecimals(ozet.NetArea),
+                    NumberFormatter.FormatTwoDecimals(ozet.SoveArea),
+                    NumberFormatter.FormatTwoDecimals(ozet.PlasterArea),
                 };
                 if (boslukVar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Volume));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Cost));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
                 }
-                alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Margin));
+                alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Volume));
                 Satir(sb, alan.ToArray());
             }
 
@@ -106,14 +106,14 @@ namespace Estimating
                 {
                     LocationLocalizer.LocalizeForCsv(kv.Key),
                     ozet.Quantity.ToString(),
-                    NumberFormatter.FormatTwoDecimals(ozet.Length),
-                    NumberFormatter.FormatTwoDecimals(ozet.Weight),
-                    NumberFormatter.FormatTwoDecimals(ozet.Price),
+                    NumberFormatter.FormatTwoDecimals(ozet.NetArea),
+                    NumberFormatter.FormatTwoDecimals(ozet.SoveArea),
+                    NumberFormatter.FormatTwoDecimals(ozet.PlasterArea),
                 };
                 if (boslukVar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Cost));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Total));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
+                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
                 }
                 Satir(sb, alan.ToArray());
             }
@@ -127,11 +127,11 @@ namespace Estimating
             sb.Append(Dil.C("Olcu_SovePaylasimModu")).Append(";").Append(SivaAyarlari.SovePaylasimiKey(doc.Mode)).Append(SatirSonu);
             // The active sharing mode's total is printed next to the other mode's total, so both
             // allocations can be compared.
-            sb.Append(Dil.CF("Olcu_SoveAktif", SivaAyarlari.SovePaylasimiKey(doc.Mode))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.Areas))).Append(SatirSonu);
-            sb.Append(Dil.CF("Olcu_SoveDiger", SivaAyarlari.SovePaylasimiKey(ayarlar.TersPaylasim))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.Costs))).Append(SatirSonu);
+            sb.Append(Dil.CF("Olcu_SoveAktif", SivaAyarlari.SovePaylasimiKey(doc.Mode))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.SoveAreas))).Append(SatirSonu);
+            sb.Append(Dil.CF("Olcu_SoveDiger", SivaAyarlari.SovePaylasimiKey(ayarlar.TersPaylasim))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.OtherModeSoveAreas))).Append(SatirSonu);
             sb.Append(Dil.C("Olcu_KaplamaUyarisi")).Append(SatirSonu);
             // The rule section appears only under the same flag as the extra columns. KuralRaporu
-            // relies on doc.Rules being non-null, which the flag ensures.
+            // relies on doc.Deductions being non-null, which the flag ensures.
             if (boslukVar)
             {
                 KuralRaporu(sb, doc, ayarlar);
@@ -145,7 +145,7 @@ namespace Estimating
         /// </summary>
         private static void KuralRaporu(StringBuilder sb, Estimate doc, SivaAyarlari ayarlar)
         {
-            var kural = doc.Rules;
+            var kural = doc.Deductions;
             var par = kural.Rule;
             sb.Append(SatirSonu).Append(Dil.C("Csv_KuralEsasi")).Append(SatirSonu);
             sb.Append(Dil.C("Kural_Baslik")).Append(";").Append(RuleName(par.Rule)).Append(SatirSonu);
@@ -174,11 +174,11 @@ namespace Estimating
             {
                 sb.Append(Dil.C("Kural_Olculemeyen")).Append(";").Append(kural.EdgeCount.ToString()).Append(SatirSonu);
             }
-            sb.Append(Dil.C("Kural_FizikselToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalDepth)).Append(SatirSonu);
-            sb.Append(Dil.C("Kural_FaturaToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalCost)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_FizikselToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalPlasterArea)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_FaturaToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea)).Append(SatirSonu);
             // The difference is billed minus physical, so it comes out positive when the billed
             // total is higher.
-            sb.Append(Dil.C("Kural_Fark")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalCost - doc.TotalDepth)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_Fark")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea - doc.TotalPlasterArea)).Append(SatirSonu);
             if (kural.HasNoPartialArea)
             {
                 sb.Append(Dil.C("Kural_FarkYok")).Append(SatirSonu);

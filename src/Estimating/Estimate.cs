@@ -5,8 +5,8 @@ using TelbeMex.Core.Config;
 namespace Estimating
 {
     /// <summary>
-    /// A whole estimate: rooms, zones keyed by name, material tallies,
-    /// per-id area and cost maps, and totals over all zones.
+    /// A whole estimate: rooms, zones keyed by poz, material tallies keyed by location,
+    /// per-id reveal area maps for both sharing modes, and totals over all zones.
     /// </summary>
     public sealed class Estimate
     {
@@ -20,70 +20,70 @@ namespace Estimating
 
         public SortedDictionary<string, MaterialTally> Materials { get; } = new SortedDictionary<string, MaterialTally>(StringComparer.Ordinal);
 
-        public int Revision { get; set; }
+        public int SkippedCount { get; set; }
 
         /// <summary>
         /// Per-id map with the same shape as the result of Allocator.Allocate. The setter allows
         /// replacing it, including with null.
         /// </summary>
-        public Dictionary<long, double> Areas { get; set; } = new Dictionary<long, double>();
+        public Dictionary<long, double> SoveAreas { get; set; } = new Dictionary<long, double>();
 
-        public Dictionary<long, double> Costs { get; set; } = new Dictionary<long, double>();
+        public Dictionary<long, double> OtherModeSoveAreas { get; set; } = new Dictionary<long, double>();
 
         public SovePaylasimi Mode { get; set; }
 
-        public DeductionResult Rules { get; set; } = new DeductionResult();
+        public DeductionResult Deductions { get; set; } = new DeductionResult();
 
         /// <summary>
         /// Each total is recomputed from Zones on every read, so it reflects current contents and
         /// is 0 when there are no zones.
         /// </summary>
-        public double TotalHeight
+        public double TotalNetArea
         {
             get
             {
                 double total = 0d;
-                foreach (ZoneSummary zone in Zones.Values) total += zone.Height;
+                foreach (ZoneSummary zone in Zones.Values) total += zone.NetArea;
                 return total;
             }
         }
 
-        public double TotalArea
+        public double TotalSoveArea
         {
             get
             {
                 double total = 0d;
-                foreach (ZoneSummary zone in Zones.Values) total += zone.Area;
+                foreach (ZoneSummary zone in Zones.Values) total += zone.SoveArea;
                 return total;
             }
         }
 
-        public double TotalDepth
+        public double TotalPlasterArea
         {
             get
             {
                 double total = 0d;
-                foreach (ZoneSummary zone in Zones.Values) total += zone.Depth;
+                foreach (ZoneSummary zone in Zones.Values) total += zone.PlasterArea;
                 return total;
             }
         }
 
-        public double TotalVolume
+        public double TotalAddedOpeningArea
         {
             get
             {
                 double total = 0d;
-                foreach (ZoneSummary zone in Zones.Values) total += zone.Volume;
+                foreach (ZoneSummary zone in Zones.Values) total += zone.AddedOpeningArea;
                 return total;
             }
         }
 
-        public double TotalCost
+        public double TotalBilledArea
         {
             get
             {
                 double total = 0d;
-                foreach (ZoneSummary zone in Zones.Values) total += zone.Cost;
+                foreach (ZoneSummary zone in Zones.Values) total += zone.BilledArea;
                 return total;
             }
         }

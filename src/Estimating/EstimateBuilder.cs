@@ -10,8 +10,8 @@ namespace Estimating
         public const double MinQuantity = 0.001;
 
         /// <summary>
-        /// Builds the estimate, with detail rows sorted by name, then level, then id, plus
-        /// summaries by level and by location.
+        /// Builds the estimate, with detail rows sorted by level, then poz, then id, plus
+        /// summaries by poz and by location.
         /// </summary>
         public static Estimate BuildReport(IEnumerable<ProjectDetails> kalemler, IEnumerable<Opening> acikliklar, SivaAyarlari ayarlar)
         {
@@ -30,8 +30,8 @@ namespace Estimating
             doc.Mode = ayarlar.SovePaylasim;
             // Both sharing modes are allocated so the report can show the active mode's total next
             // to the other mode's total.
-            doc.Areas = Allocator.Allocate(aciklikListesi, ayarlar.SovePaylasim, ayarlar.SoveDahil);
-            doc.Costs = Allocator.Allocate(aciklikListesi, ayarlar.TersPaylasim, ayarlar.SoveDahil);
+            doc.SoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.SovePaylasim, ayarlar.SoveDahil);
+            doc.OtherModeSoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.TersPaylasim, ayarlar.SoveDahil);
 
             var kalemListesi = new List<ProjectDetails>();
             if (kalemler != null)
@@ -65,7 +65,7 @@ namespace Estimating
                 }
             }
 
-            doc.Rules = DeductionCalculator.BuildDeductions(dusulecekler, MeasurementRule.FromSettings(ayarlar));
+            doc.Deductions = DeductionCalculator.BuildDeductions(dusulecekler, MeasurementRule.FromSettings(ayarlar));
 
             var satirlar = new List<RoomRecord>();
             foreach (var kalem in kalemListesi)
@@ -76,8 +76,8 @@ namespace Estimating
                 }
                 if (kalem.NetArea < MinQuantity)
                 {
-                    // Each item too small to measure is skipped and increments Revision.
-                    doc.Revision++;
+                    // Each item too small to measure is skipped and increments SkippedCount.
+                    doc.SkippedCount++;
                     continue;
                 }
 
@@ -85,26 +85,26 @@ namespace Estimating
                 double bosluk;
                 // Ids that are missing leave the out values at 0, so items without openings add
                 // nothing.
-                doc.Areas.TryGetValue(kalem.Id, out sove);
-                doc.Rules.AreaByItem.TryGetValue(kalem.Id, out bosluk);
+                doc.SoveAreas.TryGetValue(kalem.Id, out sove);
+                doc.Deductions.AreaByItem.TryGetValue(kalem.Id, out bosluk);
 
                 var satir = new RoomRecord();
                 satir.Id = kalem.Id;
-                satir.Name = kalem.Level ?? "";
-                satir.Code = kalem.Location ?? "";
-                satir.Level = kalem.PozNo ?? "";
-                satir.Department = kalem.Category ?? "";
-                satir.Area = kalem.Length;
-                satir.Perimeter = kalem.Height;
-                satir.Height = kalem.GrossArea;
-                satir.Volume = kalem.NetArea;
-                satir.Cost = sove;
+                satir.Level = kalem.Level ?? "";
+                satir.Location = kalem.Location ?? "";
+                satir.PozNo = kalem.PozNo ?? "";
+                satir.Category = kalem.Category ?? "";
+                satir.Length = kalem.Length;
+                satir.Height = kalem.Height;
+                satir.GrossArea = kalem.GrossArea;
+                satir.NetArea = kalem.NetArea;
+                satir.SoveArea = sove;
                 // The plaster area is the net area plus the share from openings. The billed figure
                 // also adds the undeducted opening area. For example, 10 + 1,5 + 0,5 gives 12.
-                satir.Unit = kalem.NetArea + sove;
-                satir.Rate = bosluk;
-                satir.Margin = kalem.NetArea + sove + bosluk;
-                satir.Total = kalem.Volume;
+                satir.PlasterArea = kalem.NetArea + sove;
+                satir.AddedOpeningArea = bosluk;
+                satir.BilledArea = kalem.NetArea + sove + bosluk;
+                satir.Volume = kalem.Volume;
                 satir.Note = kalem.Notes ?? "";
                 satirlar.Add(satir);
             }
@@ -113,12 +113,12 @@ namespace Estimating
             // so the sort is deterministic.
             satirlar.Sort((x, y) =>
             {
-                int fark = string.CompareOrdinal(x.Name, y.Name);
+                int fark = string.CompareOrdinal(x.Level, y.Level);
                 if (fark != 0)
                 {
                     return fark;
                 }
-                fark = string.CompareOrdinal(x.Level, y.Level);
+                fark = string.CompareOrdinal(x.PozNo, y.PozNo);
                 if (fark != 0)
                 {
                     return fark;
@@ -130,27 +130,27 @@ namespace Estimating
             foreach (var satir in satirlar)
             {
                 ZoneSummary pozOzeti;
-                if (!doc.Zones.TryGetValue(satir.Level, out pozOzeti))
+                if (!doc.Zones.TryGetValue(satir.PozNo, out pozOzeti))
                 {
                     pozOzeti = new ZoneSummary();
-                    pozOzeti.Title = satir.Level;
-                    // The category comes from the first row for that level, and later rows do not
+                    pozOzeti.Title = satir.PozNo;
+                    // The category comes from the first row for that poz, and later rows do not
                     // change it.
-                    pozOzeti.Category = satir.Department;
-                    doc.Zones[satir.Level] = pozOzeti;
+                    pozOzeti.Category = satir.Category;
+                    doc.Zones[satir.PozNo] = pozOzeti;
                 }
                 pozOzeti.Count++;
-                pozOzeti.Length += satir.Area;
-                pozOzeti.Width += satir.Height;
-                pozOzeti.Height += satir.Volume;
-                pozOzeti.Area += satir.Cost;
-                pozOzeti.Depth += satir.Unit;
-                pozOzeti.Volume += satir.Rate;
-                pozOzeti.Cost += satir.Margin;
-                pozOzeti.Margin += satir.Total;
+                pozOzeti.Length += satir.Length;
+                pozOzeti.GrossArea += satir.GrossArea;
+                pozOzeti.NetArea += satir.NetArea;
+                pozOzeti.SoveArea += satir.SoveArea;
+                pozOzeti.PlasterArea += satir.PlasterArea;
+                pozOzeti.AddedOpeningArea += satir.AddedOpeningArea;
+                pozOzeti.BilledArea += satir.BilledArea;
+                pozOzeti.Volume += satir.Volume;
 
-                // Blank or whitespace codes are grouped under one localized "no location" key.
-                string mahal = string.IsNullOrWhiteSpace(satir.Code) ? Dil.C("Metraj_Mahalsiz") : satir.Code;
+                // Blank or whitespace locations are grouped under one localized "no location" key.
+                string mahal = string.IsNullOrWhiteSpace(satir.Location) ? Dil.C("Metraj_Mahalsiz") : satir.Location;
                 MaterialTally mahalOzeti;
                 if (!doc.Materials.TryGetValue(mahal, out mahalOzeti))
                 {
@@ -159,12 +159,12 @@ namespace Estimating
                     doc.Materials[mahal] = mahalOzeti;
                 }
                 mahalOzeti.Quantity++;
-                mahalOzeti.Tags.Add(satir.Level);
-                mahalOzeti.Length += satir.Volume;
-                mahalOzeti.Weight += satir.Cost;
-                mahalOzeti.Price += satir.Unit;
-                mahalOzeti.Cost += satir.Rate;
-                mahalOzeti.Total += satir.Margin;
+                mahalOzeti.Tags.Add(satir.PozNo);
+                mahalOzeti.NetArea += satir.NetArea;
+                mahalOzeti.SoveArea += satir.SoveArea;
+                mahalOzeti.PlasterArea += satir.PlasterArea;
+                mahalOzeti.AddedOpeningArea += satir.AddedOpeningArea;
+                mahalOzeti.BilledArea += satir.BilledArea;
             }
 
             return doc;

@@ -14,11 +14,11 @@ namespace Estimating
         /// </summary>
         public string Label { get; set; } = "";
         public int Quantity { get; set; }
-        public double Length { get; set; }
-        public double Weight { get; set; }
-        public double Price { get; set; }
-        public double Cost { get; set; }
-        public double Total { get; set; }
+        public double NetArea { get; set; }
+        public double SoveArea { get; set; }
+        public double PlasterArea { get; set; }
+        public double AddedOpeningArea { get; set; }
+        public double BilledArea { get; set; }
         /// <summary>
         /// Ordinal comparison makes tag order and duplicate detection case-sensitive and
         /// independent of culture.

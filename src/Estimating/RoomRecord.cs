@@ -6,23 +6,23 @@ namespace Estimating
     public sealed class RoomRecord
     {
         /// <summary>
-        /// Plain row holder. Nothing here links Area, Height and Volume, or Cost, Rate, Margin and
-        /// Total, so a caller that changes one must update the others.
+        /// Plain row holder. Nothing here links Length, GrossArea and NetArea, or SoveArea,
+        /// AddedOpeningArea, BilledArea and Volume, so a caller that changes one must update the others.
         /// </summary>
         public long Id { get; set; }
-        public string Name { get; set; } = "";
-        public string Code { get; set; } = "";
         public string Level { get; set; } = "";
-        public string Department { get; set; } = "";
-        public double Area { get; set; }
-        public double Perimeter { get; set; }
+        public string Location { get; set; } = "";
+        public string PozNo { get; set; } = "";
+        public string Category { get; set; } = "";
+        public double Length { get; set; }
         public double Height { get; set; }
+        public double GrossArea { get; set; }
+        public double NetArea { get; set; }
+        public double SoveArea { get; set; }
+        public double PlasterArea { get; set; }
+        public double AddedOpeningArea { get; set; }
+        public double BilledArea { get; set; }
         public double Volume { get; set; }
-        public double Cost { get; set; }
-        public double Unit { get; set; }
-        public double Rate { get; set; }
-        public double Margin { get; set; }
-        public double Total { get; set; }
         public string Note { get; set; } = "";
     }
 }

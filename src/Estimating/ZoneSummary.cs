@@ -12,12 +12,12 @@ namespace Estimating
         public string Category { get; set; } = "";
         public int Count { get; set; }
         public double Length { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-        public double Area { get; set; }
-        public double Depth { get; set; }
+        public double GrossArea { get; set; }
+        public double NetArea { get; set; }
+        public double SoveArea { get; set; }
+        public double PlasterArea { get; set; }
+        public double AddedOpeningArea { get; set; }
+        public double BilledArea { get; set; }
         public double Volume { get; set; }
-        public double Cost { get; set; }
-        public double Margin { get; set; }
     }
 }

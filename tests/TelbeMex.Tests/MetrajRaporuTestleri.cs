@@ -38,7 +38,7 @@ namespace TelbeMex.Tests
             };
 
             var tahmin = EstimateBuilder.BuildReport(kalemler, acikliklar, ayarlar);
-            Assert.Equal(1, tahmin.Revision);
+            Assert.Equal(1, tahmin.SkippedCount);
             var satirlar = Satirlar(CsvReportWriter.ExportCsv(tahmin, ayarlar));
 
             Assert.Equal(12, satirlar[0].Split(';').Length);

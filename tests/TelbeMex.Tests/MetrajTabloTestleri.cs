@@ -46,13 +46,13 @@ namespace TelbeMex.Tests
             Assert.Contains(Bicim("Metraj_PaylasilanParametre", SharedParameters.GetParameterFilePath()), rapor.Lines);
             // Bağlama uyarısız; projenin ondalık ayırıcısı (stand-in'de nokta) uyarılır.
             Assert.Equal(new[] { Dil.S("Metraj_Uyari_OndalikNokta") }, rapor.Warnings);
-            Assert.Contains(tahmin.Rooms, s => s.Cost > 0);
+            Assert.Contains(tahmin.Rooms, s => s.SoveArea > 0);
             foreach (RoomRecord satir in tahmin.Rooms)
             {
                 Element e = belge.GetElement(new ElementId(satir.Id));
                 string pozAdi = Dil.S(e is Wall ? "Poz_IcDuvar" : "Poz_Tavan");
-                Assert.Equal(new[] { satir.Level, pozAdi, satir.Code }, new[] { "SVT_POZ", "SVT_POZ_ADI", "SVT_MAHAL" }.Select(p => e.LookupParameter(p).AsString()));
-                Assert.Equal(new[] { satir.Volume, satir.Cost, satir.Unit }.Select(v => System.Math.Round(v, 9)),
+                Assert.Equal(new[] { satir.PozNo, pozAdi, satir.Location }, new[] { "SVT_POZ", "SVT_POZ_ADI", "SVT_MAHAL" }.Select(p => e.LookupParameter(p).AsString()));
+                Assert.Equal(new[] { satir.NetArea, satir.SoveArea, satir.PlasterArea }.Select(v => System.Math.Round(v, 9)),
                     new[] { "SVT_NET_ALAN", "SVT_SOVE_ALAN", "SVT_SIVA_ALANI" }.Select(p => System.Math.Round(UnitConverter.ToSquareMeters(e.LookupParameter(p).AsDouble()), 9)));
             }
             Assert.Contains(Bicim("Metraj_ParametresiYazilan", tahmin.Rooms.Count), rapor.Lines);

@@ -108,8 +108,8 @@ namespace TelbeMex.Tests
             Assert.Contains("15.280.1001;4;13,92;38,98;37,09;1,02;38,11;0,00;38,11;0,74", satirlar);
             Assert.Contains("101 Salon;5;48,97;1,02;49,99;0,00;49,99", satirlar);
             var tahmin = metraj.Tahmin;
-            Assert.Equal(tahmin.Rooms.Sum(r => r.Unit), tahmin.Zones.Values.Sum(z => z.Depth), 9);
-            Assert.Equal(tahmin.Rooms.Sum(r => r.Unit), tahmin.Materials.Values.Sum(m => m.Price), 9);
+            Assert.Equal(tahmin.Rooms.Sum(r => r.PlasterArea), tahmin.Zones.Values.Sum(z => z.PlasterArea), 9);
+            Assert.Equal(tahmin.Rooms.Sum(r => r.PlasterArea), tahmin.Materials.Values.Sum(m => m.PlasterArea), 9);
             // NRM2: 1,89 m²'lik kapı 1 m²'lik eşiğin üstünde, düşülür.
             Assert.Contains(Dil.C("Csv_KuralEsasi"), satirlar);
             Assert.Contains(Dil.C("Kural_Dusulmeyen") + ";0;0,00", satirlar);
@@ -182,20 +182,20 @@ namespace TelbeMex.Tests
             // Söve derinliği 0: ana duvarın 20 cm'i. Kapı çevresi 2 x 2,1 + 0,9 = 5,1 m iki yüze bölünür; pencereninki 3,6 m.
             var icSatir = metraj.Tahmin.Rooms.Single(r => r.Id == ic.Id.Value);
             var disSatir = metraj.Tahmin.Rooms.Single(r => r.Id == dis.Id.Value);
-            Assert.Equal(11.2, icSatir.Height, 9);
-            Assert.Equal(11.2 - 1.89 - 0.8, icSatir.Volume, 9);
-            Assert.Equal(5.1 * 0.2 / 2 + 3.6 * 0.2, icSatir.Cost, 9);
-            Assert.Equal(5.1 * 0.2 / 2, disSatir.Cost, 9);
+            Assert.Equal(11.2, icSatir.GrossArea, 9);
+            Assert.Equal(11.2 - 1.89 - 0.8, icSatir.NetArea, 9);
+            Assert.Equal(5.1 * 0.2 / 2 + 3.6 * 0.2, icSatir.SoveArea, 9);
+            Assert.Equal(5.1 * 0.2 / 2, disSatir.SoveArea, 9);
             // NRM2: 1 m²'lik eşiğin altındaki pencere düşülmez (geri eklenir); tabana değen kapı düşülür.
-            Assert.Equal(0.8, icSatir.Rate, 9);
-            Assert.Equal(0, disSatir.Rate);
-            Assert.Equal((1, 2), (metraj.Tahmin.Rules.FullCount, metraj.Tahmin.Rules.NoneCount));
+            Assert.Equal(0.8, icSatir.AddedOpeningArea, 9);
+            Assert.Equal(0, disSatir.AddedOpeningArea);
+            Assert.Equal((1, 2), (metraj.Tahmin.Deductions.FullCount, metraj.Tahmin.Deductions.NoneCount));
             var csv = CsvReportWriter.ExportCsv(metraj.Tahmin, cfg);
             Assert.Contains("\r\n" + Dil.C("Kural_Dusulmeyen") + ";1;0,80\r\n", csv);
 
             cfg.SoveDerinlikCm = 5;
             icSatir = SivaMetrajKomutu.Metraj(belge, cfg).Tahmin.Rooms.Single(r => r.Id == ic.Id.Value);
-            Assert.Equal(5.1 * 0.05 / 2 + 3.6 * 0.05, icSatir.Cost, 9);
+            Assert.Equal(5.1 * 0.05 / 2 + 3.6 * 0.05, icSatir.SoveArea, 9);
         }
 
         [Fact]

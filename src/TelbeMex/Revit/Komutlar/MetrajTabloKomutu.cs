@@ -67,15 +67,15 @@ public partial class MetrajTabloKomutu : KomutTemeli
             {
                 Element e = doc.GetElement(ElementHelpers.ToElementId(satir.Id));
                 string tip = ElementHelpers.GetTypeName(doc, e);
-                // Satırın poz numarası ResolvePozNo'dur (Level); net, söve ve sıva alanı m² olarak Volume, Cost ve Unit'tedir.
+                // Satırın poz numarası ResolvePozNo'dur (PozNo); net, söve ve sıva alanı m² olarak NetArea, SoveArea ve PlasterArea'dadır.
                 var degerler = new Dictionary<string, object>
                 {
-                    { "SVT_POZ", satir.Level },
-                    { "SVT_POZ_ADI", cfg.GetPozName(tip, satir.Department) },
-                    { "SVT_MAHAL", LocationLocalizer.LocalizeActive(satir.Code) },
-                    { "SVT_NET_ALAN", UnitConverter.FromSquareMeters(satir.Volume) },
-                    { "SVT_SOVE_ALAN", UnitConverter.FromSquareMeters(satir.Cost) },
-                    { "SVT_SIVA_ALANI", UnitConverter.FromSquareMeters(satir.Unit) },
+                    { "SVT_POZ", satir.PozNo },
+                    { "SVT_POZ_ADI", cfg.GetPozName(tip, satir.Category) },
+                    { "SVT_MAHAL", LocationLocalizer.LocalizeActive(satir.Location) },
+                    { "SVT_NET_ALAN", UnitConverter.FromSquareMeters(satir.NetArea) },
+                    { "SVT_SOVE_ALAN", UnitConverter.FromSquareMeters(satir.SoveArea) },
+                    { "SVT_SIVA_ALANI", UnitConverter.FromSquareMeters(satir.PlasterArea) },
                 };
                 if (SharedParameters.SetParameterValues(e, degerler) > 0)
                 {
@@ -111,8 +111,8 @@ public partial class MetrajTabloKomutu : KomutTemeli
             Dil.S("Schedule_NetAlan"), Dil.S("Schedule_SoveAlan"), Dil.S("Schedule_SivaAlani"));
         foreach (var kv in tahmin.Zones)
         {
-            poz.AddRow(kv.Key, kv.Value.Count.ToString(), NumberFormatter.FormatTwoDecimals(kv.Value.Height),
-                NumberFormatter.FormatTwoDecimals(kv.Value.Area), NumberFormatter.FormatTwoDecimals(kv.Value.Depth));
+            poz.AddRow(kv.Key, kv.Value.Count.ToString(), NumberFormatter.FormatTwoDecimals(kv.Value.NetArea),
+                NumberFormatter.FormatTwoDecimals(kv.Value.SoveArea), NumberFormatter.FormatTwoDecimals(kv.Value.PlasterArea));
         }
         rapor.AddHighlight(Dil.S("Metraj_Not_TabloPozMiktari"));
         return rapor;

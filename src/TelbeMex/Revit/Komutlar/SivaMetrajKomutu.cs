@@ -150,22 +150,22 @@ public partial class SivaMetrajKomutu : KomutTemeli
         foreach (var kv in tahmin.Zones)
         {
             var o = kv.Value;
-            poz.AddRow(kv.Key, o.Count.ToString(), NumberFormatter.FormatTwoDecimals(o.Length), NumberFormatter.FormatTwoDecimals(o.Width),
-                NumberFormatter.FormatTwoDecimals(o.Height), NumberFormatter.FormatTwoDecimals(o.Area), NumberFormatter.FormatTwoDecimals(o.Depth));
+            poz.AddRow(kv.Key, o.Count.ToString(), NumberFormatter.FormatTwoDecimals(o.Length), NumberFormatter.FormatTwoDecimals(o.GrossArea),
+                NumberFormatter.FormatTwoDecimals(o.NetArea), NumberFormatter.FormatTwoDecimals(o.SoveArea), NumberFormatter.FormatTwoDecimals(o.PlasterArea));
         }
         var mahal = rapor.AddTable(Dil.S("Metraj_MahalOzetiTablo"), Dil.S("Csv_Mahal"), Dil.S("Csv_Eleman"), Dil.S("Csv_Net"), Dil.S("Csv_Sove"), Dil.S("Csv_SivaAlani"));
         foreach (var kv in tahmin.Materials)
         {
             var o = kv.Value;
-            mahal.AddRow(LocationLocalizer.LocalizeActive(kv.Key), o.Quantity.ToString(), NumberFormatter.FormatTwoDecimals(o.Length),
-                NumberFormatter.FormatTwoDecimals(o.Weight), NumberFormatter.FormatTwoDecimals(o.Price));
+            mahal.AddRow(LocationLocalizer.LocalizeActive(kv.Key), o.Quantity.ToString(), NumberFormatter.FormatTwoDecimals(o.NetArea),
+                NumberFormatter.FormatTwoDecimals(o.SoveArea), NumberFormatter.FormatTwoDecimals(o.PlasterArea));
         }
         var paylasim = rapor.AddTable(Dil.S("Metraj_SovePaylasimiTablo"), Dil.S("Metraj_Sutun_Mod"), Dil.S("Metraj_Sutun_ToplamSove"));
-        paylasim.AddRow(Dil.S("AyarSecenek_SovePaylasimi_" + tahmin.Mode) + " " + Dil.S("Metraj_ModAktif"), NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.Areas)));
-        paylasim.AddRow(Dil.S("AyarSecenek_SovePaylasimi_" + cfg.TersPaylasim), NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.Costs)));
-        if (tahmin.Revision > 0)
+        paylasim.AddRow(Dil.S("AyarSecenek_SovePaylasimi_" + tahmin.Mode) + " " + Dil.S("Metraj_ModAktif"), NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.SoveAreas)));
+        paylasim.AddRow(Dil.S("AyarSecenek_SovePaylasimi_" + cfg.TersPaylasim), NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.OtherModeSoveAreas)));
+        if (tahmin.SkippedCount > 0)
         {
-            rapor.AddWarning(Dil.F("Metraj_Uyari_AtlananBos", tahmin.Revision));
+            rapor.AddWarning(Dil.F("Metraj_Uyari_AtlananBos", tahmin.SkippedCount));
         }
         var nosuz = pozNosuzTipler.Where(tahmin.Zones.ContainsKey).ToList();
         if (nosuz.Count > 0)
@@ -173,7 +173,7 @@ public partial class SivaMetrajKomutu : KomutTemeli
             rapor.AddWarning(Dil.F("Metraj_Uyari_PozNoYok", string.Join(", ", nosuz)));
         }
         // Söve dahil değilken boşluklu sıvanın söve alanı metraja girmez.
-        if (!cfg.SoveDahil && tahmin.Rules.Items.Count > 0)
+        if (!cfg.SoveDahil && tahmin.Deductions.Items.Count > 0)
         {
             rapor.AddWarning(Dil.S("Metraj_Uyari_SoveDahilDegil"));
         }
