@@ -11,7 +11,7 @@ namespace Estimating
     {
         /// <summary>
         /// Returns an empty map when disabled or when openings is null. Null openings, and openings
-        /// whose width or height is not positive, are skipped.
+        /// whose perimeter or reveal depth is not positive, are skipped.
         /// </summary>
         public static Dictionary<long, double> Allocate(IEnumerable<Opening> openings, SovePaylasimi mode, bool enabled = true)
         {
@@ -26,7 +26,7 @@ namespace Estimating
             var labelCounts = new Dictionary<string, int>();
             foreach (Opening opening in openings)
             {
-                if (opening == null || opening.Width <= 0d || opening.Height <= 0d)
+                if (opening == null || opening.Perimeter <= 0d || opening.SoveDepth <= 0d)
                 {
                     continue;
                 }
@@ -53,7 +53,7 @@ namespace Estimating
 
                 // Repeated ids accumulate instead of overwriting.
                 result.TryGetValue(opening.Id, out double sum);
-                result[opening.Id] = sum + opening.Width * opening.Height / divisor;
+                result[opening.Id] = sum + opening.Perimeter * opening.SoveDepth / divisor;
             }
 
             return result;

@@ -35,8 +35,8 @@ namespace Estimating
                 var eleman = new DeductionItem();
                 eleman.Id = kayit.Id;
                 eleman.Area = kayit.Area;
-                eleman.Factor = kayit.Elevation;
-                eleman.IsEdge = kayit.IsActive;
+                eleman.MeasuredArea = kayit.MeasuredArea;
+                eleman.IsEdge = kayit.IsAtEdge;
 
                 // Invalid openings are counted only as edge. Portion 1 and Excess 0 mean they add
                 // nothing.
@@ -50,14 +50,14 @@ namespace Estimating
                     continue;
                 }
 
-                eleman.Portion = FactorFor(kayit.Area, kayit.IsActive, kural);
-                // The area left undeducted is Elevation times (1 - Portion). For example, 2,0 with
+                eleman.Portion = FactorFor(kayit.Area, kayit.IsAtEdge, kural);
+                // The area left undeducted is MeasuredArea times (1 - Portion). For example, 2,0 with
                 // portion 0,5 gives 1,0, and a portion of 0 adds the full 2,0.
-                eleman.Excess = kayit.Elevation * (1 - eleman.Portion);
+                eleman.Excess = kayit.MeasuredArea * (1 - eleman.Portion);
                 if (eleman.Portion <= 0)
                 {
                     sonuc.FullCount++;
-                    sonuc.FullArea += kayit.Elevation;
+                    sonuc.FullArea += kayit.MeasuredArea;
                 }
                 else if (eleman.Portion >= 1)
                 {

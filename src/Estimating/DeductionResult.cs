@@ -53,7 +53,7 @@ namespace Estimating
 
         public double Area { get; set; }
 
-        public double Factor { get; set; }
+        public double MeasuredArea { get; set; }
 
         public double Portion { get; set; }
 

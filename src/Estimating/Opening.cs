@@ -11,31 +11,31 @@ namespace Estimating
         /// </summary>
         public long Id { get; set; }
 
-        public double Width { get; set; }
+        public double Perimeter { get; set; }
 
-        public double Height { get; set; }
+        public double SoveDepth { get; set; }
 
         /// <summary>Openings with the same label may share their area.</summary>
         public string Label { get; set; }
 
-        public double Sill { get; set; }
+        public double Width { get; set; }
 
-        public double Depth { get; set; }
+        public double Height { get; set; }
 
-        public double Elevation { get; set; }
+        public double MeasuredArea { get; set; }
 
-        public bool IsActive { get; set; }
+        public bool IsAtEdge { get; set; }
 
         /// <summary>
-        /// Uses Sill and Depth, not Width and Height. For example, a sill of 2 and a depth of 0.5
-        /// give an area of 1.
+        /// Uses Width and Height, not Perimeter and SoveDepth. For example, a width of 2 and a
+        /// height of 0.5 give an area of 1.
         /// </summary>
-        public double Area => Sill * Depth;
+        public double Area => Width * Height;
 
         /// <summary>
-        /// True only when both the area and the elevation are strictly positive, so zero or
+        /// True only when both the area and the measured area are strictly positive, so zero or
         /// negative values count as invalid.
         /// </summary>
-        public bool IsValid => Area > 0d && Elevation > 0d;
+        public bool IsValid => Area > 0d && MeasuredArea > 0d;
     }
 }

@@ -33,8 +33,8 @@ namespace TelbeMex.Tests
             // Bir kapının iki yüzü: aynı etiket, iki ayrı sıva elemanı.
             var acikliklar = new[]
             {
-                new Opening { Id = 1, Width = 1, Height = 0.5, Label = "K1", Sill = 0.9, Depth = 2.1, Elevation = 1.89 },
-                new Opening { Id = 2, Width = 1, Height = 0.5, Label = "K1", Sill = 0.9, Depth = 2.1, Elevation = 1.89 },
+                new Opening { Id = 1, Perimeter = 1, SoveDepth = 0.5, Label = "K1", Width = 0.9, Height = 2.1, MeasuredArea = 1.89 },
+                new Opening { Id = 2, Perimeter = 1, SoveDepth = 0.5, Label = "K1", Width = 0.9, Height = 2.1, MeasuredArea = 1.89 },
             };
 
             var tahmin = EstimateBuilder.BuildReport(kalemler, acikliklar, ayarlar);
@@ -65,15 +65,15 @@ namespace TelbeMex.Tests
             var acikliklar = new[]
             {
                 // eşik altı: düşülmez
-                new Opening { Id = 1, Width = 1, Height = 0.2, Label = "P", Sill = 0.5, Depth = 0.8, Elevation = 0.4 },
+                new Opening { Id = 1, Perimeter = 1, SoveDepth = 0.2, Label = "P", Width = 0.5, Height = 0.8, MeasuredArea = 0.4 },
                 // kısmi bant: yarısı düşülür
-                new Opening { Id = 1, Width = 1, Height = 0.4, Label = "P", Sill = 1, Depth = 2, Elevation = 2 },
+                new Opening { Id = 1, Perimeter = 1, SoveDepth = 0.4, Label = "P", Width = 1, Height = 2, MeasuredArea = 2 },
                 // bant üstü: tamamı düşülür
-                new Opening { Id = 1, Sill = 2, Depth = 2, Elevation = 4 },
+                new Opening { Id = 1, Width = 2, Height = 2, MeasuredArea = 4 },
                 // kenarda: eşik altı olsa da düşülür
-                new Opening { Id = 1, Sill = 0.5, Depth = 0.8, Elevation = 0.4, IsActive = true },
+                new Opening { Id = 1, Width = 0.5, Height = 0.8, MeasuredArea = 0.4, IsAtEdge = true },
                 // ölçülemeyen
-                new Opening { Id = 1, Sill = 0, Depth = 2, Elevation = 1 },
+                new Opening { Id = 1, Width = 0, Height = 2, MeasuredArea = 1 },
             };
 
             var tahmin = EstimateBuilder.BuildReport(kalemler, acikliklar, ayarlar);

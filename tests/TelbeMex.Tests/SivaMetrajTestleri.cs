@@ -169,14 +169,14 @@ namespace TelbeMex.Tests
 
             var metraj = SivaMetrajKomutu.Metraj(belge, cfg);
 
-            var kapilar = metraj.Acikliklar.Where(a => a.Sill > 0.85).ToList();
+            var kapilar = metraj.Acikliklar.Where(a => a.Width > 0.85).ToList();
             Assert.Equal(new[] { ic.Id.Value, dis.Id.Value }, kapilar.Select(a => a.Id));
             Assert.NotNull(kapilar[0].Label);
             Assert.Equal(kapilar[0].Label, kapilar[1].Label);
-            Assert.NotEqual(kapilar[0].Label, metraj.Acikliklar.Single(a => a.Sill < 0.85).Label);
-            Assert.All(kapilar, a => Assert.True(a.IsActive));
-            var pencere = metraj.Acikliklar.Single(a => a.Sill < 0.85);
-            Assert.False(pencere.IsActive);
+            Assert.NotEqual(kapilar[0].Label, metraj.Acikliklar.Single(a => a.Width < 0.85).Label);
+            Assert.All(kapilar, a => Assert.True(a.IsAtEdge));
+            var pencere = metraj.Acikliklar.Single(a => a.Width < 0.85);
+            Assert.False(pencere.IsAtEdge);
             Assert.Equal(0.8, pencere.Area, 9);
 
             // Söve derinliği 0: ana duvarın 20 cm'i. Kapı çevresi 2 x 2,1 + 0,9 = 5,1 m iki yüze bölünür; pencereninki 3,6 m.

@@ -122,12 +122,12 @@ public partial class SivaMetrajKomutu : KomutTemeli
                 {
                     Id = kalem.Id,
                     Label = WallOpeningReader.BuildLocationKey(ana, bosluk.CenterElevation, bosluk.Location),
-                    Width = UnitConverter.ToMeters(bosluk.Perimeter),
-                    Height = derinlik,
-                    Sill = UnitConverter.ToMeters(bosluk.Width),
-                    Depth = UnitConverter.ToMeters(bosluk.Height),
-                    Elevation = alan,
-                    IsActive = bosluk.TouchesWallEnd
+                    Perimeter = UnitConverter.ToMeters(bosluk.Perimeter),
+                    SoveDepth = derinlik,
+                    Width = UnitConverter.ToMeters(bosluk.Width),
+                    Height = UnitConverter.ToMeters(bosluk.Height),
+                    MeasuredArea = alan,
+                    IsAtEdge = bosluk.TouchesWallEnd
                 });
             }
             kalemler.Add(kalem);
