@@ -170,16 +170,16 @@ namespace Estimating
                 sb.Append(Dil.C("Kural_Kismi")).Append(";").Append(kural.PartialCount.ToString()).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.PartialArea)).Append(SatirSonu);
             }
             sb.Append(Dil.C("Kural_Dusulen")).Append(";").Append(kural.NoneCount.ToString()).Append(SatirSonu);
-            if (kural.EdgeCount > 0)
+            if (kural.InvalidCount > 0)
             {
-                sb.Append(Dil.C("Kural_Olculemeyen")).Append(";").Append(kural.EdgeCount.ToString()).Append(SatirSonu);
+                sb.Append(Dil.C("Kural_Olculemeyen")).Append(";").Append(kural.InvalidCount.ToString()).Append(SatirSonu);
             }
             sb.Append(Dil.C("Kural_FizikselToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalPlasterArea)).Append(SatirSonu);
             sb.Append(Dil.C("Kural_FaturaToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea)).Append(SatirSonu);
             // The difference is billed minus physical, so it comes out positive when the billed
             // total is higher.
             sb.Append(Dil.C("Kural_Fark")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea - doc.TotalPlasterArea)).Append(SatirSonu);
-            if (kural.HasNoPartialArea)
+            if (kural.HasNoAddedArea)
             {
                 sb.Append(Dil.C("Kural_FarkYok")).Append(SatirSonu);
             }

@@ -6,7 +6,7 @@ namespace Estimating
     public static class DeductionCalculator
     {
         /// <summary>
-        /// Sorts each opening into one of four outcomes: edge (invalid), full, none or partial. It
+        /// Sorts each opening into one of four outcomes: invalid, full, none or partial. It
         /// also sums the area that remains added for each item id.
         /// </summary>
         public static DeductionResult BuildDeductions(IEnumerable<Opening> acikliklar, MeasurementRule kural)
@@ -38,14 +38,14 @@ namespace Estimating
                 eleman.MeasuredArea = kayit.MeasuredArea;
                 eleman.IsEdge = kayit.IsAtEdge;
 
-                // Invalid openings are counted only as edge. Portion 1 and Excess 0 mean they add
+                // Invalid openings are counted only in InvalidCount. Portion 1 and Excess 0 mean they add
                 // nothing.
                 if (!kayit.IsValid)
                 {
-                    eleman.IsOutside = true;
+                    eleman.IsInvalid = true;
                     eleman.Portion = 1;
                     eleman.Excess = 0;
-                    sonuc.EdgeCount++;
+                    sonuc.InvalidCount++;
                     sonuc.Items.Add(eleman);
                     continue;
                 }
@@ -71,7 +71,7 @@ namespace Estimating
 
                 if (eleman.Excess > 0)
                 {
-                    sonuc.TotalPartialArea += eleman.Excess;
+                    sonuc.TotalAddedArea += eleman.Excess;
                     double birikim;
                     sonuc.AreaByItem.TryGetValue(kayit.Id, out birikim);
                     sonuc.AreaByItem[kayit.Id] = birikim + eleman.Excess;

@@ -37,14 +37,14 @@ namespace Estimating
 
         public int NoneCount { get; set; }
 
-        public int EdgeCount { get; set; }
+        public int InvalidCount { get; set; }
 
-        public double TotalPartialArea { get; set; }
+        public double TotalAddedArea { get; set; }
 
         /// <summary>
         /// True when no opening adds any area, including when the total is zero or negative.
         /// </summary>
-        public bool HasNoPartialArea => this.TotalPartialArea <= 0;
+        public bool HasNoAddedArea => this.TotalAddedArea <= 0;
     }
 
     public sealed class DeductionItem
@@ -61,6 +61,6 @@ namespace Estimating
 
         public bool IsEdge { get; set; }
 
-        public bool IsOutside { get; set; }
+        public bool IsInvalid { get; set; }
     }
 }
