@@ -23,16 +23,16 @@ public static class SharedParameters
     /// </summary>
     public static readonly (string Ad, ParameterKind Type, string Group)[] ParameterSpecs = new[]
     {
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_OZELALAN,    ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVALI,      ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVASIZ,     ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_CEV,         ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SOVALYE,     ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_BESIN,       ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_DISI,   ParameterKind.Alan,    "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_YUKSEKLIK, ParameterKind.Metin,  "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_DUVARDA_SOVA, ParameterKind.Metin,  "SivaDuvarKesit"),
-        (TelbeMex.Core.Config.SivaKonfig.PARAM_KAMU,        ParameterKind.Metin,  "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_NET_ALAN,    ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_ALANI,  ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_NET_ALAN,    ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_ALANI,  ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SOVE_ALAN,   ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SOVE_ALAN,   ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_SIVA_ALANI,  ParameterKind.Alan,    "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_POZ_ADI,     ParameterKind.Metin,  "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_POZ,         ParameterKind.Metin,  "SivaDuvarKesit"),
+        (TelbeMex.Core.Config.SivaKonfig.PARAM_MAHAL,       ParameterKind.Metin,  "SivaDuvarKesit"),
     };
 
     public static readonly BuiltInCategory[] Categories =
