@@ -96,7 +96,7 @@ namespace Estimating
                 Group = grup,
                 Minimum = enAz,
                 Maximum = enCok,
-                Text = birim
+                Unit = birim
             };
         }
 

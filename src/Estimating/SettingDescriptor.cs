@@ -7,7 +7,7 @@ namespace Estimating {
         private AyarGrubu group;
         private double minimum;
         private double maximum;
-        private string text;
+        private string unit;
         public string Key {
             get { return key; }
             set { key = value; }
@@ -28,9 +28,9 @@ namespace Estimating {
             get { return maximum; }
             set { maximum = value; }
         }
-        public string Text {
-            get { return text; }
-            set { text = value; }
+        public string Unit {
+            get { return unit; }
+            set { unit = value; }
         }
         public string LabelKey {
             get { return "AyarAlan_" + Key; }

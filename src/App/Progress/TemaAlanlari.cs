@@ -103,7 +103,7 @@ namespace App.Progress
             var satir = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 4, 0, 0) };
             _metin = new TextBox { Width = 110, Padding = new Thickness(6, 4, 6, 4) };
             satir.Children.Add(_metin);
-            var birim = Tema.Metin(GetBinding().Text, Tema.Soluk, false);
+            var birim = Tema.Metin(GetBinding().Unit, Tema.Soluk, false);
             birim.Margin = new Thickness(8, 6, 0, 0);
             satir.Children.Add(birim);
             var aralik = Tema.Metin("(" + AyarlarPenceresi.Sayi(GetBinding().Minimum) + " – " + AyarlarPenceresi.Sayi(GetBinding().Maximum) + ")", Tema.Soluk, false);
@@ -129,7 +129,7 @@ namespace App.Progress
             // the first two pass.
             if (!Sayi(_metin.Text, out sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
             if (!SettingCatalog.IsInRange(GetBinding(), sayi))
-                return Dil.F("Ayar_AralikDisi", GetLabel(), AyarlarPenceresi.Sayi(GetBinding().Minimum), AyarlarPenceresi.Sayi(GetBinding().Maximum), GetBinding().Text ?? "");
+                return Dil.F("Ayar_AralikDisi", GetLabel(), AyarlarPenceresi.Sayi(GetBinding().Minimum), AyarlarPenceresi.Sayi(GetBinding().Maximum), GetBinding().Unit ?? "");
             // A rejected write reports the same not-a-number message as a parse failure.
             if (!SettingCatalog.WriteValue(ayarlar, GetBinding(), sayi)) return Dil.F("Ayar_SayiDegil", GetLabel());
             return null;
