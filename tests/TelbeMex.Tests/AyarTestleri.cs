@@ -51,14 +51,14 @@ namespace TelbeMex.Tests
             KullaniciTercihi.Kaydet(false, DilKodu.Es, CsvBolgesi.Tr);
             KullaniciTercihi.Yukle("English");
             Assert.False(KullaniciTercihi.DilOtomatikMi);
-            Assert.Equal(DilKodu.Es, KullaniciTercihi.Dil_);
+            Assert.Equal(DilKodu.Es, KullaniciTercihi.SeciliDil);
             Assert.Equal(CsvBolgesi.Tr, KullaniciTercihi.Csv);
             Assert.Equal(DilKodu.Es, Dil.Aktif);
 
             File.WriteAllText(KullaniciTercihi.DosyaYolu, "{ bozuk");
             KullaniciTercihi.Yukle("Turkish");
             Assert.True(KullaniciTercihi.DilOtomatikMi);
-            Assert.Equal(DilKodu.Tr, KullaniciTercihi.Dil_);
+            Assert.Equal(DilKodu.Tr, KullaniciTercihi.SeciliDil);
             Assert.Equal(CsvBolgesi.DilIleAyni, KullaniciTercihi.Csv);
             File.Delete(KullaniciTercihi.DosyaYolu);
         }

@@ -48,7 +48,7 @@ public static class AyarlarPenceresi
         foreach (var dil in Dil.Diller) dilListesi.Items.Add(Dil.DilAdi(dil));
         int dilSirasi = 0;
         for (int i = 0; i < Dil.Diller.Count; i++)
-            if (Dil.Diller[i] == KullaniciTercihi.Dil_) dilSirasi = i;
+            if (Dil.Diller[i] == KullaniciTercihi.SeciliDil) dilSirasi = i;
         dilListesi.SelectedIndex = KullaniciTercihi.DilOtomatikMi ? 0 : dilSirasi + 1;
         dilBolumu.Children.Add(dilListesi);
         dilBolumu.Children.Add(Aciklama(Dil.S("Ayar_DilNotu")));
@@ -89,7 +89,7 @@ public static class AyarlarPenceresi
                 return;
             }
             bool otomatik = dilListesi.SelectedIndex <= 0;
-            var secilenDil = otomatik ? KullaniciTercihi.Dil_ : Dil.Diller[dilListesi.SelectedIndex - 1];
+            var secilenDil = otomatik ? KullaniciTercihi.SeciliDil : Dil.Diller[dilListesi.SelectedIndex - 1];
             KullaniciTercihi.Kaydet(otomatik, secilenDil, (CsvBolgesi)Math.Max(0, csvListesi.SelectedIndex));
             Dil.CsvDili = Dil.KodCoz(KullaniciTercihi.CsvAdi(KullaniciTercihi.EtkinCsv));
             Mesaj.Bilgi(Dil.S("Ayar_Kaydedildi"));

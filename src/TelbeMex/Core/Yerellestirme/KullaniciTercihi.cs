@@ -24,7 +24,7 @@ namespace TelbeMex.Core.Yerellestirme
         /// <summary>Dil Revit dilinden otomatik mi seçiliyor.</summary>
         public static bool DilOtomatikMi { get; private set; } = true;
 
-        public static DilKodu Dil_ { get; private set; } = DilKodu.En;
+        public static DilKodu SeciliDil { get; private set; } = DilKodu.En;
         public static CsvBolgesi Csv { get; private set; } = CsvBolgesi.DilIleAyni;
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace TelbeMex.Core.Yerellestirme
             // Defaults are set before the read, so a missing file leaves automatic language and
             // CsvBolgesi.DilIleAyni in place.
             DilOtomatikMi = true;
-            Dil_ = otomatik;
+            SeciliDil = otomatik;
             Csv = CsvBolgesi.DilIleAyni;
             try
             {
@@ -53,7 +53,7 @@ namespace TelbeMex.Core.Yerellestirme
                         DilOtomatikMi = false;
                         // The saved value is a culture name such as "tr-TR"; unrecognised text
                         // resolves to English.
-                        Dil_ = Dil.KodCoz(ds);
+                        SeciliDil = Dil.KodCoz(ds);
                     }
                     if (map.TryGetValue("CsvBolgesi", out object c) && c is string cs)
                     {
@@ -66,12 +66,12 @@ namespace TelbeMex.Core.Yerellestirme
                 // Any read or parse failure discards partial values already applied from the file,
                 // so a half-read file never mixes with defaults.
                 DilOtomatikMi = true;
-                Dil_ = otomatik;
+                SeciliDil = otomatik;
                 Csv = CsvBolgesi.DilIleAyni;
             }
             // The active language is always applied, whether it came from the file, Revit or the
             // fallback.
-            Dil.Ayarla(Dil_);
+            Dil.Ayarla(SeciliDil);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace TelbeMex.Core.Yerellestirme
         public static void Kaydet(bool dilOtomatik, DilKodu dil, CsvBolgesi csv)
         {
             DilOtomatikMi = dilOtomatik;
-            Dil_ = dil;
+            SeciliDil = dil;
             Csv = csv;
             // The in-memory state and active language change before the write, so they hold for
             // the session even if saving fails.
