@@ -12,16 +12,16 @@ namespace Estimating
     /// </summary>
     public static class CsvReportWriter
     {
-        public static string ExportCsv(Estimate doc, SivaAyarlari ayarlar)
+        public static string ExportCsv(Estimate tahmin, SivaAyarlari ayarlar)
         {
             var sb = new StringBuilder();
             // Extra opening and billed-area columns appear only when a rule other than Turkiye is
             // set. Every header list and every row list below must test this same flag, or columns
             // shift.
-            bool boslukVar = doc.Deductions != null && doc.Deductions.Rule.Rule != OlcumKurali.Turkiye;
+            bool ekSutunlar = tahmin.Deductions != null && tahmin.Deductions.Rule.Rule != OlcumKurali.Turkiye;
 
             var satirBasliklari = new List<string> { Dil.C("Csv_Kat"), Dil.C("Csv_Mahal"), Dil.C("Csv_TipPoz"), Dil.C("Csv_Kategori"), Dil.C("Csv_Uzunluk"), Dil.C("Csv_Yukseklik"), Dil.C("Csv_Brut"), Dil.C("Csv_Net"), Dil.C("Csv_Sove"), Dil.C("Csv_SivaAlani") };
-            if (boslukVar)
+            if (ekSutunlar)
             {
                 satirBasliklari.Add(Dil.C("Csv_EklenenBosluk"));
                 satirBasliklari.Add(Dil.C("Csv_FaturaAlani"));
@@ -33,9 +33,9 @@ namespace Estimating
             sb.Append(string.Join(";", satirBasliklari.ToArray())).Append(SatirSonu);
             // Rows come out in the order EstimateBuilder sorted them. Each row must add cells in
             // the same order as the headers above.
-            foreach (var satir in doc.Rooms)
+            foreach (var satir in tahmin.Rooms)
             {
-                var alan = new List<string>
+                var hucreler = new List<string>
                 {
                     satir.Level,
                     LocationLocalizer.LocalizeForCsv(satir.Location),
@@ -48,18 +48,18 @@ namespace Estimating
                     NumberFormatter.FormatTwoDecimals(satir.SoveArea),
                     NumberFormatter.FormatTwoDecimals(satir.PlasterArea),
                 };
-                if (boslukVar)
+                if (ekSutunlar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.AddedOpeningArea));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(satir.BilledArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(satir.AddedOpeningArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(satir.BilledArea));
                 }
-                alan.Add(NumberFormatter.FormatTwoDecimals(satir.Volume));
-                alan.Add(satir.Note ?? "");
-                Satir(sb, alan.ToArray());
+                hucreler.Add(NumberFormatter.FormatTwoDecimals(satir.Volume));
+                hucreler.Add(satir.Note ?? "");
+                Satir(sb, hucreler.ToArray());
             }
             sb.Append(SatirSonu).Append(Dil.C("Csv_PozOzeti")).Append(SatirSonu);
             var pozBasliklari = new List<string> { Dil.C("Csv_TipPoz"), Dil.C("Ortak_Adet"), Dil.C("Csv_ToplamUzunluk"), Dil.C("Csv_Brut"), Dil.C("Csv_Net"), Dil.C("Csv_Sove"), Dil.C("Csv_ToplamSivaAlani") };
-            if (boslukVar)
+            if (ekSutunlar)
             {
                 pozBasliklari.Add(Dil.C("Csv_EklenenBosluk"));
                 pozBasliklari.Add(Dil.C("Csv_ToplamFaturaAlani"));
@@ -67,10 +67,10 @@ namespace Estimating
             pozBasliklari.Add(Dil.C("Csv_Hacim"));
             sb.Append(string.Join(";", pozBasliklari.ToArray())).Append(SatirSonu);
             // One row per level key. Rows follow the dictionary's own order, not the detail sort.
-            foreach (var kv in doc.Zones)
+            foreach (var kv in tahmin.Zones)
             {
                 var ozet = kv.Value;
-                var alan = new List<string>
+                var hucreler = new List<string>
                 {
                     kv.Key,
                     ozet.Count.ToString(),
@@ -80,18 +80,18 @@ namespace Estimating
                     NumberFormatter.FormatTwoDecimals(ozet.SoveArea),
                     NumberFormatter.FormatTwoDecimals(ozet.PlasterArea),
                 };
-                if (boslukVar)
+                if (ekSutunlar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
                 }
-                alan.Add(NumberFormatter.FormatTwoDecimals(ozet.Volume));
-                Satir(sb, alan.ToArray());
+                hucreler.Add(NumberFormatter.FormatTwoDecimals(ozet.Volume));
+                Satir(sb, hucreler.ToArray());
             }
 
             sb.Append(SatirSonu).Append(Dil.C("Csv_MahalOzeti")).Append(SatirSonu);
             var mahalBasliklari = new List<string> { Dil.C("Csv_Mahal"), Dil.C("Csv_Eleman"), Dil.C("Csv_Net"), Dil.C("Csv_Sove"), Dil.C("Csv_SivaAlani") };
-            if (boslukVar)
+            if (ekSutunlar)
             {
                 mahalBasliklari.Add(Dil.C("Csv_EklenenBosluk"));
                 mahalBasliklari.Add(Dil.C("Csv_FaturaAlani"));
@@ -99,10 +99,10 @@ namespace Estimating
             sb.Append(string.Join(";", mahalBasliklari.ToArray())).Append(SatirSonu);
             // Rows with no location are grouped under the localized Metraj_Mahalsiz label that
             // EstimateBuilder put in the key.
-            foreach (var kv in doc.Materials)
+            foreach (var kv in tahmin.Materials)
             {
                 var ozet = kv.Value;
-                var alan = new List<string>
+                var hucreler = new List<string>
                 {
                     LocationLocalizer.LocalizeForCsv(kv.Key),
                     ozet.Quantity.ToString(),
@@ -110,12 +110,12 @@ namespace Estimating
                     NumberFormatter.FormatTwoDecimals(ozet.SoveArea),
                     NumberFormatter.FormatTwoDecimals(ozet.PlasterArea),
                 };
-                if (boslukVar)
+                if (ekSutunlar)
                 {
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
-                    alan.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(ozet.AddedOpeningArea));
+                    hucreler.Add(NumberFormatter.FormatTwoDecimals(ozet.BilledArea));
                 }
-                Satir(sb, alan.ToArray());
+                Satir(sb, hucreler.ToArray());
             }
 
             sb.Append(SatirSonu).Append(Dil.C("Csv_OlcuEsasi")).Append(SatirSonu);
@@ -124,17 +124,17 @@ namespace Estimating
             sb.Append(Dil.C("Olcu_PozMiktari")).Append(SatirSonu);
             // A depth of zero or less prints a localized note in place of a number.
             sb.Append(Dil.C("Olcu_SoveDerinligi")).Append(";").Append(ayarlar.SoveDerinlikCm <= 0 ? Dil.C("Olcu_SoveKaynakKalinlik") : NumberFormatter.FormatTwoDecimals(ayarlar.SoveDerinlikCm)).Append(SatirSonu);
-            sb.Append(Dil.C("Olcu_SovePaylasimModu")).Append(";").Append(SivaAyarlari.SovePaylasimiKey(doc.Mode)).Append(SatirSonu);
+            sb.Append(Dil.C("Olcu_SovePaylasimModu")).Append(";").Append(SivaAyarlari.SovePaylasimiKey(tahmin.Mode)).Append(SatirSonu);
             // The active sharing mode's total is printed next to the other mode's total, so both
             // allocations can be compared.
-            sb.Append(Dil.CF("Olcu_SoveAktif", SivaAyarlari.SovePaylasimiKey(doc.Mode))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.SoveAreas))).Append(SatirSonu);
-            sb.Append(Dil.CF("Olcu_SoveDiger", SivaAyarlari.SovePaylasimiKey(ayarlar.TersPaylasim))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(doc.OtherModeSoveAreas))).Append(SatirSonu);
+            sb.Append(Dil.CF("Olcu_SoveAktif", SivaAyarlari.SovePaylasimiKey(tahmin.Mode))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.SoveAreas))).Append(SatirSonu);
+            sb.Append(Dil.CF("Olcu_SoveDiger", SivaAyarlari.SovePaylasimiKey(ayarlar.TersPaylasim))).Append(";").Append(NumberFormatter.FormatTwoDecimals(Allocator.Total(tahmin.OtherModeSoveAreas))).Append(SatirSonu);
             sb.Append(Dil.C("Olcu_KaplamaUyarisi")).Append(SatirSonu);
             // The rule section appears only under the same flag as the extra columns. KuralRaporu
-            // relies on doc.Deductions being non-null, which the flag ensures.
-            if (boslukVar)
+            // relies on tahmin.Deductions being non-null, which the flag ensures.
+            if (ekSutunlar)
             {
-                KuralRaporu(sb, doc, ayarlar);
+                KuralRaporu(sb, tahmin, ayarlar);
             }
             return sb.ToString();
         }
@@ -143,55 +143,55 @@ namespace Estimating
         /// Explains the deduction rule: its threshold, partial band, counts per outcome, and
         /// physical versus billed totals.
         /// </summary>
-        private static void KuralRaporu(StringBuilder sb, Estimate doc, SivaAyarlari ayarlar)
+        private static void KuralRaporu(StringBuilder sb, Estimate tahmin, SivaAyarlari ayarlar)
         {
-            var kural = doc.Deductions;
-            var par = kural.Rule;
+            var dusumler = tahmin.Deductions;
+            var kural = dusumler.Rule;
             sb.Append(SatirSonu).Append(Dil.C("Csv_KuralEsasi")).Append(SatirSonu);
-            sb.Append(Dil.C("Kural_Baslik")).Append(";").Append(RuleName(par.Rule)).Append(SatirSonu);
-            if (!string.IsNullOrEmpty(par.SourceNote))
+            sb.Append(Dil.C("Kural_Baslik")).Append(";").Append(RuleName(kural.Rule)).Append(SatirSonu);
+            if (!string.IsNullOrEmpty(kural.SourceNote))
             {
-                sb.Append(Dil.C("Kural_Atif")).Append(";").Append(par.SourceNote).Append(SatirSonu);
+                sb.Append(Dil.C("Kural_Atif")).Append(";").Append(kural.SourceNote).Append(SatirSonu);
             }
-            sb.Append(Dil.C("Kural_Esik")).Append(";").Append(NumberFormatter.FormatTwoDecimals(par.AreaThresholdM2)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_Esik")).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.AreaThresholdM2)).Append(SatirSonu);
             // The band line is written only when a partial ratio is set. It does not test whether
             // the bounds form a valid range, while FactorFor does.
-            if (par.PartialRatio > 0)
+            if (kural.PartialRatio > 0)
             {
-                sb.Append(Dil.C("Kural_KismiBant")).Append(";").Append(NumberFormatter.FormatTwoDecimals(par.PartialLowerM2)).Append(" - ").Append(NumberFormatter.FormatTwoDecimals(par.PartialUpperM2)).Append(";").Append(NumberFormatter.FormatTwoDecimals(par.PartialRatio)).Append(SatirSonu);
+                sb.Append(Dil.C("Kural_KismiBant")).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.PartialLowerM2)).Append(" - ").Append(NumberFormatter.FormatTwoDecimals(kural.PartialUpperM2)).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.PartialRatio)).Append(SatirSonu);
             }
-            if (par.DropsAtEdges)
+            if (kural.DropsAtEdges)
             {
                 sb.Append(Dil.C("Kural_KenarKurali")).Append(SatirSonu);
             }
-            sb.Append(Dil.C("Kural_Dusulmeyen")).Append(";").Append(kural.FullCount.ToString()).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.FullArea)).Append(SatirSonu);
-            if (kural.PartialCount > 0)
+            sb.Append(Dil.C("Kural_Dusulmeyen")).Append(";").Append(dusumler.FullCount.ToString()).Append(";").Append(NumberFormatter.FormatTwoDecimals(dusumler.FullArea)).Append(SatirSonu);
+            if (dusumler.PartialCount > 0)
             {
-                sb.Append(Dil.C("Kural_Kismi")).Append(";").Append(kural.PartialCount.ToString()).Append(";").Append(NumberFormatter.FormatTwoDecimals(kural.PartialArea)).Append(SatirSonu);
+                sb.Append(Dil.C("Kural_Kismi")).Append(";").Append(dusumler.PartialCount.ToString()).Append(";").Append(NumberFormatter.FormatTwoDecimals(dusumler.PartialArea)).Append(SatirSonu);
             }
-            sb.Append(Dil.C("Kural_Dusulen")).Append(";").Append(kural.NoneCount.ToString()).Append(SatirSonu);
-            if (kural.InvalidCount > 0)
+            sb.Append(Dil.C("Kural_Dusulen")).Append(";").Append(dusumler.NoneCount.ToString()).Append(SatirSonu);
+            if (dusumler.InvalidCount > 0)
             {
-                sb.Append(Dil.C("Kural_Olculemeyen")).Append(";").Append(kural.InvalidCount.ToString()).Append(SatirSonu);
+                sb.Append(Dil.C("Kural_Olculemeyen")).Append(";").Append(dusumler.InvalidCount.ToString()).Append(SatirSonu);
             }
-            sb.Append(Dil.C("Kural_FizikselToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalPlasterArea)).Append(SatirSonu);
-            sb.Append(Dil.C("Kural_FaturaToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_FizikselToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(tahmin.TotalPlasterArea)).Append(SatirSonu);
+            sb.Append(Dil.C("Kural_FaturaToplam")).Append(";").Append(NumberFormatter.FormatTwoDecimals(tahmin.TotalBilledArea)).Append(SatirSonu);
             // The difference is billed minus physical, so it comes out positive when the billed
             // total is higher.
-            sb.Append(Dil.C("Kural_Fark")).Append(";").Append(NumberFormatter.FormatTwoDecimals(doc.TotalBilledArea - doc.TotalPlasterArea)).Append(SatirSonu);
-            if (kural.HasNoAddedArea)
+            sb.Append(Dil.C("Kural_Fark")).Append(";").Append(NumberFormatter.FormatTwoDecimals(tahmin.TotalBilledArea - tahmin.TotalPlasterArea)).Append(SatirSonu);
+            if (dusumler.HasNoAddedArea)
             {
                 sb.Append(Dil.C("Kural_FarkYok")).Append(SatirSonu);
             }
-            if (par.DropsAtEdges)
+            if (kural.DropsAtEdges)
             {
                 sb.Append(Dil.C("Kural_Not_Kenar")).Append(SatirSonu);
             }
-            if (par.Rule == OlcumKurali.Nrm2 && ayarlar != null && ayarlar.SoveDahil)
+            if (kural.Rule == OlcumKurali.Nrm2 && ayarlar != null && ayarlar.SoveDahil)
             {
                 sb.Append(Dil.C("Kural_Not_Nrm2Sove")).Append(SatirSonu);
             }
-            if (par.Rule == OlcumKurali.Din18350)
+            if (kural.Rule == OlcumKurali.Din18350)
             {
                 sb.Append(Dil.C("Kural_Not_KapsamDisi")).Append(SatirSonu);
             }

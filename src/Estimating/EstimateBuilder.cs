@@ -26,12 +26,12 @@ namespace Estimating
                 aciklikListesi.AddRange(acikliklar);
             }
 
-            var doc = new Estimate();
-            doc.Mode = ayarlar.SovePaylasim;
+            var tahmin = new Estimate();
+            tahmin.Mode = ayarlar.SovePaylasim;
             // Both sharing modes are allocated so the report can show the active mode's total next
             // to the other mode's total.
-            doc.SoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.SovePaylasim, ayarlar.SoveDahil);
-            doc.OtherModeSoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.TersPaylasim, ayarlar.SoveDahil);
+            tahmin.SoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.SovePaylasim, ayarlar.SoveDahil);
+            tahmin.OtherModeSoveAreas = Allocator.Allocate(aciklikListesi, ayarlar.TersPaylasim, ayarlar.SoveDahil);
 
             var kalemListesi = new List<ProjectDetails>();
             if (kalemler != null)
@@ -65,7 +65,7 @@ namespace Estimating
                 }
             }
 
-            doc.Deductions = DeductionCalculator.BuildDeductions(dusulecekler, MeasurementRule.FromSettings(ayarlar));
+            tahmin.Deductions = DeductionCalculator.BuildDeductions(dusulecekler, MeasurementRule.FromSettings(ayarlar));
 
             var satirlar = new List<RoomRecord>();
             foreach (var kalem in kalemListesi)
@@ -77,7 +77,7 @@ namespace Estimating
                 if (kalem.NetArea < MinQuantity)
                 {
                     // Each item too small to measure is skipped and increments SkippedCount.
-                    doc.SkippedCount++;
+                    tahmin.SkippedCount++;
                     continue;
                 }
 
@@ -85,8 +85,8 @@ namespace Estimating
                 double bosluk;
                 // Ids that are missing leave the out values at 0, so items without openings add
                 // nothing.
-                doc.SoveAreas.TryGetValue(kalem.Id, out sove);
-                doc.Deductions.AreaByItem.TryGetValue(kalem.Id, out bosluk);
+                tahmin.SoveAreas.TryGetValue(kalem.Id, out sove);
+                tahmin.Deductions.AreaByItem.TryGetValue(kalem.Id, out bosluk);
 
                 var satir = new RoomRecord();
                 satir.Id = kalem.Id;
@@ -125,19 +125,19 @@ namespace Estimating
                 }
                 return x.Id.CompareTo(y.Id);
             });
-            doc.Rooms.AddRange(satirlar);
+            tahmin.Rooms.AddRange(satirlar);
 
             foreach (var satir in satirlar)
             {
                 ZoneSummary pozOzeti;
-                if (!doc.Zones.TryGetValue(satir.PozNo, out pozOzeti))
+                if (!tahmin.Zones.TryGetValue(satir.PozNo, out pozOzeti))
                 {
                     pozOzeti = new ZoneSummary();
                     pozOzeti.Title = satir.PozNo;
                     // The category comes from the first row for that poz, and later rows do not
                     // change it.
                     pozOzeti.Category = satir.Category;
-                    doc.Zones[satir.PozNo] = pozOzeti;
+                    tahmin.Zones[satir.PozNo] = pozOzeti;
                 }
                 pozOzeti.Count++;
                 pozOzeti.Length += satir.Length;
@@ -152,11 +152,11 @@ namespace Estimating
                 // Blank or whitespace locations are grouped under one localized "no location" key.
                 string mahal = string.IsNullOrWhiteSpace(satir.Location) ? Dil.C("Metraj_Mahalsiz") : satir.Location;
                 MaterialTally mahalOzeti;
-                if (!doc.Materials.TryGetValue(mahal, out mahalOzeti))
+                if (!tahmin.Materials.TryGetValue(mahal, out mahalOzeti))
                 {
                     mahalOzeti = new MaterialTally();
                     mahalOzeti.Label = mahal;
-                    doc.Materials[mahal] = mahalOzeti;
+                    tahmin.Materials[mahal] = mahalOzeti;
                 }
                 mahalOzeti.Quantity++;
                 mahalOzeti.Tags.Add(satir.PozNo);
@@ -167,7 +167,7 @@ namespace Estimating
                 mahalOzeti.BilledArea += satir.BilledArea;
             }
 
-            return doc;
+            return tahmin;
         }
     }
 }
