@@ -31,26 +31,26 @@ namespace Estimating
                 return false;
             }
             string[] names = Enum.GetNames(enumType);
-            foreach (string text in names)
+            foreach (string uyeAdi in names)
             {
-                if (string.Equals(text, ad, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(uyeAdi, ad, StringComparison.OrdinalIgnoreCase))
                 {
-                    sonuc = Enum.Parse(enumType, text);
+                    sonuc = Enum.Parse(enumType, uyeAdi);
                     return true;
                 }
             }
-            int num = IndexOfLetter(ad);
+            int harfSirasi = IndexOfLetter(ad);
             Array values = Enum.GetValues(enumType);
-            if (num < 0 || num >= values.Length)
+            if (harfSirasi < 0 || harfSirasi >= values.Length)
             {
                 return false;
             }
             FieldInfo[] fields = enumType.GetFields(BindingFlags.Static | BindingFlags.Public);
-            if (num >= fields.Length)
+            if (harfSirasi >= fields.Length)
             {
                 return false;
             }
-            sonuc = fields[num].GetValue(null);
+            sonuc = fields[harfSirasi].GetValue(null);
             return true;
         }
     }

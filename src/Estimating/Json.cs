@@ -225,8 +225,8 @@ namespace Estimating {
                 return ((double)(value)).ToString(global::System.Globalization.CultureInfo.InvariantCulture);
             }
             if ((value is bool)) {
-                bool flag = (bool)(value);
-                return flag ? "true" : "false";
+                bool boolValue = (bool)(value);
+                return boolValue ? "true" : "false";
             }
             return fallback;
         }
@@ -275,8 +275,8 @@ namespace Estimating {
                 return;
             }
             if ((value is bool)) {
-                bool flag = ((bool)(value));
-                builder.Append(flag ? "true" : "false");
+                bool boolValue = ((bool)(value));
+                builder.Append(boolValue ? "true" : "false");
                 return;
             }
             if ((value is int)) {

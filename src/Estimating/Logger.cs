@@ -54,11 +54,11 @@ namespace Estimating
         public static string LogFilePath => Path.Combine(LogFolder, "telbemex-" + DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".log");
 
         /// <summary>Clears the entries and writes a header line for a new operation.</summary>
-        public static void WriteHeader(string opAdi, string adVeyaId, string revitSurumu)
+        public static void WriteHeader(string opAdi, string eklentiSurumu, string revitSurumu)
         {
             // Only Write adds to this list. Header and error lines go to the file only.
             _session.Clear();
-            AppendLine("=== {0} | TelbeMex {1} | Revit {2} ===", opAdi, adVeyaId, revitSurumu);
+            AppendLine("=== {0} | TelbeMex {1} | Revit {2} ===", opAdi, eklentiSurumu, revitSurumu);
         }
 
         /// <summary>Logs an informational line and records it in <see cref="Entries"/>.</summary>

@@ -48,12 +48,12 @@ namespace Estimating
             {
                 return null;
             }
-            string text = FormatCm(eskiKalinlik);
-            if (!tipAdi.EndsWith(text, StringComparison.OrdinalIgnoreCase))
+            string eskiEk = FormatCm(eskiKalinlik);
+            if (!tipAdi.EndsWith(eskiEk, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
-            return tipAdi.Substring(0, tipAdi.Length - text.Length) + FormatCm(yeniKalinlik);
+            return tipAdi.Substring(0, tipAdi.Length - eskiEk.Length) + FormatCm(yeniKalinlik);
         }
 
         public static string FormatCm(double deger)

@@ -22,7 +22,7 @@ namespace Estimating
 
         private static List<SettingDescriptor> BuildDefinitions()
         {
-            List<SettingDescriptor> list = new List<SettingDescriptor>
+            List<SettingDescriptor> tanimlar = new List<SettingDescriptor>
             {
                 NumberSetting("SivaKalinlikCm", AyarGrubu.Siva, 0.5, 10.0, "cm"),
                 TextSetting("DuvarTipAdi", AyarGrubu.Siva),
@@ -43,48 +43,48 @@ namespace Estimating
                 NumberSetting("TavanBindirmeCm", AyarGrubu.Tavan, 0.0, 5.0, "cm"),
                 BoolSetting("TavanAltindaKes", AyarGrubu.Tavan)
             };
-            list.Add(new SettingDescriptor
+            tanimlar.Add(new SettingDescriptor
             {
                 Key = "TavanKotSirasi",
                 SettingType = AyarTipi.Sira,
                 Group = AyarGrubu.Tavan
             });
-            list.Add(BoolSetting("SoveDahil", AyarGrubu.Metraj));
-            list.Add(NumberSetting("SoveDerinlikCm", AyarGrubu.Metraj, 0.0, 100.0, "cm"));
-            list.Add(new SettingDescriptor
+            tanimlar.Add(BoolSetting("SoveDahil", AyarGrubu.Metraj));
+            tanimlar.Add(NumberSetting("SoveDerinlikCm", AyarGrubu.Metraj, 0.0, 100.0, "cm"));
+            tanimlar.Add(new SettingDescriptor
             {
                 Key = "SovePaylasim",
                 SettingType = AyarTipi.Secenek,
                 Group = AyarGrubu.Metraj
             });
-            list.Add(new SettingDescriptor
+            tanimlar.Add(new SettingDescriptor
             {
                 Key = "OlcumKurali",
                 SettingType = AyarTipi.Secenek,
                 Group = AyarGrubu.Metraj
             });
-            list.Add(NumberSetting("SerbestEsikM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
-            list.Add(NumberSetting("SerbestKismiAltM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
-            list.Add(NumberSetting("SerbestKismiUstM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
-            list.Add(NumberSetting("SerbestKismiOran", AyarGrubu.Metraj, 0.0, 1.0, "0-1"));
-            list.Add(BoolSetting("SerbestKenardakiDusulur", AyarGrubu.Metraj));
-            list.Add(new SettingDescriptor
+            tanimlar.Add(NumberSetting("SerbestEsikM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
+            tanimlar.Add(NumberSetting("SerbestKismiAltM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
+            tanimlar.Add(NumberSetting("SerbestKismiUstM2", AyarGrubu.Metraj, 0.0, 50.0, "m2"));
+            tanimlar.Add(NumberSetting("SerbestKismiOran", AyarGrubu.Metraj, 0.0, 1.0, "0-1"));
+            tanimlar.Add(BoolSetting("SerbestKenardakiDusulur", AyarGrubu.Metraj));
+            tanimlar.Add(new SettingDescriptor
             {
                 Key = "PozNolari",
                 SettingType = AyarTipi.Tablo,
                 Group = AyarGrubu.Metraj
             });
-            list.Add(new SettingDescriptor
+            tanimlar.Add(new SettingDescriptor
             {
                 Key = "PozAdlari",
                 SettingType = AyarTipi.Tablo,
                 Group = AyarGrubu.Metraj
             });
-            list.Add(TextSetting("MetrajTabloAdi", AyarGrubu.Metraj));
-            list.Add(TextSetting("TipOnEki", AyarGrubu.Genel));
-            list.Add(NumberSetting("MinSegmentCm", AyarGrubu.Genel, 0.0, 100.0, "cm"));
-            list.Add(NumberSetting("VarsayilanYukseklikCm", AyarGrubu.Genel, 100.0, 1000.0, "cm"));
-            return list;
+            tanimlar.Add(TextSetting("MetrajTabloAdi", AyarGrubu.Metraj));
+            tanimlar.Add(TextSetting("TipOnEki", AyarGrubu.Genel));
+            tanimlar.Add(NumberSetting("MinSegmentCm", AyarGrubu.Genel, 0.0, 100.0, "cm"));
+            tanimlar.Add(NumberSetting("VarsayilanYukseklikCm", AyarGrubu.Genel, 100.0, 1000.0, "cm"));
+            return tanimlar;
         }
 
         private static SettingDescriptor NumberSetting(string ad, AyarGrubu grup, double enAz, double enCok, string birim)
@@ -126,11 +126,11 @@ namespace Estimating
             {
                 return null;
             }
-            foreach (SettingDescriptor item in definitions)
+            foreach (SettingDescriptor tanim in definitions)
             {
-                if (string.Equals(item.Key, ad, StringComparison.Ordinal))
+                if (string.Equals(tanim.Key, ad, StringComparison.Ordinal))
                 {
-                    return item;
+                    return tanim;
                 }
             }
             return null;
@@ -138,56 +138,56 @@ namespace Estimating
 
         public static IReadOnlyList<SettingDescriptor> GetByGroup(AyarGrubu grup)
         {
-            List<SettingDescriptor> list = new List<SettingDescriptor>();
-            foreach (SettingDescriptor item in definitions)
+            List<SettingDescriptor> grubunkiler = new List<SettingDescriptor>();
+            foreach (SettingDescriptor tanim in definitions)
             {
-                if (item.Group == grup)
+                if (tanim.Group == grup)
                 {
-                    list.Add(item);
+                    grubunkiler.Add(tanim);
                 }
             }
-            return list;
+            return grubunkiler;
         }
 
         public static string BuildOptionKey(SettingDescriptor parametre, object deger)
         {
-            Type type = FindProperty(parametre)?.PropertyType;
-            if (type == null)
+            Type tip = FindProperty(parametre)?.PropertyType;
+            if (tip == null)
             {
                 return null;
             }
-            if (type.IsArray)
+            if (tip.IsArray)
             {
-                type = type.GetElementType();
+                tip = tip.GetElementType();
             }
-            return "AyarSecenek_" + type.Name + "_" + deger;
+            return "AyarSecenek_" + tip.Name + "_" + deger;
         }
 
         public static IReadOnlyList<string> GetOptionKeys(SettingDescriptor parametre)
         {
-            List<string> list = new List<string>();
+            List<string> anahtarlar = new List<string>();
             if (parametre == null || (parametre.SettingType != AyarTipi.Secenek && parametre.SettingType != AyarTipi.Sira))
             {
-                return list;
+                return anahtarlar;
             }
-            Type type = FindProperty(parametre)?.PropertyType;
-            if (type == null)
+            Type tip = FindProperty(parametre)?.PropertyType;
+            if (tip == null)
             {
-                return list;
+                return anahtarlar;
             }
-            if (type.IsArray)
+            if (tip.IsArray)
             {
-                type = type.GetElementType();
+                tip = tip.GetElementType();
             }
-            if (type == null || !type.IsEnum)
+            if (tip == null || !tip.IsEnum)
             {
-                return list;
+                return anahtarlar;
             }
-            foreach (object value in Enum.GetValues(type))
+            foreach (object deger in Enum.GetValues(tip))
             {
-                list.Add("AyarSecenek_" + type.Name + "_" + value);
+                anahtarlar.Add("AyarSecenek_" + tip.Name + "_" + deger);
             }
-            return list;
+            return anahtarlar;
         }
 
         public static PropertyInfo FindProperty(SettingDescriptor parametre)
@@ -201,14 +201,14 @@ namespace Estimating
 
         public static object ReadValue(SivaAyarlari ayarlar, SettingDescriptor parametre)
         {
-            PropertyInfo propertyInfo = FindProperty(parametre);
-            if (propertyInfo == null || ayarlar == null)
+            PropertyInfo ozellik = FindProperty(parametre);
+            if (ozellik == null || ayarlar == null)
             {
                 return null;
             }
             try
             {
-                return propertyInfo.GetValue(ayarlar);
+                return ozellik.GetValue(ayarlar);
             }
             catch
             {
@@ -218,8 +218,8 @@ namespace Estimating
 
         public static bool WriteValue(SivaAyarlari ayarlar, SettingDescriptor parametre, object deger)
         {
-            PropertyInfo propertyInfo = FindProperty(parametre);
-            if (propertyInfo == null || ayarlar == null || !propertyInfo.CanWrite)
+            PropertyInfo ozellik = FindProperty(parametre);
+            if (ozellik == null || ayarlar == null || !ozellik.CanWrite)
             {
                 return false;
             }
@@ -241,14 +241,14 @@ namespace Estimating
             }
             try
             {
-                if (deger != null && !propertyInfo.PropertyType.IsInstanceOfType(deger) && parametre.IsNumeric)
+                if (deger != null && !ozellik.PropertyType.IsInstanceOfType(deger) && parametre.IsNumeric)
                 {
                     double donusen = Convert.ToDouble(deger, CultureInfo.InvariantCulture);
-                    propertyInfo.SetValue(ayarlar, (parametre.SettingType == AyarTipi.TamSayi) ? ((object)(int)donusen) : ((object)donusen));
+                    ozellik.SetValue(ayarlar, (parametre.SettingType == AyarTipi.TamSayi) ? ((object)(int)donusen) : ((object)donusen));
                 }
                 else
                 {
-                    propertyInfo.SetValue(ayarlar, deger);
+                    ozellik.SetValue(ayarlar, deger);
                 }
                 return true;
             }

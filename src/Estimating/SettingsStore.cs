@@ -98,8 +98,8 @@ namespace Estimating {
                 return;
             }
             if (((descriptor.SettingType == AyarTipi.Mantik) && (value is bool))) {
-                bool flag = ((bool)(value));
-                SettingCatalog.WriteValue(settings, descriptor, flag);
+                bool boolValue = ((bool)(value));
+                SettingCatalog.WriteValue(settings, descriptor, boolValue);
                 return;
             }
             if (((descriptor.SettingType == AyarTipi.Metin) && (value is string text))) {

@@ -126,18 +126,18 @@ namespace TelbeMex.Core.Config
         {
             try
             {
-                AssemblyInformationalVersionAttribute customAttribute = typeof(SivaAyarlari).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>();
-                string text = customAttribute?.InformationalVersion;
-                if (string.IsNullOrWhiteSpace(text))
+                AssemblyInformationalVersionAttribute surumOzelligi = typeof(SivaAyarlari).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>();
+                string surum = surumOzelligi?.InformationalVersion;
+                if (string.IsNullOrWhiteSpace(surum))
                 {
-                    text = typeof(SivaAyarlari).Assembly.GetName().Version?.ToString();
+                    surum = typeof(SivaAyarlari).Assembly.GetName().Version?.ToString();
                 }
-                int num = text?.IndexOf('+') ?? (-1);
-                if (num > 0)
+                int artiKonumu = surum?.IndexOf('+') ?? (-1);
+                if (artiKonumu > 0)
                 {
-                    text = text.Substring(0, num);
+                    surum = surum.Substring(0, artiKonumu);
                 }
-                return (!string.IsNullOrWhiteSpace(text)) ? (text + " (native)") : "? (native)";
+                return (!string.IsNullOrWhiteSpace(surum)) ? (surum + " (native)") : "? (native)";
             }
             catch
             {

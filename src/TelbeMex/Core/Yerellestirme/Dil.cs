@@ -92,12 +92,12 @@ namespace TelbeMex.Core.Yerellestirme
         {
             // Null, empty or whitespace input selects English.
             if (string.IsNullOrWhiteSpace(revitDili)) return DilKodu.En;
-            string k = revitDili.Trim().ToLowerInvariant();
+            string kucukAd = revitDili.Trim().ToLowerInvariant();
             // The "tr" prefix also matches "tr-TR" and any other string starting with those
             // letters; Turkish is tested before Spanish, so the order decides ties.
-            if (k.StartsWith("turkish", StringComparison.Ordinal) || k.StartsWith("tr", StringComparison.Ordinal))
+            if (kucukAd.StartsWith("turkish", StringComparison.Ordinal) || kucukAd.StartsWith("tr", StringComparison.Ordinal))
                 return DilKodu.Tr;
-            if (k.StartsWith("spanish", StringComparison.Ordinal) || k.StartsWith("es", StringComparison.Ordinal))
+            if (kucukAd.StartsWith("spanish", StringComparison.Ordinal) || kucukAd.StartsWith("es", StringComparison.Ordinal))
                 return DilKodu.Es;
             return DilKodu.En; // Bilinmeyen/ tanımsız dil: İngilizce.
         }

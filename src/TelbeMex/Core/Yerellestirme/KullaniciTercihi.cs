@@ -47,17 +47,17 @@ namespace TelbeMex.Core.Yerellestirme
                     var map = Json.ParseObject(json);
                     // Only a non-blank string other than "otomatik" (in any case) turns automatic
                     // selection off; a non-string value is ignored.
-                    if (map.TryGetValue("Dil", out object d) && d is string ds &&
-                        !string.Equals(ds, DilOtomatik, StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(ds))
+                    if (map.TryGetValue("Dil", out object dilDegeri) && dilDegeri is string dilAdi &&
+                        !string.Equals(dilAdi, DilOtomatik, StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(dilAdi))
                     {
                         DilOtomatikMi = false;
                         // The saved value is a culture name such as "tr-TR"; unrecognised text
                         // resolves to English.
-                        SeciliDil = Dil.KodCoz(ds);
+                        SeciliDil = Dil.KodCoz(dilAdi);
                     }
-                    if (map.TryGetValue("CsvBolgesi", out object c) && c is string cs)
+                    if (map.TryGetValue("CsvBolgesi", out object csvDegeri) && csvDegeri is string bolgeAdi)
                     {
-                        Csv = CsvCoz(cs);
+                        Csv = CsvCoz(bolgeAdi);
                     }
                 }
             }
@@ -125,9 +125,9 @@ namespace TelbeMex.Core.Yerellestirme
             }
         }
 
-        public static string CsvAdi(CsvBolgesi b)
+        public static string CsvAdi(CsvBolgesi bolge)
         {
-            switch (b)
+            switch (bolge)
             {
                 case CsvBolgesi.Tr: return "tr-TR";
                 case CsvBolgesi.En: return "en-US";
@@ -138,14 +138,14 @@ namespace TelbeMex.Core.Yerellestirme
             }
         }
 
-        public static CsvBolgesi CsvCoz(string s)
+        public static CsvBolgesi CsvCoz(string ad)
         {
-            if (string.IsNullOrWhiteSpace(s)) return CsvBolgesi.DilIleAyni;
-            string k = s.Trim().ToLowerInvariant();
+            if (string.IsNullOrWhiteSpace(ad)) return CsvBolgesi.DilIleAyni;
+            string kucukAd = ad.Trim().ToLowerInvariant();
             // Only prefixes are checked, so "en-GB" also maps to En.
-            if (k.StartsWith("tr", StringComparison.Ordinal)) return CsvBolgesi.Tr;
-            if (k.StartsWith("es", StringComparison.Ordinal)) return CsvBolgesi.Es;
-            if (k.StartsWith("en", StringComparison.Ordinal)) return CsvBolgesi.En;
+            if (kucukAd.StartsWith("tr", StringComparison.Ordinal)) return CsvBolgesi.Tr;
+            if (kucukAd.StartsWith("es", StringComparison.Ordinal)) return CsvBolgesi.Es;
+            if (kucukAd.StartsWith("en", StringComparison.Ordinal)) return CsvBolgesi.En;
             return CsvBolgesi.DilIleAyni;
         }
     }
