@@ -233,8 +233,7 @@ namespace Estimating {
         public static double? GetDouble(object root, string path) {
             object value = GetPath(root, path);
             if ((value is double)) {
-                double number = ((double)(value));
-                return number;
+                return (double)(value);
             }
             if ((value is string text)) {
                 double parsed;
@@ -247,8 +246,7 @@ namespace Estimating {
         public static bool? GetBool(object root, string path) {
             object value = GetPath(root, path);
             if ((value is bool)) {
-                bool flag = ((bool)(value));
-                return flag;
+                return (bool)(value);
             }
             if ((value is string text)) {
                 if (string.Equals(text, "true", global::System.StringComparison.OrdinalIgnoreCase)) {

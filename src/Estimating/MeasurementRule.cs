@@ -38,30 +38,28 @@ namespace Estimating
             {
                 case OlcumKurali.Nrm2:
                     {
-                        MeasurementRule result2 = new MeasurementRule
+                        return new MeasurementRule
                         {
                             Rule = olcumKurali,
                             AreaThresholdM2 = 1.0,
                             DropsAtEdges = true,
                             SourceNote = "RICS NRM2 (2013), 3.3.2(2) & Section 28"
                         };
-                        return result2;
                     }
                 case OlcumKurali.Din18350:
                     {
-                        MeasurementRule result3 = new MeasurementRule
+                        return new MeasurementRule
                         {
                             Rule = olcumKurali,
                             AreaThresholdM2 = 2.5,
                             DropsAtEdges = false,
                             SourceNote = DinSourceNote
                         };
-                        return result3;
                     }
                 case OlcumKurali.Serbest:
                     if (ayarlar != null)
                     {
-                        MeasurementRule result = new MeasurementRule
+                        return new MeasurementRule
                         {
                             Rule = olcumKurali,
                             AreaThresholdM2 = Math.Max(0.0, ayarlar.SerbestEsikM2),
@@ -71,18 +69,16 @@ namespace Estimating
                             DropsAtEdges = ayarlar.SerbestKenardakiDusulur,
                             SourceNote = ""
                         };
-                        return result;
                     }
                     break;
             }
-            MeasurementRule result4 = new MeasurementRule
+            return new MeasurementRule
             {
                 Rule = OlcumKurali.Turkiye,
                 AreaThresholdM2 = 0.0,
                 DropsAtEdges = true,
                 SourceNote = "ÇŞB Birim Fiyat Tarifi, sıva pozları (15.280.xxxx) — ölçü"
             };
-            return result4;
         }
     }
 }

@@ -69,9 +69,8 @@ namespace Estimating
             var tablo = new ReportTable();
             tablo.Title = baslik;
             tablo.Columns = sutunlar;
-            ReportTable result = tablo;
-            Tables.Add(result);
-            return result;
+            Tables.Add(tablo);
+            return tablo;
         }
 
         private static string Bicimle(string metin, object[] args)

@@ -106,15 +106,13 @@ namespace Estimating
 
         private static void SeritEkle(SectionResult sonuc, string ad, SoveKenari taraf, double genislik, double uzunluk)
         {
-            var seritler = sonuc.Strips;
-            var serit = new Strip
+            sonuc.Strips.Add(new Strip
             {
                 Name = ad,
                 Side = taraf,
                 Width = genislik,
                 Length = uzunluk
-            };
-            seritler.Add(serit);
+            });
         }
     }
 

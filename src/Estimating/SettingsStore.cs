@@ -98,8 +98,7 @@ namespace Estimating {
                 return;
             }
             if (((descriptor.SettingType == AyarTipi.Mantik) && (value is bool))) {
-                bool boolValue = ((bool)(value));
-                SettingCatalog.WriteValue(settings, descriptor, boolValue);
+                SettingCatalog.WriteValue(settings, descriptor, value);
                 return;
             }
             if (((descriptor.SettingType == AyarTipi.Metin) && (value is string text))) {
