@@ -12,13 +12,13 @@ namespace Estimating
         {
             switch (kod)
             {
-                case "Duvar Sıvası":
+                case PlasterLabels.WallPlaster:
                     return "Kategori_DuvarSivasi";
-                case "Kiriş Yan Sıvası":
+                case PlasterLabels.BeamSidePlaster:
                     return "Kategori_KirisYanSivasi";
-                case "Kiriş Altı Sıvası":
+                case PlasterLabels.BeamUnderPlaster:
                     return "Kategori_KirisAltiSivasi";
-                case "Tavan Sıvası":
+                case PlasterLabels.CeilingPlaster:
                     return "Kategori_TavanSivasi";
                 default:
                     return null;

@@ -11,7 +11,7 @@ namespace Estimating
             // given.
             var varsayilan = new MeasurementRule();
             varsayilan.Rule = OlcumKurali.Turkiye;
-            varsayilan.SourceNote = "ÇŞB Birim Fiyat Tarifi, sıva pozları (15.280.xxxx) — ölçü";
+            varsayilan.SourceNote = MeasurementRule.TurkishSourceNote;
             this.Rule = varsayilan;
             this.AreaByItem = new Dictionary<long, double>();
             this.Items = new List<DeductionItem>();

@@ -43,7 +43,7 @@ namespace Estimating
                             Rule = olcumKurali,
                             AreaThresholdM2 = 1.0,
                             DropsAtEdges = true,
-                            SourceNote = "RICS NRM2 (2013), 3.3.2(2) & Section 28"
+                            SourceNote = NrmSourceNote
                         };
                     }
                 case OlcumKurali.Din18350:
@@ -77,7 +77,7 @@ namespace Estimating
                 Rule = OlcumKurali.Turkiye,
                 AreaThresholdM2 = 0.0,
                 DropsAtEdges = true,
-                SourceNote = "ÇŞB Birim Fiyat Tarifi, sıva pozları (15.280.xxxx) — ölçü"
+                SourceNote = TurkishSourceNote
             };
         }
     }

@@ -30,7 +30,7 @@ namespace Estimating
             {
                 return false;
             }
-            return Math.Abs(birinci - ikinci) <= 0.01;
+            return Math.Abs(birinci - ikinci) <= Tolerance;
         }
 
         public static bool StartsWithIgnoreCase(string metin, string onEk)

@@ -3,7 +3,7 @@ using System;
 namespace Estimating {
     public static class RootFinder {
         public const int DefaultIterations = 5;
-        public static double Bisect(global::System.Func<double, bool> condition, double inside, double outside, int iterations = 5) {
+        public static double Bisect(global::System.Func<double, bool> condition, double inside, double outside, int iterations = DefaultIterations) {
             if ((condition == null)) {
                 return inside;
             }
@@ -18,7 +18,7 @@ namespace Estimating {
             }
             return inside;
         }
-        public static double FindBoundary(global::System.Func<double, bool> condition, double start, double direction, double range, double step, int iterations = 5) {
+        public static double FindBoundary(global::System.Func<double, bool> condition, double start, double direction, double range, double step, int iterations = DefaultIterations) {
             if (((((condition == null) || (direction == 0)) || (range <= 0)) || (step <= 0))) {
                 return start;
             }
