@@ -14,11 +14,11 @@ namespace Estimating
             char c = harf[0];
             if (c >= 'A' && c <= 'Z')
             {
-                return 2 * (c - 65);
+                return 2 * (c - 'A');
             }
             if (c >= 'a' && c <= 'z')
             {
-                return 2 * (c - 97) + 1;
+                return 2 * (c - 'a') + 1;
             }
             return -1;
         }
