@@ -244,7 +244,7 @@ namespace Estimating
                 if (deger != null && !ozellik.PropertyType.IsInstanceOfType(deger) && parametre.IsNumeric)
                 {
                     double donusen = Convert.ToDouble(deger, CultureInfo.InvariantCulture);
-                    ozellik.SetValue(ayarlar, (parametre.SettingType == AyarTipi.TamSayi) ? ((object)(int)donusen) : ((object)donusen));
+                    ozellik.SetValue(ayarlar, (parametre.SettingType == AyarTipi.TamSayi) ? ((object)(int)donusen) : donusen);
                 }
                 else
                 {
