@@ -1,6 +1,6 @@
 namespace TelbeMex.Core.Yerellestirme
 {
-    /// <summary>Eklenti-geneli rapor/CSV dil desteği (v4.5.1).</summary>
+    /// <summary>Eklenti-geneli rapor/CSV dil desteği.</summary>
     public enum DilKodu
     {
         Tr = 0,
